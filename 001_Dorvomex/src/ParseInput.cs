@@ -86,7 +86,7 @@ namespace Dorvomex
             string[] roomFunctions = GetOrderedRoomFunctions(plan,
                 libraryPlan.Rooms.Select(r => r.RoomFunction).ToList(),
                 libraryPlan.Rooms.Select(r => r.Boundary).ToList());
-            plan.CreateDesigners(roomFunctions, libraryPlan.VirtualEntrances, true);
+            plan.UpdateRoomFunctions(roomFunctions, libraryPlan.VirtualEntrances, true);
         }
 
         private Dorvomex.Entities.Plan MakePlanGeometry(LibraryFloorplan libraryPlan)
@@ -149,7 +149,7 @@ namespace Dorvomex
             }
 
             // Plans built without a library layout get no virtual entrances.
-            plan.CreateDesigners(sortedRoomTypes, new PFPolyline[] { }, false);
+            plan.UpdateRoomFunctions(sortedRoomTypes, new PFPolyline[] { }, false);
             return plan;
         }
 

@@ -1,4 +1,3 @@
-using System.Windows;
 using Rhino;
 using System.Text.Json;
 using FenvaLor.Shared;

@@ -146,7 +146,7 @@ public static class DoorPlacer
       Matrix im = rasters.GetPlanRaster(indexRaster).Get2DSliceFromCenter(doorRasterCoordinate.Item1, doorRasterCoordinate.Item2, indexLayer, 0, 9);
       // The meta input encodes the pair of room functions, this room and the room beyond the door
       // option.
-      double[] primitiveRaster = rasters.GetPrimitiveRaster(room.RoomFunction, room.DoorDesigner.DoorOptions[doorIndex].ConnectingRoomFunction);
+      double[] primitiveRaster = rasters.GetLatentDoorInformationToTrainingMeta(room.RoomFunction, room.DoorDesigner.DoorOptions[doorIndex].ConnectingRoomFunction);
       Matrix matrix = new Matrix(primitiveRaster, new int[1]
       {
         primitiveRaster.Length
@@ -182,7 +182,7 @@ public static class DoorPlacer
         if (index != plan.EntranceRoomIndex)
         {
           Room room = plan.Rooms[index];
-          room.DoorDesigner.DoorOptions = Enumerable.ToList<DoorLine>(MakeDoorOptions.GetDoorOptions(plan, room, index));
+          room.DoorDesigner.DoorOptions = Enumerable.ToList<DoorLine>(MakeDoorOptions.CreateDoorLines(plan, room, index));
         }
       }
     }

@@ -266,7 +266,7 @@ namespace Dorvomex.DrawingPlan
             var doorsWithWidths = new List<Tuple<IntPoint, int>>();
             if (inner)
             {
-                doorsWithWidths.AddRange(_plan.InteriorDoorPoints());
+                doorsWithWidths.AddRange(_plan.EnumerateAllDoorConnectionVertices());
             }
             else
             {
@@ -371,7 +371,7 @@ namespace Dorvomex.DrawingPlan
                     {
                         rotation += Math.PI;
                     }
-                    door.Place(entrance.Mirrored, rotation, entrance.Point.ToIntPoint());
+                    door.Generate_MirrorAndRotate(entrance.Mirrored, rotation, entrance.Point.ToIntPoint());
                     foreach (PFPolyline doorPolyline in door.Polylines)
                     {
                         Doors.Add(doorPolyline.DeepCopy());
@@ -739,7 +739,7 @@ namespace Dorvomex.DrawingPlan
         {
             var furniture = FurnitureLibrary.GetFurniture(i.FurnitureType, i.Identifier);
             var rotation = i.Rotation + i.RotationAddition;
-            furniture.Place(i.Mirrored, rotation, i.Point.ToIntPoint());
+            furniture.Generate_MirrorAndRotate(i.Mirrored, rotation, i.Point.ToIntPoint());
             // The fridge ignores wall snapping. Its base point is moved onto the nearest kitchen
             // line, half the fridge width in from the nearer end of that line. This needs
             // KitchenLines to be filled.
@@ -763,13 +763,13 @@ namespace Dorvomex.DrawingPlan
                     // Plans that do not come from the library snap living room furniture to a
                     // boundary that leaves out the hallway.
                     if (!_plan.Meta.FromLibrary)
-                        furniture.Move(livingRoom, livingRoom.LivingRepresentation.BoundaryWithoutHallwayWithNonRoomWalls, rotation);
+                        furniture.Generate_AdjustBasePoint(livingRoom, livingRoom.LivingRepresentation.BoundaryWithoutHallwayWithNonRoomWalls, rotation);
                     else
-                        furniture.Move(livingRoom, livingRoom.LivingRepresentation.BoundaryWithNonRoomWalls, rotation);
+                        furniture.Generate_AdjustBasePoint(livingRoom, livingRoom.LivingRepresentation.BoundaryWithNonRoomWalls, rotation);
                 }
                 else
                 {
-                    furniture.Move(room, room.Boundary, rotation);
+                    furniture.Generate_AdjustBasePoint(room, room.Boundary, rotation);
                 }
 
             }

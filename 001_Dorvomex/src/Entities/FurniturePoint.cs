@@ -59,6 +59,13 @@ public class FurniturePoint : FurnitureBase
     }
 
     /// <summary>
+    /// Unrotated; the placers set Rotation afterwards for points that snap to a wall.
+    /// </summary>
+    public FurniturePoint(PFPoint point, FurnitureType furnitureType, bool mirrored = false) : this(point, furnitureType, mirrored, 0)
+    {
+    }
+
+    /// <summary>
     /// Json uses this constructor, so SnapToWall keeps its default of true when deserializing.
     /// </summary>
     [Newtonsoft.Json.JsonConstructor]

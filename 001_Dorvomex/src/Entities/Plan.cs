@@ -25,7 +25,7 @@ namespace Dorvomex.Entities
     ///     - The first one using the constructor with its geometry in order to design an editable Plan.
     ///     - The second one using the constructor with an AssetPlan in order to come from the Revit project, this is to create a non editable Plan. 
     ///     
-    public class Plan : PlanBase
+    public partial class Plan : PlanBase
     {
         #region Private fields
 
@@ -104,7 +104,7 @@ namespace Dorvomex.Entities
             // fields are not touched in that case.
             if (AssetPlan != null)
             {
-                AssetPlan.Rotate(anchor.ToPoint2D(), angle);
+                AssetPlan.Transform(anchor.ToPoint2D(), angle);
             }
             else
             {

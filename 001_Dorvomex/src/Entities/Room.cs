@@ -8,13 +8,12 @@ using Dorvomex.Furnishing.Entities;
 using Dorvomex.PlanLibrary;
 using Dorvomex.Settings;
 using Dorvomex.Utils;
-using Dorvomex.Utils.Helpers;
 
 namespace Dorvomex.Entities
 {
     // A Room is a RoomFunction inside an Apartment with furniture
 
-    public class Room : RoomBase
+    public partial class Room : RoomBase
     {
         public List<PFPolyline> Facade { get; set; }
         public List<PFPolyline> BackWall { get; set; }

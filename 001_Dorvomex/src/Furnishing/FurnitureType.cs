@@ -62,4 +62,5 @@ public enum FurnitureType
     KitchenThicc,
     Closet,
     External,
+    FuseBoxDoor,
 }

@@ -1,8 +1,5 @@
 using Dorvomex.Entities;
-using Dorvomex.FurniturePlacing.FurnitureBathPlacing;
-using Dorvomex.FurniturePlacing.FurnitureBedPlacing;
 using Dorvomex.FurniturePlacing.FurnitureLivingPlacing;
-using Dorvomex.FurniturePlacing.FurnitureWCPlacing;
 using Dorvomex.Settings;
 
 namespace Dorvomex.FurniturePlacing;

@@ -208,7 +208,7 @@ namespace Dorvomex.FurniturePlacing
             }
             foreach (var point in furnitureSet.Corners)
             {
-                var conversion = Drawing.FurnitureCornerToFurniturePoint(room, point);
+                var conversion = DrawingPlan.Drawing.FurnitureCornerToFurniturePoint(room, point);
                 var point2 = conversion.Point.ToIntPoint();
                 var boundingBox2 = CreateBoundingBox(boundary, room, conversion.FurnitureType, point2);
                 boundingBoxes.Add(boundingBox2);
@@ -328,7 +328,7 @@ namespace Dorvomex.FurniturePlacing
 
         private static double ComputeNeuralNetValue(Plan plan, Room room, int roomIndex,
             ClipperLib.IntPoint candidatePoint, List<Tuple<int, ClipperLib.IntPoint>> previouslyPlacePoints,
-            IEnumerable<PlacePoint.DoorPoint> doorPoints, int candidateCount, List<int> componentOrder,
+            IEnumerable<DoorPlacing.PlacePoint.DoorPoint> doorPoints, int candidateCount, List<int> componentOrder,
             int currentIndex, Matrix norm)
         {
             var points = CreatePointsOfInterest(plan, room, roomIndex, candidatePoint, previouslyPlacePoints);
@@ -386,7 +386,7 @@ namespace Dorvomex.FurniturePlacing
         }
 
         public static double[] CreatePointFeatures(Room room,
-            IEnumerable<PlacePoint.DoorPoint> doorPoints,
+            IEnumerable<DoorPlacing.PlacePoint.DoorPoint> doorPoints,
             IEnumerable<Tuple<int, ClipperLib.IntPoint>> previouslyPlacePoints,
             List<ClipperLib.IntPoint> points, int pointIndex, bool normalize)
         {

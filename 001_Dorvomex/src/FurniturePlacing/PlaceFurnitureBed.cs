@@ -31,7 +31,7 @@ namespace Dorvomex.FurniturePlacing
 
             List<PFLine> lineCandidates = CreateBedLineCandidates(plan, room, indexRoom);
 
-            IEnumerable<PlacePoint.DoorPoint> doorPoints = plan.FindEntrancePointsOnRoom(indexRoom);
+            IEnumerable<DoorPoint> doorPoints = plan.FindEntrancePointsOnRoom(indexRoom);
             var probs = new List<Tuple<IntPoint, double>>();//IntPoint - center line of bed or closet, double - prob
             foreach (var lineCandidate in lineCandidates)
             {
@@ -106,7 +106,7 @@ namespace Dorvomex.FurniturePlacing
             return result;
         }
 
-        private static bool IsCloseToDoors(IntPoint point, IEnumerable<PlacePoint.DoorPoint> doorPoints, Room room, bool withSides, bool isDouble)
+        private static bool IsCloseToDoors(IntPoint point, IEnumerable<DoorPoint> doorPoints, Room room, bool withSides, bool isDouble)
         {
             // The first check tests the bed footprint against the room walls, the second against
             // the door swing areas. The point passes only if both checks report no clash.
@@ -115,7 +115,7 @@ namespace Dorvomex.FurniturePlacing
             return !firstCheck && !secondCheck;
         }
 
-        private static bool IsCloseToDoors(IntPoint point, Room room, bool withSides, bool isDouble, IEnumerable<PlacePoint.DoorPoint> doorPoints)
+        private static bool IsCloseToDoors(IntPoint point, Room room, bool withSides, bool isDouble, IEnumerable<DoorPoint> doorPoints)
         {
             bool result = false;
             foreach (DoorPoint doorPoint in doorPoints)
@@ -188,7 +188,7 @@ namespace Dorvomex.FurniturePlacing
             return false;
         }
 
-        private static IEnumerable<FurnitureSet> IntermediateFunction(Room room, IEnumerable<PlacePoint.DoorPoint> doorPoints, IntPoint boundaryPoint,FurnitureType furnitureType)
+        private static IEnumerable<FurnitureSet> IntermediateFunction(Room room, IEnumerable<DoorPoint> doorPoints, IntPoint boundaryPoint,FurnitureType furnitureType)
         {
             double direction = room.Boundary.FindRotationPerpVector(boundaryPoint);
             var doublepop = new FurniturePoint(new PFPoint(boundaryPoint), furnitureType, false, direction);
@@ -212,7 +212,7 @@ namespace Dorvomex.FurniturePlacing
             
         }
 
-        public static double[] CreatePointFeatures(Room room, IEnumerable<PlacePoint.DoorPoint> doorPoints,
+        public static double[] CreatePointFeatures(Room room, IEnumerable<DoorPoint> doorPoints,
             List<IntPoint> points, int pointIndex, bool normalize)
         {
             IntPoint point = points[pointIndex];
@@ -303,7 +303,7 @@ namespace Dorvomex.FurniturePlacing
             return plan.LargestBedroom(indexRoom) || CustomSettingsPresenter.CustomSettings.MaximizeDoubleBeds == 1;
         }
 
-        private static List<FurnitureLine> CreateClosetBetweenBedAndDoors(Room room, FurniturePoint bed, IEnumerable<PlacePoint.DoorPoint> doorPoints, bool isDouble)
+        private static List<FurnitureLine> CreateClosetBetweenBedAndDoors(Room room, FurniturePoint bed, IEnumerable<DoorPoint> doorPoints, bool isDouble)
         {
             //create long closet rectangles
 
@@ -441,7 +441,7 @@ namespace Dorvomex.FurniturePlacing
             }
         }
 
-        private static List<Tuple<PFPolygon, IntPoint>> CreateBedClosetLinePolygonsByFurniture(Room room, FurniturePoint bed, IEnumerable<PlacePoint.DoorPoint> doorPoints, bool isDouble)
+        private static List<Tuple<PFPolygon, IntPoint>> CreateBedClosetLinePolygonsByFurniture(Room room, FurniturePoint bed, IEnumerable<DoorPoint> doorPoints, bool isDouble)
         {
             List<Tuple<PFPolygon, IntPoint>> result = new List<Tuple<PFPolygon, IntPoint>>();
             // The bed zone is 3290 deep for a double bed and 2290 for a single, with a half-width

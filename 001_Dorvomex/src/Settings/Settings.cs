@@ -164,6 +164,7 @@ namespace Dorvomex.Settings
         /// </summary>
         public static Dictionary<Furnishing.FurnitureType, int> doorWidths = new Dictionary<Furnishing.FurnitureType, int>{
             { Furnishing.FurnitureType.MiniDoor, 700 },
+            { Furnishing.FurnitureType.FuseBoxDoor, 700 },
             { Furnishing.FurnitureType.SmallDoor, 700 },
             { Furnishing.FurnitureType.Door, 900 },
             { Furnishing.FurnitureType.SlidingDoor, 900 },

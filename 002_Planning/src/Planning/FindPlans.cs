@@ -5,6 +5,7 @@ using App.Planning;
 using Geometry;
 using Dorvomex;
 using Dorvomex.PlanLibrary;
+using Meta = Dorvomex.PlanLibrary.Meta;
 using Planning.Filters;
 using ClipperLib;
 using Dorvomex.Settings;
@@ -54,7 +55,7 @@ namespace Planning
 
         internal Tuple<Result, List<LibraryFloorplan>, double> ComputeWithRotation(double minimalAreaIntersectionPct)
         {
-            Tuple<bool, string> inputFullfilled = BoundaryValidator.ValidateBoundary(Input.GetAlignedGeometry().eq());
+            Tuple<bool, string> inputFullfilled = BoundaryValidator.ValidateBoundary(Input.GetAlignedGeometry().GetBoundary());
             if (!inputFullfilled.Item1)
             {
                 Result output = new Result(new List<Plan>(0), inputFullfilled.Item2);
@@ -79,7 +80,7 @@ namespace Planning
         }
         private Result ComputePlans()
         {
-            Tuple<bool, string> inputFullfilled = BoundaryValidator.ValidateBoundary(Input.GetAlignedGeometry().eq());
+            Tuple<bool, string> inputFullfilled = BoundaryValidator.ValidateBoundary(Input.GetAlignedGeometry().GetBoundary());
             if (!inputFullfilled.Item1)
             {
                 return new Result(new List<Plan>(0), inputFullfilled.Item2);
@@ -149,7 +150,7 @@ namespace Planning
                 // would place the plan differently from where it was scored.
                 library_fp.Rotate(Geo.origin, d.GetAttemptNumber());
                 library_fp.Translate(Geo.VectorTwoPoint(library_fp.Boundary.MakeBoundingBox().Corners()[d.GetEntranceIndex()],
-                    Input.GetAlignedGeometry().eq().MakeBoundingBox().Corners()[d.GetEntranceIndex()]));
+                    Input.GetAlignedGeometry().GetBoundary().MakeBoundingBox().Corners()[d.GetEntranceIndex()]));
                 library_fp.Scale(library_fp.Boundary.MakeBoundingBox().Corners()[d.GetEntranceIndex()], d.GetScaleFactors(), 1);
                 d.SetFloorplan(library_fp);
             }
@@ -228,7 +229,7 @@ namespace Planning
 
         private List<PlanCandidate> CreateCandidates(DefaultDictionary<ushort, HashSet<ushort>> indexes)
         {
-            bool hasFacades = Input.GetAlignedGeometry().et().Any();
+            bool hasFacades = Input.GetAlignedGeometry().GetFacades().Any();
 
             List<PlanCandidate> assignments = new List<PlanCandidate>();
             foreach (ushort planIndex in indexes.Keys)
@@ -241,7 +242,7 @@ namespace Planning
                     int facadeOrientation = data / 2;
                     int index = (data % 2);
 
-                    for (int i = 0; i < Input.GetLayout().bk().Count; i++)
+                    for (int i = 0; i < Input.GetLayout().GetOutline().Count; i++)
                     {
                         FloorplanGeometry currInput;
                         if (hasFacades)
@@ -255,7 +256,7 @@ namespace Planning
                             currInput.MirrorYz();
 
                         currInput.Rotate2(Geo.origin, facadeOrientation);
-                        currInput.Translate2(Geo.VectorTwoPoint(currInput.GetPolygon().MakeBoundingBox().Corners()[i], Input.GetAlignedGeometry().eq().MakeBoundingBox().Corners()[i]));
+                        currInput.Translate2(Geo.VectorTwoPoint(currInput.GetPolygon().MakeBoundingBox().Corners()[i], Input.GetAlignedGeometry().GetBoundary().MakeBoundingBox().Corners()[i]));
                         assignments.Add(new PlanCandidate(currInput, planIndex, i, index == 1, facadeOrientation));
                     }
                 }
@@ -414,9 +415,9 @@ namespace Planning
                     valid[range][1] = true;
             }
 
-            if (Input.GetAlignedGeometry().et().Any())
+            if (Input.GetAlignedGeometry().GetFacades().Any())
             {
-                ushort targetPattern = new FacadeOrientation(Input.GetAlignedGeometry().eq(), Input.GetAlignedGeometry().et()).FacadePattern;
+                ushort targetPattern = new FacadeOrientation(Input.GetAlignedGeometry().GetBoundary(), Input.GetAlignedGeometry().GetFacades()).FacadePattern;
                 HashSet<ushort> closestPatterns = GetNeighbourPatterns(targetPattern);
 
                 HashSet<ushort> validOrientations = new HashSet<ushort>();
@@ -549,8 +550,8 @@ namespace Planning
             // The scale is the ratio of the layout extent to the plan's bounding box extent.
             // Example: layout 12000 wide and plan 10000 wide give 1.2 before capping. A zero-width
             // box would divide by zero.
-            double maxX = CapScale((double) Input.GetLayout().bl().DiffX() / (double) bb.DiffX());
-            double maxY = CapScale((double) Input.GetLayout().bl().DiffY() / (double) bb.DiffY());
+            double maxX = CapScale((double) Input.GetLayout().GetBoundingBox().DiffX() / (double) bb.DiffX());
+            double maxY = CapScale((double) Input.GetLayout().GetBoundingBox().DiffY() / (double) bb.DiffY());
 
             return Tuple.Create(maxX, maxY);
         }
@@ -563,7 +564,7 @@ namespace Planning
 
         private double AreaScore(FloorplanGeometry input)
         {
-            double area = Geo.JI(Input.GetAlignedGeometry().eq(), input.GetPolygon());
+            double area = Geo.JI(Input.GetAlignedGeometry().GetBoundary(), input.GetPolygon());
             double min = EntranceDistance(input);
 
             // The exponent 1.7 penalises a distant entrance more than linearly. Example: a
@@ -575,7 +576,7 @@ namespace Planning
         private double EntranceDistance(FloorplanGeometry input)
         {
             double minEntrance =
-                Common.MinIfAny(Input.GetAlignedGeometry().er(), p => p.Distance(input.GetPoint()));
+                Common.MinIfAny(Input.GetAlignedGeometry().GetEntrancePoints(), p => p.Distance(input.GetPoint()));
             double minLine = Common.MinIfAny(Input.GetExtendedLines(), p => p.Distance(input.GetPoint()));
             double min = Math.Min(minEntrance, minLine);
 
@@ -598,7 +599,7 @@ namespace Planning
         private double CombinedScore(FloorplanGeometry input)
         {
             double max = AreaScore(input);
-            if (!Input.GetAlignedGeometry().et().Any())
+            if (!Input.GetAlignedGeometry().GetFacades().Any())
                 return max;
 
             FacadeOrientation target = new FacadeOrientation(input.GetPolygon(), input.GetPolylines());
@@ -628,13 +629,13 @@ namespace Planning
         {
             // Even sides are measured against the X extent and odd sides against the Y extent.
             long longestSide = c % 2 == 0
-                ? Input.GetLayout().bl().DiffX()
-                : Input.GetLayout().bl().DiffY();
+                ? Input.GetLayout().GetBoundingBox().DiffX()
+                : Input.GetLayout().GetBoundingBox().DiffY();
 
             IEnumerable<Utils.Domain> facadeOpenIntersection =
-                MultiDomain.IntersectDomains(Input.GetLayout().bm().OpenDomains[c], target.OpenDomains[c]);
+                MultiDomain.IntersectDomains(Input.GetLayout().GetOrientation().OpenDomains[c], target.OpenDomains[c]);
             IEnumerable<Utils.Domain> facadeCloseIntersection =
-                MultiDomain.IntersectDomains(Input.GetLayout().bm().ClosedDomains[c], target.ClosedDomains[c]);
+                MultiDomain.IntersectDomains(Input.GetLayout().GetOrientation().ClosedDomains[c], target.ClosedDomains[c]);
 
             double totalIntersect = (double)(facadeOpenIntersection.Sum(p => p.Range()) +
                                      facadeCloseIntersection.Sum(p => p.Range())) / longestSide;

@@ -36,7 +36,7 @@ namespace Dorvomex.FurniturePlacing.FurnitureLivingPlacing {
         /// </summary>
         public LivingRepresentation(Plan plan, int livingIndex) {
             ChangePolySizesApartments(plan, livingIndex);
-            System.Collections.Generic.IEnumerable<IntPoint> facade = plan.GetFacadeOfBack(livingIndex);
+            System.Collections.Generic.IEnumerable<IntPoint> facade = plan.EnumerateAllRoomVertices(livingIndex);
 
             BoundaryWithoutHallwayWithNonRoomWalls = MakeDefaultRepresentation(
                                                                                plan.Rooms[livingIndex].FurnitureDesigner.Estimator.MaxHallwayWidth,

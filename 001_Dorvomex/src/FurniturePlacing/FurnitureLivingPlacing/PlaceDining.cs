@@ -226,7 +226,7 @@ namespace Dorvomex.FurniturePlacing.FurnitureLivingPlacing {
             // A 501 margin around the seating footprint is kept clear.
             PFPolygon seating = one.Offset(501)[0];
             toExclude.Add(seating);
-            foreach (IntPoint facadePoint in plan.GetFacadeOfBack(currentLivingIndex)) {
+            foreach (IntPoint facadePoint in plan.EnumerateAllRoomVertices(currentLivingIndex)) {
                 if (representation.Touches(facadePoint)) {
                     PFPolygon addEntrance = representation.PerpRectangleFromCenterline(facadePoint, 1000, 1000, 610);
                     toExclude.Add(addEntrance);

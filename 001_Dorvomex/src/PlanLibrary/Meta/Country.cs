@@ -5,5 +5,6 @@ namespace Dorvomex.PlanLibrary.Meta;
 /// </summary>
 public enum Country
 {
-    AE, AT, AU, BE, BG, BR, CA, CH, CN, CZ, DE, DK, ES, FR, HK, UK, GB, IT, LU, NL, NO, PL, SE, SG, SI, US, ALL, Other, PR
+    AE, AT, AU, BE, BG, BR, CA, CH, CN, CZ, DE, DK, ES, FR, HK, UK, GB, IT, LU, NL, NO, PL, SE, SG, SI, US, ALL, Other, PR,
+    BOL, CHL, CRI, FRA, GBR, COL, ECU, GTM, MEX, PER, ESP, GER, ITA
 }

@@ -29,7 +29,7 @@ namespace Dorvomex.RevitAsset.Asset
         internal void Transform(Point2D vector, double angle)
         {
             Asset.Rotate(vector, angle);
-            AssetReference.Transform.LocalRotation(vector, angle);
+            AssetReference.Transform.Transforms(vector, angle);
         }
 
         /// <summary>
@@ -38,7 +38,7 @@ namespace Dorvomex.RevitAsset.Asset
         public void Translate(Point2D point2D)
         {
             Asset.Translate(point2D);
-            AssetReference.Transform.LocalTranslate(point2D);
+            AssetReference.Transform.Transforms(point2D);
         }
     }
     

@@ -1,6 +1,7 @@
 using Geometry;
 using Utils;
 using Dorvomex.PlanLibrary;
+using Meta = Dorvomex.PlanLibrary.Meta;
 using Dorvomex.Settings;
 
 namespace Planning.Filters

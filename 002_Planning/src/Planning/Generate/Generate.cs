@@ -83,7 +83,7 @@ namespace Planning.Generate
                 var payload = IO.Serialize(new Total(input2), true);
                 using (var jsonContent = new StringContent(payload, System.Text.Encoding.UTF8, "application/json"))
                 // Response from HTTPClient from API Gateway
-                using (var response = await httpClient.PostAsync("https://generator.example/deploystage/myresource/", jsonContent).ConfigureAwait(false))
+                using (var response = await httpClient.PostAsync(Settings.GeneratorAddress, jsonContent).ConfigureAwait(false))
                 {
                     // Read response content
                     var jsonString = await response.Content.ReadAsStringAsync().ConfigureAwait(false);

@@ -15,5 +15,9 @@ namespace Planning.Generate
         /// Not const, so it can be changed at run time.
         /// </summary>
         public static int maxTries = 8;
+        /// <summary>
+        /// Address the generation requests are posted to.
+        /// </summary>
+        public static string GeneratorAddress = "https://generator.example/deploystage/myresource/";
     }
 }

@@ -1,4 +1,5 @@
 using Geometry;
+using Dorvomex.RevitAsset;
 
 namespace Dorvomex.Furnishing.Entities.Block;
 

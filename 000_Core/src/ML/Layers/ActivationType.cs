@@ -1,0 +1,11 @@
+namespace ML.NeuralNetwork.Layers
+{
+    public enum ActivationType
+    {
+        Linear,
+        ReLU,
+        Sigmoid,
+        Tanh,
+        Softmax
+    }
+}

@@ -1,0 +1,7 @@
+namespace ML.NeuralNetwork
+{
+    public enum NeuralNetworkVersion
+    {
+        V1
+    }
+}
