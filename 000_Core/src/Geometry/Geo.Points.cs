@@ -217,19 +217,21 @@ namespace Geometry
         }
 
         /// <summary>
-        /// The distance from point to the closest of the lines.
+        /// The distance from point to the closest of the lines; double.MaxValue when there are none
+        /// (a room without facade).
         /// </summary>
         public static double CPDistanceLines(IEnumerable<PFLine> lines, IntPoint point)
         {
-            return lines.Min(l => l.Distance(point));
+            return lines.Select(l => l.Distance(point)).DefaultIfEmpty(double.MaxValue).Min();
         }
 
         /// <summary>
-        /// The distance from point to the closest of the polylines.
+        /// The distance from point to the closest of the polylines; double.MaxValue when there are
+        /// none (a room without facade).
         /// </summary>
         public static double CPDistancePolylines(IEnumerable<PFPolyline> polylines, IntPoint point)
         {
-            return polylines.Min(p => ((PFMultiPoint)p).Distance(point));
+            return polylines.Select(p => ((PFMultiPoint)p).Distance(point)).DefaultIfEmpty(double.MaxValue).Min();
         }
 
         public static double SumLengthMultiPoints(IEnumerable<PFMultiPoint> multiPoints)
