@@ -69,11 +69,12 @@ namespace Geometry
         }
 
         /// <summary>
-        /// True when point lies on the segment, within 1 unit.
+        /// True when point lies on the segment, closer than 1 unit (so a point rounded off a slanted
+        /// segment still touches it, while one stepped 1 unit off a corner touches only its own wall).
         /// </summary>
         public bool Touches(IntPoint point)
         {
-            return LineMath.SegmentDistance(point, Points[0], Points[1]) <= LineMath.Tolerance;
+            return LineMath.SegmentDistance(point, Points[0], Points[1]) < LineMath.Tolerance;
         }
 
         public double Distance(PFPoint point)

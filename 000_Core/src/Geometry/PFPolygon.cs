@@ -101,11 +101,12 @@ namespace Geometry
         }
 
         /// <summary>
-        /// The smallest distance from any of the points to the outline.
+        /// The smallest distance from any of the points to the outline; infinite when there are no
+        /// points (a living room before its doors are placed has no door to cut a hallway at).
         /// </summary>
         public double CP(IEnumerable<IntPoint> points)
         {
-            return points.Min(p => Distance(p));
+            return points.Select(p => Distance(p)).DefaultIfEmpty(double.PositiveInfinity).Min();
         }
 
         /// <summary>
@@ -362,11 +363,15 @@ namespace Geometry
         }
 
         /// <summary>
-        /// True when the interiors overlap (touching outlines do not count).
+        /// True when the outlines meet (cross or touch); a polygon lying wholly inside the other
+        /// does not count, so a piece of furniture inside a room does not intersect the room.
         /// </summary>
         public bool Intersects(PFPolygon other)
         {
-            return ClipIntersection(other).Any(p => p.Area() > 0);
+            var own = PolyMath.Segments(Points, true).ToList();
+            return PolyMath.Segments(other.Points, true)
+                           .Any(s => own.Any(o => PolyMath.MeetParameters(o.a, o.b, s.a, s.b).Any()
+                                                  || PolyMath.MeetParameters(s.a, s.b, o.a, o.b).Any()));
         }
 
         /// <summary>

@@ -172,7 +172,7 @@ public static class DoorPlacer
       var entrance = plan.Entrance;
       // The entrance door takes its point and mirroring from the plan's entrance, not from
       // scoring.
-      entranceRoom.Entrance = new PlacePoint.DoorPoint(entrance.Point, true, entrance.Mirrored, FurnitureType.DoorEntrance);
+      entranceRoom.Entrance = new PlacePoint.DoorPoint(entrance.Point.DeepCopy(), true, entrance.Mirrored, FurnitureType.DoorEntrance);
     }
 
     public static void ComputeDoorOptions(Plan plan)

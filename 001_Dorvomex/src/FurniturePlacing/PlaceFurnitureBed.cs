@@ -199,7 +199,7 @@ namespace Dorvomex.FurniturePlacing
                 doorPoints,
                 furnitureType == FurnitureType.Bed || furnitureType == FurnitureType.BedWithoutSides);
             // With no closet line found, the bed is still returned alone as one set. Otherwise
-            // there is one set per closet line, each repeating the same bed.
+            // there is one set per closet line, each with its own copy of the bed.
             if (!combinations.Any())
             {
                 yield return new FurnitureSet(new List<FurniturePoint> {doublepop}, new List<FurnitureLine>(), new List<FurnitureCorner>());
@@ -207,7 +207,7 @@ namespace Dorvomex.FurniturePlacing
             }
             foreach (var combination in combinations)
             {
-                yield return new FurnitureSet(new List<FurniturePoint> {doublepop}, new List<FurnitureLine> {combination }, new List<FurnitureCorner>());
+                yield return new FurnitureSet(new List<FurniturePoint> {doublepop.DeepCopy()}, new List<FurnitureLine> {combination }, new List<FurnitureCorner>());
             }
             
         }

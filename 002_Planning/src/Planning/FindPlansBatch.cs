@@ -73,7 +73,9 @@ namespace Planning
             foreach (var idx in initialIndexes)
             {
                 var result = results[i];
-                var ia = dag.Nodes.First(x => x.Item2 == idx).Item2;
+                // Edges refer to positions in dag.Nodes, which differ from input indexes once an
+                // entry has been skipped.
+                var ia = dag.Nodes.FindIndex(x => x.Item2 == idx);
                 var edges = dag.GetOutgoingEdges(ia);
                 foreach (var edge in edges)
                 {
@@ -109,7 +111,7 @@ namespace Planning
 
         private bool IsPrivateLibrary(List<Tuple<Tuple<InputGeometry, Tuple<bool, string>>, InputGeometryFloat, int, int, Country, double, string>> inputs)
         {
-            if (inputs.Select(x => x.Item3).AllSame() && inputs.Select(x => x.Item4).AllSame())
+            if (inputs.Where(x => x != null).Select(x => x.Item3).AllSame() && inputs.Where(x => x != null).Select(x => x.Item4).AllSame())
             {
                 return true;
             }

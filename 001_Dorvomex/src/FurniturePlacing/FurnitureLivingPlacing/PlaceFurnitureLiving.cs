@@ -49,7 +49,7 @@ public static class PlaceFurnitureLiving
                     var diningPoint =
                         PlaceDining.Compute(plan, livingIndex, setSeating, kitchenSet);
                     var kitchenPoints =
-                        new List<FurniturePoint> { setSeating };
+                        new List<FurniturePoint> { setSeating.DeepCopy() };
                     kitchenPoints.AddRange(kitchenSet.Points);
                     if (diningPoint.Count > 0)
                         kitchenPoints.Add(diningPoint[0]);
