@@ -13,7 +13,7 @@ using Dorvomex.Settings;
 
 namespace Tests
 {
-    [Collection("jobs9 settings")]
+    [Collection("CustomSettings")]
     public class AssetJobsTests
     {
         private static Polygon2D Rect(double w, double h) =>

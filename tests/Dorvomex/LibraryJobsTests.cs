@@ -11,12 +11,12 @@ using Dorvomex.Settings;
 
 namespace Tests
 {
-    [CollectionDefinition("jobs9 settings", DisableParallelization = true)]
-    public class Jobs9SettingsCollection
+    [CollectionDefinition("CustomSettings", DisableParallelization = true)]
+    public class CustomSettingsCollection
     {
     }
 
-    [Collection("jobs9 settings")]
+    [Collection("CustomSettings")]
     public class LibraryJobsTests
     {
         internal static readonly string DataDir = FindDataDir();

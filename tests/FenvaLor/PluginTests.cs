@@ -10,6 +10,7 @@ using Rhino.Geometry;
 
 namespace Tests.Plugin
 {
+    [Collection("CustomSettings")]
     public class PluginTests
     {
         // Interior walls 100 mm, exterior walls 200 mm.

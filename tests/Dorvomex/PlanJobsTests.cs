@@ -1,0 +1,185 @@
+using ClipperLib;
+using Geometry;
+using Newtonsoft.Json;
+using Dorvomex;
+using Dorvomex.Entities;
+using Dorvomex.Furnishing;
+using Dorvomex.Library;
+using Dorvomex.Settings;
+
+namespace Tests
+{
+    /// <summary>
+    /// The jobs of ParseInput.MakePlan on examples/data/plan.json: rooms from walls, room types,
+    /// doors, furniture and the drawing.
+    /// </summary>
+    [Collection("CustomSettings")]
+    public class PlanJobsTests
+    {
+        private static readonly LibraryFloorplan Sample = Load();
+
+        private static LibraryFloorplan Load([System.Runtime.CompilerServices.CallerFilePath] string file = "")
+        {
+            HP.modelDirectory = Path.Combine(AppContext.BaseDirectory, "models") + Path.DirectorySeparatorChar;
+            string path = Path.Combine(Path.GetDirectoryName(file), "..", "..", "examples", "data", "plan.json");
+            return JsonConvert.DeserializeObject<LibraryFloorplan>(File.ReadAllText(path));
+        }
+
+        private static PFPolygon Box(long x0, long y0, long x1, long y1) =>
+            new PFPolygon(new[] { new IntPoint(x0, y0), new IntPoint(x1, y0), new IntPoint(x1, y1), new IntPoint(x0, y1) });
+
+        private static PFPolyline Wall(params long[] xy) =>
+            new PFPolyline(Enumerable.Range(0, xy.Length / 2).Select(i => new IntPoint(xy[2 * i], xy[2 * i + 1])).ToList());
+
+        private static Plan MakePlan(bool predict, bool complete = true)
+        {
+            var input = new ParseInput(Sample.Boundary, Sample.InternalWalls, Sample.Facades, Sample.Entrance.Point.ToIntPoint());
+            var types = Sample.Rooms.Select(r => r.RoomFunction).ToList();
+            var bounds = Sample.Rooms.Select(r => r.Boundary).ToList();
+            return complete ? input.MakePlan(predict, types, bounds) : input.MakePlanGeometry(predict, types, bounds);
+        }
+
+        private static string GivenFunction(Room room) =>
+            Sample.Rooms.Single(r => new PFBoundingBox(r.Boundary).Same(new PFBoundingBox(room.Boundary))).RoomFunction;
+
+        [Fact]
+        public void RoomsAreTheAreasTheWallsEncloseWithTheirGivenFunctions()
+        {
+            Plan plan = MakePlan(false, complete: false);
+
+            Assert.True(plan.Meta.ParsedInputToRoomsCorrectly);
+            Assert.Equal(6, plan.Rooms.Length);
+            Assert.Equal(Sample.Boundary.Area(), plan.Rooms.Sum(r => r.Boundary.Area()));
+            Assert.All(plan.Rooms, r => Assert.Equal(GivenFunction(r), r.RoomFunction));
+            Assert.IsType<LivingRoom>(plan.Rooms.Single(r => r.RoomFunction == "Living"));
+            Assert.Equal("Circulation", plan.Rooms[plan.EntranceRoomIndex].RoomFunction);
+            // the L-shaped living room has windows on two sides and a back wall at the top
+            Room living = plan.Rooms.Single(r => r.RoomFunction == "Living");
+            Assert.Equal(4800 + 7000 + 2400, living.Facade.Sum(f => f.Length()));
+            Assert.Equal(4800, living.BackWall.Sum(f => f.Length()));
+        }
+
+        [Fact]
+        public void PredictedRoomTypesAreKnownFunctionsWithOneLivingAndABath()
+        {
+            Plan plan = MakePlan(true);
+
+            Assert.True(plan.Meta.ParsedInputToRoomsCorrectly);
+            Assert.All(plan.Rooms, r => Assert.Contains(r.RoomFunction, Dorvomex.Utils.RoomFunctions.Known));
+            Assert.Single(plan.Rooms, r => r.RoomFunction == "Living");
+            Assert.Contains(plan.Rooms, r => r.RoomFunction == "Bath");
+            Assert.NotNull(plan.Drawing);
+        }
+
+        [Fact]
+        public void EveryRoomGetsADoorOnAWallItSharesWithANeighbour()
+        {
+            Plan plan = MakePlan(false);
+
+            Room hall = plan.Rooms[plan.EntranceRoomIndex];
+            Assert.Equal((Sample.Entrance.Point.X, Sample.Entrance.Point.Y), (hall.Entrance.Point.X, hall.Entrance.Point.Y));
+            Assert.Equal(FurnitureType.DoorEntrance, hall.Entrance.DoorType);
+            foreach (Room room in plan.Rooms.Where(r => r != hall))
+            {
+                IntPoint door = room.Entrance.Point.ToIntPoint();
+                Assert.True(room.Boundary.Touches(door));
+                Assert.Contains(plan.Rooms, other => other != room && other.Boundary.Touches(door));
+                Assert.False(Sample.Boundary.Touches(door));
+            }
+        }
+
+        [Fact]
+        public void LivingBedBathAndWcRoomsGetFurnitureOfTheirKindsAgainstTheirWalls()
+        {
+            Plan plan = MakePlan(false);
+            var kinds = new Dictionary<string, FurnitureType[]>
+            {
+                ["Bed"] = new[] { FurnitureType.Bed, FurnitureType.BedSingle },
+                ["Bath"] = new[] { FurnitureType.Sink, FurnitureType.DoubleSink, FurnitureType.Shower, FurnitureType.Bath, FurnitureType.Toilet },
+                ["WC"] = new[] { FurnitureType.Toilet, FurnitureType.SinkToilet },
+            };
+
+            foreach (Room room in plan.Rooms.Where(r => r.RoomFunction != "Circulation"))
+            {
+                Assert.NotEmpty(room.FurnitureDesigner.FurnitureOptions);
+                FurnitureSet set = room.FurnitureDesigner.FurnitureOptions[0];
+                Assert.All(set.Points, p => Assert.True(room.Boundary.Contains(p.Point.ToIntPoint())));
+                if (kinds.TryGetValue(room.RoomFunction, out var allowed))
+                    Assert.All(set.Points.Select(p => p.FurnitureType).Concat(set.Corners.Select(c => c.FurnitureType)), t => Assert.Contains(t, allowed));
+            }
+
+            Room living = plan.Rooms.Single(r => r.RoomFunction == "Living");
+            var types = living.FurnitureDesigner.FurnitureOptions[0].Points.Select(p => p.FurnitureType).ToList();
+            Assert.Contains(types, t => Dorvomex.Settings.Furniture.seatingTypesSizes.Contains(t));
+            Assert.Contains(types, t => t.ToString().StartsWith("Dining"));
+            Assert.Contains(FurnitureType.KitchenSink, types);
+            Assert.Contains(FurnitureType.KitchenStove, types);
+            Assert.Equal(FurnitureType.Kitchen, living.FurnitureDesigner.FurnitureOptions[0].Polys[0].FurnitureType);
+            // a bed stands against one wall, clear of the room's corners
+            foreach (Room bedroom in plan.Rooms.Where(r => r.RoomFunction == "Bed"))
+            {
+                IntPoint bed = bedroom.FurnitureDesigner.FurnitureOptions[0].Points[0].Point.ToIntPoint();
+                Assert.True(bedroom.Boundary.Touches(bed));
+                Assert.All(bedroom.Boundary.Points, c => Assert.True(Geo.Distance(c, bed) > 400));
+            }
+            var bath = plan.Rooms.Single(r => r.RoomFunction == "Bath").FurnitureDesigner.FurnitureOptions[0];
+            Assert.Contains(bath.Points, p => p.FurnitureType == FurnitureType.Sink);
+            Assert.Contains(bath.Corners, c => c.FurnitureType == FurnitureType.Shower || c.FurnitureType == FurnitureType.Bath);
+        }
+
+        [Fact]
+        public void DrawingHasWallsAlongTheOutlineWindowsDoorsAndFurniture()
+        {
+            Plan plan = MakePlan(false);
+            var d = plan.Drawing;
+
+            var solid = d.Walls.Concat(d.WindowFrames).Concat(d.ExteriorWallsAboveDoors).ToList();
+            foreach (PFLine edge in Sample.Boundary.ExplodeToLines())
+                for (double t = 0.05; t < 1; t += 0.1)
+                    Assert.Contains(solid, w => w.Contains(edge.PointOnRelativeLength(t)));
+            Assert.NotEmpty(d.InteriorWalls);
+            Assert.NotEmpty(d.ExteriorWalls);
+            Assert.NotEmpty(d.Glass);
+            Assert.Equal(d.Glass.Count, d.WindowFrames.Count);
+            Assert.Equal(plan.Rooms.Length, d.Doors.Count);
+            Assert.True(d.FurniturePoints.Count >= plan.Rooms.Sum(r => r.FurnitureDesigner.FurnitureOptions.FirstOrDefault()?.Points.Count ?? 0));
+        }
+
+        [Fact]
+        public void GeometryThatDoesNotGiveTheRoomsIsFlagged()
+        {
+            var outline = Box(0, 0, 6000, 4000);
+            var facades = new[] { Wall(0, 0, 6000, 0) };
+            var entrance = new IntPoint(3000, 4000);
+
+            // one wall splits the outline in two rooms, but three types are given
+            var split = new ParseInput(outline, new[] { Wall(3000, 0, 3000, 4000) }, facades, entrance)
+                .MakePlan(false, new List<string> { "Living", "Bed", "Bath" }, new List<PFPolygon> { Box(0, 0, 3000, 4000), Box(3000, 0, 6000, 4000), Box(0, 0, 1, 1) });
+            Assert.Equal(2, split.Rooms.Length);
+            Assert.False(split.Meta.ParsedInputToRoomsCorrectly);
+            Assert.Null(split.Drawing);
+
+            // a free-standing box of walls leaves a room with a hole
+            var island = new ParseInput(outline, new[] { Wall(2000, 1000, 4000, 1000, 4000, 3000, 2000, 3000, 2000, 1000) }, facades, entrance)
+                .MakePlanGeometry(false, new List<string> { "Living", "Bath" }, new List<PFPolygon> { outline, Box(2000, 1000, 4000, 3000) });
+            Assert.False(island.Meta.ParsedInputToRoomsCorrectly);
+
+            // an outline of no area encloses nothing
+            var flat = new ParseInput(Box(0, 0, 6000, 0), new PFPolyline[0], facades, new IntPoint(3000, 0))
+                .MakePlanGeometry(false, new List<string>(), new List<PFPolygon>());
+            Assert.Empty(flat.Rooms);
+            Assert.False(flat.Meta.ParsedInputToRoomsCorrectly);
+        }
+
+        [Fact]
+        public void ASingleRoomPlanIsPredictedLivingWithoutTheModel()
+        {
+            var outline = Box(0, 0, 6000, 4000);
+            Plan plan = new ParseInput(outline, new PFPolyline[0], new[] { Wall(0, 0, 6000, 0) }, new IntPoint(3000, 4000))
+                .MakePlanGeometry(true, null, null);
+
+            Assert.True(plan.Meta.ParsedInputToRoomsCorrectly);
+            Assert.Equal("Living", Assert.Single(plan.Rooms).RoomFunction);
+        }
+    }
+}
