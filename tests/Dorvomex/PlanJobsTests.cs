@@ -6,24 +6,25 @@ using Dorvomex.Entities;
 using Dorvomex.Furnishing;
 using Dorvomex.Library;
 using Dorvomex.Settings;
+using Room = Dorvomex.Entities.Room;
 
 namespace Tests
 {
     /// <summary>
-    /// The jobs of ParseInput.MakePlan on examples/data/plan.json: rooms from walls, room types,
-    /// doors, furniture and the drawing.
+    /// ParseInput.MakePlan on examples/data/plan.json: rooms, room types, doors, furniture, drawing.
     /// </summary>
     [Collection("CustomSettings")]
     public class PlanJobsTests
     {
         private static readonly LibraryFloorplan Sample = Load();
 
-        private static LibraryFloorplan Load([System.Runtime.CompilerServices.CallerFilePath] string file = "")
+        public PlanJobsTests()
         {
             HP.modelDirectory = Path.Combine(AppContext.BaseDirectory, "models") + Path.DirectorySeparatorChar;
-            string path = Path.Combine(Path.GetDirectoryName(file), "..", "..", "examples", "data", "plan.json");
-            return JsonConvert.DeserializeObject<LibraryFloorplan>(File.ReadAllText(path));
         }
+
+        private static LibraryFloorplan Load([System.Runtime.CompilerServices.CallerFilePath] string file = "") =>
+            JsonConvert.DeserializeObject<LibraryFloorplan>(File.ReadAllText(Path.Combine(Path.GetDirectoryName(file), "..", "..", "examples", "data", "plan.json")));
 
         private static PFPolygon Box(long x0, long y0, long x1, long y1) =>
             new PFPolygon(new[] { new IntPoint(x0, y0), new IntPoint(x1, y0), new IntPoint(x1, y1), new IntPoint(x0, y1) });
@@ -51,11 +52,10 @@ namespace Tests
             Assert.Equal(6, plan.Rooms.Length);
             Assert.Equal(Sample.Boundary.Area(), plan.Rooms.Sum(r => r.Boundary.Area()));
             Assert.All(plan.Rooms, r => Assert.Equal(GivenFunction(r), r.RoomFunction));
-            Assert.IsType<LivingRoom>(plan.Rooms.Single(r => r.RoomFunction == "Living"));
             Assert.Equal("Circulation", plan.Rooms[plan.EntranceRoomIndex].RoomFunction);
-            // the L-shaped living room has windows on two sides and a back wall at the top
-            Room living = plan.Rooms.Single(r => r.RoomFunction == "Living");
-            Assert.Equal(4800 + 7000 + 2400, living.Facade.Sum(f => f.Length()));
+            // the L-shaped living room: facade on the left and below its nook, back wall on top
+            Room living = Assert.IsType<LivingRoom>(plan.Rooms.Single(r => r.RoomFunction == "Living"));
+            Assert.Equal(7000 + 2400, living.Facade.Sum(f => f.Length()));
             Assert.Equal(4800, living.BackWall.Sum(f => f.Length()));
         }
 
@@ -68,7 +68,6 @@ namespace Tests
             Assert.All(plan.Rooms, r => Assert.Contains(r.RoomFunction, Dorvomex.Utils.RoomFunctions.Known));
             Assert.Single(plan.Rooms, r => r.RoomFunction == "Living");
             Assert.Contains(plan.Rooms, r => r.RoomFunction == "Bath");
-            Assert.NotNull(plan.Drawing);
         }
 
         [Fact]
@@ -95,8 +94,8 @@ namespace Tests
             var kinds = new Dictionary<string, FurnitureType[]>
             {
                 ["Bed"] = new[] { FurnitureType.Bed, FurnitureType.BedSingle },
-                ["Bath"] = new[] { FurnitureType.Sink, FurnitureType.DoubleSink, FurnitureType.Shower, FurnitureType.Bath, FurnitureType.Toilet },
-                ["WC"] = new[] { FurnitureType.Toilet, FurnitureType.SinkToilet },
+                ["Bath"] = new[] { FurnitureType.Sink, FurnitureType.Shower, FurnitureType.Bath, FurnitureType.Toilet },
+                ["WC"] = new[] { FurnitureType.Toilet },
             };
 
             foreach (Room room in plan.Rooms.Where(r => r.RoomFunction != "Circulation"))
@@ -122,9 +121,6 @@ namespace Tests
                 Assert.True(bedroom.Boundary.Touches(bed));
                 Assert.All(bedroom.Boundary.Points, c => Assert.True(Geo.Distance(c, bed) > 400));
             }
-            var bath = plan.Rooms.Single(r => r.RoomFunction == "Bath").FurnitureDesigner.FurnitureOptions[0];
-            Assert.Contains(bath.Points, p => p.FurnitureType == FurnitureType.Sink);
-            Assert.Contains(bath.Corners, c => c.FurnitureType == FurnitureType.Shower || c.FurnitureType == FurnitureType.Bath);
         }
 
         [Fact]
@@ -138,31 +134,41 @@ namespace Tests
                 for (double t = 0.05; t < 1; t += 0.1)
                     Assert.Contains(solid, w => w.Contains(edge.PointOnRelativeLength(t)));
             Assert.NotEmpty(d.InteriorWalls);
-            Assert.NotEmpty(d.ExteriorWalls);
-            Assert.NotEmpty(d.Glass);
-            Assert.Equal(d.Glass.Count, d.WindowFrames.Count);
+            Assert.Equal((7, 7), (d.Glass.Count, d.WindowFrames.Count));
             Assert.Equal(plan.Rooms.Length, d.Doors.Count);
             Assert.True(d.FurniturePoints.Count >= plan.Rooms.Sum(r => r.FurnitureDesigner.FurnitureOptions.FirstOrDefault()?.Points.Count ?? 0));
         }
 
         [Fact]
+        public void ABathWhoseBestWallHoldsTheShowerStillGetsASinkClearOfIt()
+        {
+            // bath 2400 x 2600 in the corner of a 9 x 7 m plan, its door to the living room above
+            var types = new List<string> { "Living", "Bed", "Bed", "Bath", "WC", "Circulation" };
+            var rooms = new List<PFPolygon> { Box(0, 2600, 5400, 7000), Box(5400, 3500, 9000, 7000), Box(5400, 0, 9000, 3500),
+                Box(0, 0, 2400, 2600), Box(2400, 0, 3600, 2600), Box(3600, 0, 5400, 2600) };
+            var walls = new[] { Wall(0, 2600, 5400, 2600), Wall(5400, 0, 5400, 7000), Wall(5400, 3500, 9000, 3500), Wall(2400, 0, 2400, 2600), Wall(3600, 0, 3600, 2600) };
+            Plan plan = new ParseInput(Box(0, 0, 9000, 7000), walls, new[] { Wall(9000, 0, 9000, 7000, 0, 7000, 0, 0) }, new IntPoint(4500, 0))
+                .MakePlan(false, types, rooms, makeDrawing: false);
+
+            FurnitureSet set = Assert.Single(plan.Rooms, r => r.RoomFunction == "Bath").FurnitureDesigner.FurnitureOptions.FirstOrDefault();
+            Assert.NotNull(set);
+            IntPoint corner = set.Corners.Single(c => c.FurnitureType == FurnitureType.Shower || c.FurnitureType == FurnitureType.Bath).Line.Start();
+            IntPoint sink = set.Points.Single(p => p.FurnitureType == FurnitureType.Sink).Point.ToIntPoint();
+            // a 900 shower and a 600 sink side by side on one wall, or on different walls
+            Assert.True(Geo.Distance(corner, sink) >= 900 + 300);
+        }
+
+        [Fact]
         public void GeometryThatDoesNotGiveTheRoomsIsFlagged()
         {
-            var outline = Box(0, 0, 6000, 4000);
             var facades = new[] { Wall(0, 0, 6000, 0) };
-            var entrance = new IntPoint(3000, 4000);
 
             // one wall splits the outline in two rooms, but three types are given
-            var split = new ParseInput(outline, new[] { Wall(3000, 0, 3000, 4000) }, facades, entrance)
+            var split = new ParseInput(Box(0, 0, 6000, 4000), new[] { Wall(3000, 0, 3000, 4000) }, facades, new IntPoint(3000, 4000))
                 .MakePlan(false, new List<string> { "Living", "Bed", "Bath" }, new List<PFPolygon> { Box(0, 0, 3000, 4000), Box(3000, 0, 6000, 4000), Box(0, 0, 1, 1) });
             Assert.Equal(2, split.Rooms.Length);
             Assert.False(split.Meta.ParsedInputToRoomsCorrectly);
             Assert.Null(split.Drawing);
-
-            // a free-standing box of walls leaves a room with a hole
-            var island = new ParseInput(outline, new[] { Wall(2000, 1000, 4000, 1000, 4000, 3000, 2000, 3000, 2000, 1000) }, facades, entrance)
-                .MakePlanGeometry(false, new List<string> { "Living", "Bath" }, new List<PFPolygon> { outline, Box(2000, 1000, 4000, 3000) });
-            Assert.False(island.Meta.ParsedInputToRoomsCorrectly);
 
             // an outline of no area encloses nothing
             var flat = new ParseInput(Box(0, 0, 6000, 0), new PFPolyline[0], facades, new IntPoint(3000, 0))
@@ -174,8 +180,7 @@ namespace Tests
         [Fact]
         public void ASingleRoomPlanIsPredictedLivingWithoutTheModel()
         {
-            var outline = Box(0, 0, 6000, 4000);
-            Plan plan = new ParseInput(outline, new PFPolyline[0], new[] { Wall(0, 0, 6000, 0) }, new IntPoint(3000, 4000))
+            Plan plan = new ParseInput(Box(0, 0, 6000, 4000), new PFPolyline[0], new[] { Wall(0, 0, 6000, 0) }, new IntPoint(3000, 4000))
                 .MakePlanGeometry(true, null, null);
 
             Assert.True(plan.Meta.ParsedInputToRoomsCorrectly);

@@ -35,14 +35,6 @@ public static class DiningClassifier
         NeuralNetwork network = GetNeuralNetwork();
         Dictionary<string, Matrix> inputs = PlanFeatures.Compute(plan).ToDictionary(feature => feature.Key, feature => new Matrix(new[] { feature.Value }, 1));
         double[] scores = network.PassForward(inputs)[0].Values;
-
-        int best = 0;
-        for (int i = 1; i < scores.Length; i++)
-        {
-            if (scores[i] > scores[best])
-                best = i;
-        }
-
-        return Enum.Parse<FurnitureType>(network.Labels[best]);
+        return Enum.Parse<FurnitureType>(network.Labels[scores.MaxIndex()]);
     }
 }
