@@ -13,7 +13,6 @@ namespace GeneratorService
     public sealed class GeneratorServer : IDisposable
     {
         private readonly HttpListener listener = new HttpListener();
-        private int served;
 
         public string Address { get; }
 
@@ -60,7 +59,7 @@ namespace GeneratorService
                 {
                     request = reader.ReadToEnd();
                 }
-                var answer = RoomLayout.Answer(request, Interlocked.Increment(ref served));
+                var answer = RoomLayout.Answer(request);
                 var bytes = Encoding.UTF8.GetBytes(answer);
                 context.Response.StatusCode = 200;
                 context.Response.ContentType = "application/json";

@@ -35,15 +35,14 @@ namespace GeneratorService
         };
 
         /// <summary>
-        /// Returns the Output JSON for a request JSON ({"body": Input}); served is the number of
-        /// requests this service has answered, this one included.
+        /// Returns the Output JSON for a request JSON ({"body": Input}).
         /// </summary>
-        public static string Answer(string requestJson, int served)
+        public static string Answer(string requestJson)
         {
             JObject answer;
             try
             {
-                answer = Compute((JObject)JObject.Parse(requestJson)["body"], served);
+                answer = Compute((JObject)JObject.Parse(requestJson)["body"]);
             }
             catch (Exception e)
             {
@@ -52,7 +51,7 @@ namespace GeneratorService
             return answer.ToString(Formatting.None);
         }
 
-        private static JObject Compute(JObject body, int served)
+        private static JObject Compute(JObject body)
         {
             var geometry = body["Geometry"];
             var outline = ReadPath(geometry["Boundary"]["Points"]);
@@ -97,7 +96,6 @@ namespace GeneratorService
                 ["errorCode"] = null,
                 ["Rooms"] = roomsJson,
                 ["Entrance"] = new JObject { ["X"] = snapped.X, ["Y"] = snapped.Y },
-                ["usage"] = served,
             };
         }
 
