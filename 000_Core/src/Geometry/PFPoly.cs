@@ -27,7 +27,7 @@ namespace Geometry
         /// </summary>
         public void Rotate(IntPoint anchor, double angle)
         {
-            Points = Points.Select(p => PolyMath.RotatePoint(p, anchor, angle)).ToArray();
+            Points = Points.Select(p => LineMath.Rotate(p, anchor, angle)).ToArray();
         }
 
         public void Translate(IntPoint vector)
@@ -40,9 +40,7 @@ namespace Geometry
         /// </summary>
         public void Scale(IntPoint anchor, double sx, double sy, long snapping)
         {
-            Points = Points.Select(p => new IntPoint(
-                PolyMath.Snap(anchor.X + (p.X - anchor.X) * sx, snapping),
-                PolyMath.Snap(anchor.Y + (p.Y - anchor.Y) * sy, snapping))).ToArray();
+            Points = Points.Select(p => LineMath.Scale(p, anchor, sx, sy, snapping)).ToArray();
         }
 
         /// <summary>

@@ -118,7 +118,7 @@ namespace Geometry
             int best = 0;
             for (int i = 1; i < segments.Count; i++)
             {
-                if (PolyMath.SegmentDistance(point, segments[i].a, segments[i].b) < PolyMath.SegmentDistance(point, segments[best].a, segments[best].b))
+                if (LineMath.SegmentDistance(point, segments[i].a, segments[i].b) < LineMath.SegmentDistance(point, segments[best].a, segments[best].b))
                 {
                     best = i;
                 }
@@ -140,7 +140,7 @@ namespace Geometry
             int best = 0;
             for (int i = 1; i < Points.Length; i++)
             {
-                if (PolyMath.Dist(point, Points[i]) < PolyMath.Dist(point, Points[best]))
+                if (LineMath.Dist(point, Points[i]) < LineMath.Dist(point, Points[best]))
                 {
                     best = i;
                 }
@@ -153,7 +153,7 @@ namespace Geometry
         /// </summary>
         public IntPoint FurthestPoint(IntPoint point)
         {
-            return Points.OrderByDescending(p => PolyMath.Dist(point, p)).First();
+            return Points.OrderByDescending(p => LineMath.Dist(point, p)).First();
         }
 
         /// <summary>
@@ -163,9 +163,9 @@ namespace Geometry
         {
             var segments = PolyMath.Segments(Points, true).ToList();
             int index = ClosestSegmentIndex(point);
-            double before = segments.Take(index).Sum(s => PolyMath.Dist(s.a, s.b));
+            double before = segments.Take(index).Sum(s => LineMath.Dist(s.a, s.b));
             var (a, b) = segments[index];
-            return before + PolyMath.ClosestParameter(point, a, b) * PolyMath.Dist(a, b);
+            return before + Math.Clamp(LineMath.Parameter(point, a, b), 0, 1) * LineMath.Dist(a, b);
         }
 
         /// <summary>
@@ -314,7 +314,7 @@ namespace Geometry
             double total = 0;
             foreach (var (a, b) in PolyMath.Segments(Points, true))
             {
-                double len = PolyMath.Dist(a, b);
+                double len = LineMath.Dist(a, b);
                 if (len == 0)
                 {
                     continue;
@@ -383,7 +383,7 @@ namespace Geometry
             var b = line.Points[line.Points.Length - 1];
             return PolyMath.Segments(Points, true)
                            .SelectMany(s => PolyMath.MeetParameters(a, b, s.a, s.b))
-                           .Select(t => PolyMath.RoundedAt(a, b, t))
+                           .Select(t => LineMath.RoundedAt(a, b, t))
                            .Distinct()
                            .ToList();
         }
@@ -469,9 +469,9 @@ namespace Geometry
             var ts = PolyMath.CutParameters(a, b, PolyMath.Segments(Points, true));
             for (int k = 0; k + 1 < ts.Count; k++)
             {
-                var (mx, my) = PolyMath.At(a, b, (ts[k] + ts[k + 1]) / 2);
-                var p = PolyMath.RoundedAt(a, b, ts[k]);
-                var q = PolyMath.RoundedAt(a, b, ts[k + 1]);
+                var (mx, my) = LineMath.At(a, b, (ts[k] + ts[k + 1]) / 2);
+                var p = LineMath.RoundedAt(a, b, ts[k]);
+                var q = LineMath.RoundedAt(a, b, ts[k + 1]);
                 if (p != q && InsideOrOn(mx, my))
                 {
                     result.Add((p, q));
@@ -551,7 +551,7 @@ namespace Geometry
                 {
                     if (lo > from)
                     {
-                        pieces.Add((PolyMath.RoundedAt(a, b, from), PolyMath.RoundedAt(a, b, Math.Min(lo, 1))));
+                        pieces.Add((LineMath.RoundedAt(a, b, from), LineMath.RoundedAt(a, b, Math.Min(lo, 1))));
                     }
                     from = Math.Max(from, hi);
                     if (from >= 1)
@@ -561,7 +561,7 @@ namespace Geometry
                 }
                 if (from < 1)
                 {
-                    pieces.Add((PolyMath.RoundedAt(a, b, from), b));
+                    pieces.Add((LineMath.RoundedAt(a, b, from), b));
                 }
             }
             var chains = Chain(pieces.Where(p => p.a != p.b));
@@ -582,8 +582,8 @@ namespace Geometry
             {
                 var a = l.Points[0];
                 var b = l.Points[l.Points.Length - 1];
-                var inside = InsidePieces(a, b).Sum(p => PolyMath.Dist(p.a, p.b));
-                return Math.Abs(inside - PolyMath.Dist(a, b)) < 1;
+                var inside = InsidePieces(a, b).Sum(p => LineMath.Dist(p.a, p.b));
+                return Math.Abs(inside - LineMath.Dist(a, b)) < 1;
             }).ToList();
         }
 
@@ -597,7 +597,7 @@ namespace Geometry
         public PFPolygon PerpRectangleFromCenterline(IntPoint point, int depth = 0, int height = 0, double offset = 0)
         {
             var (a, b) = PolyMath.Segments(Points, true).ElementAt(ClosestSegmentIndex(point));
-            double len = PolyMath.Dist(a, b);
+            double len = LineMath.Dist(a, b);
             double ux = (b.X - a.X) / len, uy = (b.Y - a.Y) / len;
             var n = InwardNormal(a, b);
             double nx = n.X / len, ny = n.Y / len;

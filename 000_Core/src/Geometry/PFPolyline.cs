@@ -47,11 +47,11 @@ namespace Geometry
             double Gap((IntPoint a, IntPoint b) s)
             {
                 var mid = new IntPoint((s.a.X + s.b.X) / 2, (s.a.Y + s.b.Y) / 2);
-                return outline.Min(e => PolyMath.SegmentDistance(mid, e.a, e.b));
+                return outline.Min(e => LineMath.SegmentDistance(mid, e.a, e.b));
             }
             var segment = PolyMath.Segments(Points, false).OrderBy(Gap).First();
             var middle = new IntPoint((segment.a.X + segment.b.X) / 2, (segment.a.Y + segment.b.Y) / 2);
-            var edge = outline.OrderBy(e => PolyMath.SegmentDistance(middle, e.a, e.b)).First();
+            var edge = outline.OrderBy(e => LineMath.SegmentDistance(middle, e.a, e.b)).First();
             double ex = edge.b.X - edge.a.X, ey = edge.b.Y - edge.a.Y;
             if (PolyMath.SignedArea(polygon.Points) < 0)
             {
@@ -79,12 +79,12 @@ namespace Geometry
 
         private static IntPoint Shift(IntPoint from, IntPoint to, double by)
         {
-            double len = PolyMath.Dist(from, to);
+            double len = LineMath.Dist(from, to);
             if (len == 0)
             {
                 return to;
             }
-            return PolyMath.RoundedAt(from, to, (len + by) / len);
+            return LineMath.RoundedAt(from, to, (len + by) / len);
         }
 
         /// <summary>
@@ -99,10 +99,10 @@ namespace Geometry
             }
             foreach (var (a, b) in PolyMath.Segments(Points, false))
             {
-                double len = PolyMath.Dist(a, b);
+                double len = LineMath.Dist(a, b);
                 if (left <= len && len > 0)
                 {
-                    return PolyMath.RoundedAt(a, b, left / len);
+                    return LineMath.RoundedAt(a, b, left / len);
                 }
                 left -= len;
             }
