@@ -71,17 +71,33 @@ namespace Tests
         }
 
         [Fact]
-        public void PlanOnAnAssetPlanTurnsTheAsset()
+        public void PlanOnAnAssetPlanTurnsAndMovesTheAsset()
         {
             var assetPlan = new AssetPlan(MakeAsset("a.json").DeepCopy(), new AssetReference(1, false, 0.5, new Point2D(10, 20), 0));
-            new Plan(assetPlan).Rotate(new IntPoint(1000, 0), Math.PI / 2);
-            assetPlan.Translate(new Point2D(5, 5));
+            var plan = new Plan(assetPlan);
+            plan.Rotate(new IntPoint(1000, 0), Math.PI / 2);
+            plan.Translate(new IntPoint(5, 5));
 
             var corner = assetPlan.Asset.FitGeometry.Boundary.Points[2];
             Assert.Equal((-5995.0, 8005.0), (Math.Round(corner.X, 6), Math.Round(corner.Y, 6)));
             Assert.Equal(corner.X, assetPlan.Asset.Drawing.Polygons[0].Points[2].X, 6);
             Assert.Equal(0.5 + Math.PI / 2, assetPlan.AssetReference.Transform.Rotation, 9);
-            Assert.Equal((15.0, 25.0), (assetPlan.AssetReference.Transform.Translation.X, assetPlan.AssetReference.Transform.Translation.Y));
+            // (10, 20) turned about (1000, 0), then moved by (5, 5).
+            Assert.Equal((985.0, -985.0), (Math.Round(assetPlan.AssetReference.Transform.Translation.X, 6), Math.Round(assetPlan.AssetReference.Transform.Translation.Y, 6)));
+        }
+
+        [Fact]
+        public void TurnedAssetRecordReplaysToItsGeometry()
+        {
+            var original = MakeAsset("a.json");
+            var reference = new AssetReference(1, true, 0.5, new Point2D(10, 20), 0);
+            var placed = original.DeepCopy();
+            placed.Transform(reference.Transform);
+            new Plan(new AssetPlan(placed, reference)).Rotate(new IntPoint(1000, 0), Math.PI / 2);
+
+            var replayed = original.DeepCopy();
+            replayed.Transform(reference.Transform);
+            Assert.All(placed.FitGeometry.Boundary.Points.Zip(replayed.FitGeometry.Boundary.Points), p => Assert.True(p.First.Distance(p.Second) < 1e-6));
         }
 
         [Fact]
@@ -164,6 +180,23 @@ namespace Tests
                 new Comparer());
             // Plan 2: 45 m2 between 10 and 300, four rooms between 1 and 16, both ways of parsing.
             Assert.All(new[] { features[1], features[3] }, f => Assert.Equal(((45 - 10) / 290.0, 3 / 15.0), (f["plan_area"], f["plan_room_count"])));
+        }
+
+        [Fact]
+        public void FeaturesReadTheEntranceRoomAndTheSecondLargestRoom()
+        {
+            // Plan 1: 7500 x 6000, entered through a 1400 x 2600 hall; rooms of 25.2, 11.22, 4.94
+            // and 3.64 m2 in that order in the library; the hall touches the three others.
+            var lp = LibraryJobsTests.Library()[1];
+            foreach (var plan in new[] { LibraryJobsTests.Input(lp, lp.InternalWalls).MakePlanFromLibraryPlan(lp, true, false), LibraryJobsTests.MakePlan(lp) })
+            {
+                var f = PlanFeatures.Compute(plan);
+                Assert.Equal((1.4 - 2) / 14, f["plan_entrance_room_bounding_box_min"], 9);
+                Assert.Equal((2.6 - 3) / 27, f["plan_entrance_room_bounding_box_max"], 9);
+                Assert.Equal((11.22 - 8) / 42, f["plan_second_largest_area_room"], 9);
+                Assert.Equal((3 - 1) / 9.0, f["max_connectivity_count"], 9);
+                Assert.Equal((7.5 - 2) / 28, f["plan_bounding_box_max"], 9);
+            }
         }
 
         private class Comparer : IEqualityComparer<IEnumerable<double>>

@@ -150,6 +150,13 @@ namespace Dorvomex.Entities
         /// <inheritdoc/>
         public void Translate(IntPoint vector)
         {
+            // A plan built from an AssetPlan is moved only through the asset, as in Rotate.
+            if (AssetPlan != null)
+            {
+                AssetPlan.Translate(vector.ToPoint2D());
+                return;
+            }
+
             Boundary.Translate(vector);
 
             for (int i = 0; i < Facades.Length; i++)
@@ -186,13 +193,6 @@ namespace Dorvomex.Entities
 
             // Drawing is null until MakeDrawing has been called.
             Drawing?.Translate(vector);
-
-            // The asset is moved after the plan geometry, using the same vector converted to a 2D
-            // point.
-            if (AssetPlan != null)
-            {
-                AssetPlan.Translate(vector.ToPoint2D());
-            }
         }
 
         #endregion Public methods

@@ -42,8 +42,8 @@ public static class PlanFeatures
             { plan_area, (plan.Boundary.Area() / 1000000).Normalize(10, 300) },
             { plan_length, (plan.Boundary.Length() / 1000).Normalize(16, 100) },
             { plan_convexity, (plan.Boundary.Convexity()).Normalize(0, 1) },
-            { plan_bounding_box_min, (new PFBoundingBox(plan.Boundary).MinSize() / 1000).Normalize(2, 20) },
-            { plan_bounding_box_max, (new PFBoundingBox(plan.Boundary).MaxSize() / 1000).Normalize(2, 30) },
+            { plan_bounding_box_min, (new PFBoundingBox(plan.Boundary).MinSize() / 1000.0).Normalize(2, 20) },
+            { plan_bounding_box_max, (new PFBoundingBox(plan.Boundary).MaxSize() / 1000.0).Normalize(2, 30) },
 
             //facades
 
@@ -58,9 +58,9 @@ public static class PlanFeatures
             // entrance room
             { plan_entrance_room_area, (plan.Rooms[plan.EntranceRoomIndex].Boundary.Area() / 1000000).Normalize(2, 120)},
             { plan_entrance_room_length, (plan.Rooms[plan.EntranceRoomIndex].Boundary.Length() / 1000).Normalize(5, 80)},
-            { plan_entrance_room_convexity, (plan.Boundary.Convexity()).Normalize(-1, 1)},
-            { plan_entrance_room_bounding_box_min, (new PFBoundingBox(plan.Boundary).MinSize() / 1000).Normalize(2, 16) },
-            { plan_entrance_room_bounding_box_max, (new PFBoundingBox(plan.Boundary).MaxSize() / 1000).Normalize(3, 30) },
+            { plan_entrance_room_convexity, (plan.Rooms[plan.EntranceRoomIndex].Boundary.Convexity()).Normalize(-1, 1)},
+            { plan_entrance_room_bounding_box_min, (new PFBoundingBox(plan.Rooms[plan.EntranceRoomIndex].Boundary).MinSize() / 1000.0).Normalize(2, 16) },
+            { plan_entrance_room_bounding_box_max, (new PFBoundingBox(plan.Rooms[plan.EntranceRoomIndex].Boundary).MaxSize() / 1000.0).Normalize(3, 30) },
 
 
             // entrance_facade
@@ -68,7 +68,7 @@ public static class PlanFeatures
                  CPDistancePolylines(plan.Facades, plan.Entrance.Point.ToIntPoint()) / 1000
                  ).Normalize(0.5, 16) },
 
-            { max_connectivity_count, (GetMaxConnectivityCount(plan) / 1000).Normalize(1, 10) },
+            { max_connectivity_count, GetMaxConnectivityCount(plan).Normalize(1, 10) },
         };
         // Adds one feature per area bucket, giving numBuckets extra keys, each a room count
         // normalised between 0 and 7.
@@ -88,12 +88,13 @@ public static class PlanFeatures
     }
 
     /// <summary>
-    /// Takes the room at index Length-2, which is the second largest only if Rooms is sorted by
-    /// ascending area; a single room yields index 0.
+    /// Takes the second largest room area, whatever the order of Rooms; a single room yields its own
+    /// area.
     /// </summary>
     private static double GetSecondLargestRoom(Plan plan)
     {
-        return plan.Rooms[Math.Max(0, plan.Rooms.Length - 2)].Boundary.Area();
+        return plan.Rooms.Select(room => room.Boundary.Area()).OrderByDescending(area => area)
+            .ElementAt(Math.Min(1, plan.Rooms.Length - 1));
     }
 
     /// <summary>

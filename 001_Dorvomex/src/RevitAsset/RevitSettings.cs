@@ -45,12 +45,13 @@ namespace Dorvomex.RevitAsset
         public Transform() { }
 
         /// <summary>
-        /// Only alpha is used; the point i is ignored, so the rotation is not about i and
-        /// Translation stays the same.
+        /// Records a turn by alpha about the point i: the rotation grows by alpha and Translation
+        /// turns about i, so the record still places the asset where its geometry is.
         /// </summary>
         internal void Transforms(Geometry.Float.Point2D i, double alpha)
         {
             Rotation += alpha;
+            Translation.Rotate(i, alpha);
         }
 
         /// <summary>
