@@ -72,7 +72,8 @@ namespace Tests
             InputGeometry geometry = new InputGeometry(o.Boundary.DeepCopy(), new[] { o.Entrance.DeepCopy() }, new PFLine[0], o.Facades.Select(f => (PFPoly)f.DeepCopy()));
             InputGeometryFloat geometryFloat = new InputGeometryFloat(ToFloat(o.Boundary), new[] { new Point2D(o.Entrance.X, o.Entrance.Y) }, new Line2D[0],
                 o.Facades.Select(f => (Poly)new Polyline2D(f.Points.Select(q => new Point2D(q.X, q.Y)))));
-            return Tuple.Create(Tuple.Create(geometry, Tuple.Create(valid, "")), geometryFloat, 2, 1, Country.NL, 0.5, "");
+            // A minimal fit of 0.95 keeps plan 0 (fit 1) and drops plan 2 (fit 0.907).
+            return Tuple.Create(Tuple.Create(geometry, Tuple.Create(valid, "")), geometryFloat, 2, 1, Country.NL, 0.95, "");
         }
 
         private static double Distance(IntPoint a, PFPoint b) => Math.Sqrt(Math.Pow(a.X - b.X, 2) + Math.Pow(a.Y - b.Y, 2));
@@ -110,8 +111,8 @@ namespace Tests
 
             Assert.Null(results[0]);
             Assert.Null(results[3]);
-            Assert.NotEmpty(results[1].Plans);
-            Assert.Equal(results[1].Plans.Count, results[2].Plans.Count);
+            Assert.Single(results[1].Plans);
+            Assert.Single(results[2].Plans);
             // The leader's plans come back in its own (turned) orientation.
             Assert.True(Geo.JI(a.Boundary, results[1].Plans[0].Boundary) > 0.99);
             Assert.True(Distance(results[1].Plans[0].Entrance.Point.ToIntPoint(), a.Entrance) < 50);
@@ -122,6 +123,21 @@ namespace Tests
                 expected.MirrorYZ();
                 expected.Translate(Move);
                 Assert.True(Geo.JI(expected, results[2].Plans[i].Boundary) > 0.99);
+            }
+        }
+
+        [Fact]
+        public void Fit_PrefersThePlanWhoseEntranceIsAtTheGivenPoint()
+        {
+            Planlibrary library = Library();
+            // Plan 1 (7500 x 6000) has its entrance at (4900, 0), mirrored at (2600, 0); both fill
+            // the outline. The entrance is given as a point only.
+            foreach (long x in new long[] { 2600, 4900 })
+            {
+                PFPolygon boundary = new PFPolygon(new[] { new IntPoint(0, 0), new IntPoint(7500, 0), new IntPoint(7500, 6000), new IntPoint(0, 6000) });
+                Result result = Fit(library, new Outline(boundary, new PFPoint(x, 0), new PFPolyline[0]), 1, 1, Country.NL).Compute();
+
+                Assert.True(Distance(result.Plans[0].Entrance.Point.ToIntPoint(), new PFPoint(x, 0)) < 50);
             }
         }
 

@@ -64,9 +64,12 @@ namespace Planning
 
             List<PlanCandidate> plan_instances = FindCandidates();
             // Floorplans are deep-copied before plans are built, so the returned list is not
-            // changed by MakeDrawing or by the rotation below.
-            List<LibraryFloorplan> floorplans = plan_instances.Select(p => p.GetFloorplan().DeepCopy()).ToList();
-            List<Plan> plans = CreatePlans(plan_instances, minimalAreaIntersectionPct).ToList();
+            // changed by MakeDrawing or by the rotation below. Only the floorplans of the plans
+            // kept are returned, in the same order as the plans.
+            var kept = plan_instances.Select(p => (Floorplan: p.GetFloorplan().DeepCopy(), Plan: CreatePlans(new[] { p }, minimalAreaIntersectionPct).FirstOrDefault()))
+                .Where(k => k.Plan != null).ToList();
+            List<LibraryFloorplan> floorplans = kept.Select(k => k.Floorplan).ToList();
+            List<Plan> plans = kept.Select(k => k.Plan).ToList();
             plans.ForEach(p => p.MakeDrawing());
             for(int p = 0; p < plans.Count; p++)
             {
@@ -575,10 +578,9 @@ namespace Planning
 
         private double EntranceDistance(FloorplanGeometry input)
         {
-            double minEntrance =
-                Common.MinIfAny(Input.GetAlignedGeometry().GetEntrancePoints(), p => p.Distance(input.GetPoint()));
-            double minLine = Common.MinIfAny(Input.GetExtendedLines(), p => p.Distance(input.GetPoint()));
-            double min = Math.Min(minEntrance, minLine);
+            // The smallest distance over all given entrance points and lines; 0 when none is given.
+            double min = Common.MinIfAny(Input.GetAlignedGeometry().GetEntrancePoints().Select(p => p.Distance(input.GetPoint()))
+                .Concat(Input.GetExtendedLines().Select(p => p.Distance(input.GetPoint()))), d => d);
 
             // Distance is capped at 3000 before scaling, and a 0.001 slope is kept beyond the cap
             // so that farther entrances still rank lower. Example: 5000 gives (3000 + 5) / 1000 =
