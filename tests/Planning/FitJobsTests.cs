@@ -72,7 +72,7 @@ namespace Tests
             InputGeometry geometry = new InputGeometry(o.Boundary.DeepCopy(), new[] { o.Entrance.DeepCopy() }, new PFLine[0], o.Facades.Select(f => (PFPoly)f.DeepCopy()));
             InputGeometryFloat geometryFloat = new InputGeometryFloat(ToFloat(o.Boundary), new[] { new Point2D(o.Entrance.X, o.Entrance.Y) }, new Line2D[0],
                 o.Facades.Select(f => (Poly)new Polyline2D(f.Points.Select(q => new Point2D(q.X, q.Y)))));
-            // A minimal fit of 0.95 keeps plan 0 (fit 1) and drops plan 2 (fit 0.907).
+            // A minimal fit of 0.95 keeps the best fit of plan 0 (1) and drops its other (0.907).
             return Tuple.Create(Tuple.Create(geometry, Tuple.Create(valid, "")), geometryFloat, 2, 1, Country.NL, 0.95, "");
         }
 
