@@ -62,10 +62,13 @@ internal class Generator
             .Select(p => p.ToRectangle(interiorWallWidth, interiorWallWidth)));
         // Exterior walls and windows are subtracted first so interior walls stop at the exterior
         // face.
-        var generatedInteriorWallCurves = RhinoGeometry.SafeCurveCreateBooleanUnion(RhinoGeometry.CreateBooleanDifference(generatedInteriorWalls, allExteriorWalls));
+        var interiorWallPieces = RhinoGeometry.CreateBooleanDifference(generatedInteriorWalls, allExteriorWalls);
+        var generatedInteriorWallCurves = RhinoGeometry.SafeCurveCreateBooleanUnion(interiorWallPieces);
         AddCurvesToDoc(doc, generatedInteriorWallCurves, "Generated Wall");
-        // Interior walls join the cutting set so furniture outlines are clipped by every wall.
-        allExteriorWalls.AddRange(generatedInteriorWallCurves);
+        // The interior wall pieces join the cutting set so furniture outlines are clipped by every
+        // wall. Their united outlines would not do: a ring of walls has an inner outline too, and
+        // the room inside it would be cut away as wall.
+        allExteriorWalls.AddRange(interiorWallPieces);
 
         // Generate Kitchen and Closet
         AddLineBasedFurniture(doc, conversion, documentGeometry.CenterLinesInteriorWalls, documentGeometry.CenterLinesExteriorWalls, documentGeometry.KitchenLines, interiorWallWidth, exteriorWallWidth, allExteriorWalls, "Generated Kitchen", 600);

@@ -1,5 +1,5 @@
-// Stand-in for the Rhino CAD host's API (RhinoCommon): curves. Every curve is a polyline in the XY plane;
-// the parameter t runs from 0 at the first point to PointCount - 1 at the last, segment i covering
+// Stand-in for the Rhino CAD host's API (RhinoCommon): curves. Every curve is held as points in the XY
+// plane; a NurbsCurve (a circle) stands for a smooth curve and is not a polyline. The parameter t runs from 0 at the first point to PointCount - 1 at the last, segment i covering
 // [i, i + 1]. A closed curve repeats its first point at the end. Boolean union and difference hand on to
 // Clipper2.
 using Clipper2Lib;
@@ -25,7 +25,7 @@ namespace Rhino.Geometry
 
         public bool IsPolyline()
         {
-            return true;
+            return this is not NurbsCurve;
         }
 
         public override BoundingBox GetBoundingBox(bool accurate)
@@ -36,11 +36,6 @@ namespace Rhino.Geometry
         public double GetLength()
         {
             return Enumerable.Range(0, points.Length - 1).Sum(i => points[i].DistanceTo(points[i + 1]));
-        }
-
-        public Curve DuplicateCurve()
-        {
-            return new PolylineCurve(points);
         }
 
         public Curve[] DuplicateSegments()

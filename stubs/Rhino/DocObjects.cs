@@ -78,14 +78,14 @@ namespace Rhino.DocObjects
         public override ObjectType ObjectType => ObjectType.InstanceReference;
     }
 
+    /// <summary>
+    /// A text; the plug-in looks for them, the stand-in's documents hold none.
+    /// </summary>
     public class TextObject : RhinoObject
     {
-        internal TextObject(TextEntity text, ObjectAttributes attributes) : base(text, attributes)
+        private TextObject() : base(null, null)
         {
         }
-
-        public TextEntity TextGeometry => (TextEntity)Geometry;
-        public override ObjectType ObjectType => ObjectType.Annotation;
     }
 }
 
@@ -94,9 +94,6 @@ namespace Rhino.DocObjects.Tables
     public class LayerTable : IEnumerable<Layer>
     {
         private readonly List<Layer> layers = new();
-
-        public int Count => layers.Count;
-        public Layer this[int index] => layers[index];
 
         public int Add(string layerName, Color layerColor)
         {
@@ -113,7 +110,7 @@ namespace Rhino.DocObjects.Tables
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
-    public class ObjectTable : IEnumerable<RhinoObject>
+    public class ObjectTable
     {
         private readonly RhinoDoc doc;
         private readonly List<RhinoObject> objects = new();
@@ -133,11 +130,6 @@ namespace Rhino.DocObjects.Tables
             return Add(new InstanceObject(definition, insertionPoint, attributes));
         }
 
-        public Guid AddText(string text, Plane plane, double height, ObjectAttributes attributes)
-        {
-            return Add(new TextObject(new TextEntity(text, plane, height), attributes));
-        }
-
         /// <summary>
         /// The objects on the layer with this name; none when there is no such layer.
         /// </summary>
@@ -152,8 +144,5 @@ namespace Rhino.DocObjects.Tables
             objects.Add(obj);
             return obj.Id;
         }
-
-        public IEnumerator<RhinoObject> GetEnumerator() => objects.GetEnumerator();
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 }

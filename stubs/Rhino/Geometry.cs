@@ -1,5 +1,5 @@
-// Stand-in for the Rhino CAD host's API (RhinoCommon): points, boxes, planes, circles and the
-// geometry of blocks and texts. Everything lies in the XY plane.
+// Stand-in for the Rhino CAD host's API (RhinoCommon): points, boxes, the XY plane, circles and the
+// geometry of blocks. Everything lies in the XY plane.
 using Rhino.DocObjects;
 
 namespace Rhino.Geometry
@@ -13,8 +13,6 @@ namespace Rhino.Geometry
             Z = z;
         }
 
-        public static Point3d Origin => new Point3d(0, 0, 0);
-
         public double X { get; set; }
         public double Y { get; set; }
         public double Z { get; set; }
@@ -23,8 +21,6 @@ namespace Rhino.Geometry
         {
             return Math.Sqrt((X - other.X) * (X - other.X) + (Y - other.Y) * (Y - other.Y) + (Z - other.Z) * (Z - other.Z));
         }
-
-        public override string ToString() => $"{X},{Y},{Z}";
     }
 
     public struct BoundingBox
@@ -57,23 +53,14 @@ namespace Rhino.Geometry
         {
             return Contains(box.Min) && Contains(box.Max);
         }
-
-        public override string ToString() => $"{Min} - {Max}";
     }
 
     /// <summary>
-    /// A plane parallel to XY through its origin.
+    /// The XY plane, the only plane the stand-in knows.
     /// </summary>
     public struct Plane
     {
-        public Plane(Point3d origin)
-        {
-            Origin = origin;
-        }
-
-        public static Plane WorldXY => new Plane(Point3d.Origin);
-
-        public Point3d Origin { get; set; }
+        public static Plane WorldXY => new Plane();
     }
 
     public enum CurveOffsetCornerStyle
@@ -133,29 +120,6 @@ namespace Rhino.Geometry
                 .SelectMany(box => new[] { box.Min, box.Max })
                 .Select(p => new Point3d(p.X + at.X, p.Y + at.Y, p.Z + at.Z))
                 .Append(at));
-        }
-    }
-
-    /// <summary>
-    /// A single-line text; its box assumes characters 0.6 of the height wide.
-    /// </summary>
-    public class TextEntity : GeometryBase
-    {
-        internal TextEntity(string text, Plane plane, double height)
-        {
-            PlainText = text;
-            Plane = plane;
-            TextHeight = height;
-        }
-
-        public string PlainText { get; }
-        public Plane Plane { get; }
-        public double TextHeight { get; }
-
-        public override BoundingBox GetBoundingBox(bool accurate)
-        {
-            var o = Plane.Origin;
-            return new BoundingBox(o, new Point3d(o.X + 0.6 * TextHeight * PlainText.Length, o.Y + TextHeight, o.Z));
         }
     }
 

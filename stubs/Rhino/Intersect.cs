@@ -1,17 +1,13 @@
 // Stand-in for the Rhino CAD host's API (RhinoCommon): crossings of two curves.
-using System.Collections;
-
 namespace Rhino.Geometry.Intersect
 {
     public class IntersectionEvent
     {
         public double ParameterA { get; internal set; }
-        public double ParameterB { get; internal set; }
         public Point3d PointA { get; internal set; }
-        public Point3d PointB { get; internal set; }
     }
 
-    public class CurveIntersections : IEnumerable<IntersectionEvent>
+    public class CurveIntersections
     {
         private readonly List<IntersectionEvent> events;
 
@@ -22,9 +18,6 @@ namespace Rhino.Geometry.Intersect
 
         public int Count => events.Count;
         public IntersectionEvent this[int index] => events[index];
-
-        public IEnumerator<IntersectionEvent> GetEnumerator() => events.GetEnumerator();
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
     public static class Intersection
@@ -47,7 +40,7 @@ namespace Rhino.Geometry.Intersect
                     if (u < 0 || u > 1 || v < 0 || v > 1) continue;
                     var point = curveA.PointAt(i + u);
                     if (events.Any(e => e.PointA.DistanceTo(point) <= tolerance)) continue;
-                    events.Add(new IntersectionEvent { ParameterA = i + u, ParameterB = j + v, PointA = point, PointB = curveB.PointAt(j + v) });
+                    events.Add(new IntersectionEvent { ParameterA = i + u, PointA = point });
                 }
             }
             return new CurveIntersections(events);

@@ -84,6 +84,35 @@ namespace Tests.Plugin
             Assert.Equal(new[] { (600.0 * 1900, 6050.0, 6000.0, 6650.0, 7900.0) }, Outlines(doc, "Generated Closet"));
         }
 
+        // A room walled only by interior walls, in the west of the flat, with a closet line along
+        // its south wall: the closet lies inside it, 600 deep from the wall face.
+        [Fact]
+        public void ClosetInsideARoomOfInteriorWalls()
+        {
+            var doc = new RhinoDoc { ModelUnitSystem = UnitSystem.Millimeters };
+            Draw(doc, "Frame", -1000, -1000, 11000, -1000, 11000, 9000, -1000, 9000, -1000, -1000);
+            Draw(doc, "Exterior", 0, 0, 10000, 0, 10000, 8000, 0, 8000, 0, 0);
+            Draw(doc, "Interior", 500, 1000, 2500, 1000, 2500, 3000, 500, 3000, 500, 1000);
+            Draw(doc, "Closet", 2500, 1000, 500, 1000);
+            Run(doc);
+
+            Assert.Equal(new[] { (1900.0 * 600, 550.0, 1050.0, 2450.0, 1650.0) }, Outlines(doc, "Generated Closet"));
+        }
+
+        // A circle is not a polyline: on the Interior layer it makes no wall.
+        [Fact]
+        public void CircleOnAWallLayerIsSkipped()
+        {
+            var doc = new RhinoDoc { ModelUnitSystem = UnitSystem.Millimeters };
+            Draw(doc, "Frame", -1000, -1000, 11000, -1000, 11000, 9000, -1000, 9000, -1000, -1000);
+            Draw(doc, "Exterior", 0, 0, 10000, 0, 10000, 8000, 0, 8000, 0, 0);
+            doc.Objects.AddCurve(new Circle(new Point3d(3000, 4000, 0), 1000).ToNurbsCurve(), OnLayer(doc, "Interior"));
+            Run(doc);
+
+            // Only the exterior ring: its inner and outer outlines.
+            Assert.Equal(new[] { (9800.0 * 7800, 100.0, 100.0, 9900.0, 7900.0), (10200.0 * 8200, -100.0, -100.0, 10100.0, 8100.0) }, Outlines(doc, "Generated Wall"));
+        }
+
         // The same facade in metres without a window: an entrance door opens the exterior wall
         // (1.0 m) and the widths are converted (0.2 m).
         [Fact]
