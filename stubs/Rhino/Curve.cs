@@ -1,7 +1,7 @@
 // Stand-in for the Rhino CAD host's API (RhinoCommon): curves. Every curve is held as points in the XY
-// plane; a NurbsCurve (a circle) stands for a smooth curve and is not a polyline. The parameter t runs from 0 at the first point to PointCount - 1 at the last, segment i covering
-// [i, i + 1]. A closed curve repeats its first point at the end. Boolean union and difference hand on to
-// Clipper2.
+// plane; a NurbsCurve (a circle) stands for a smooth curve and is not a polyline. The parameter t runs
+// from 0 at the first point to PointCount - 1 at the last, segment i covering [i, i + 1]. A closed curve
+// repeats its first point at the end. Boolean union and difference hand on to Clipper2.
 using Clipper2Lib;
 
 namespace Rhino.Geometry

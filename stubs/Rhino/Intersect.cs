@@ -4,7 +4,7 @@ namespace Rhino.Geometry.Intersect
     public class IntersectionEvent
     {
         public double ParameterA { get; internal set; }
-        public Point3d PointA { get; internal set; }
+        internal Point3d PointA { get; set; }
     }
 
     public class CurveIntersections
