@@ -91,7 +91,7 @@ namespace Dorvomex
 
         private Dorvomex.Entities.Plan MakePlanGeometry(LibraryFloorplan libraryPlan)
         {
-            SemanticInput semanticInput = new SemanticInput(_boundary, _internalWalls);
+            SemanticInput semanticInput = new SemanticInput(_boundary.DeepCopy(), _internalWalls);
 
             List<PFPolygon> groundTruthRooms = libraryPlan.Rooms.Select(r => r.Boundary).ToList();
             Dorvomex.Entities.Plan plan = new Dorvomex.Entities.Plan(semanticInput.Boundary,
@@ -114,8 +114,8 @@ namespace Dorvomex
         public Dorvomex.Entities.Plan MakePlanGeometry(bool predictRooms, List<string> groundTruthRoomTypes,
             List<PFPolygon> groundTruthBoundaryRooms)
         {
-            SemanticInput semanticInput = new SemanticInput(_boundary, _internalWalls);
-            Dorvomex.Entities.Plan plan = new Dorvomex.Entities.Plan(_boundary,
+            SemanticInput semanticInput = new SemanticInput(_boundary.DeepCopy(), _internalWalls);
+            Dorvomex.Entities.Plan plan = new Dorvomex.Entities.Plan(semanticInput.Boundary,
                 new FurniturePoint(_entrance.ToPFPoint(), FurnitureType.DoorEntrance, false, 0), _virtualEntrances,
                 semanticInput.NonRoomWalls.ToList(), semanticInput.RoomWalls, new List<PFLine>(), semanticInput.Rooms,
                 false);

@@ -53,6 +53,10 @@ namespace Tests
             library.CreateIndexer();
 
             Assert.Equal(new[] { false, true, true, true }, library.Floorplans.Select(p => p.Meta.External));
+            var meta = library.Floorplans[1].Meta;
+            meta.Firm = null;
+            meta.Name = "custom";
+            Assert.Equal(JsonConvert.SerializeObject(meta), JsonConvert.SerializeObject(meta.DeepCopy()));
             Assert.NotNull(Dorvomex.Drawing.ExternalFurnitureLibrary.Definitions);
             Assert.Equal(new Dictionary<int, int> { [0] = 1, [1] = 1, [2] = 2, [3] = 3 }, library.GetIdDictionary());
             Assert.Equal(new ushort[] { 0, 1 }, library.Indexer.Beds[2].OrderBy(i => i));
@@ -153,6 +157,7 @@ namespace Tests
             var wall = settings.SelectedWallWidthExterior;
 
             CustomSettingsPresenter.Save(path);
+            Assert.ThrowsAny<IOException>(() => CustomSettingsPresenter.Save(Path.Combine(path, "missing", "settings.json")));
             settings.FilePathCustomLibrary = "other.json";
             CustomSettingsPresenter.Load(path);
 

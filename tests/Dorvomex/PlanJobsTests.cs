@@ -47,6 +47,11 @@ namespace Tests
         public void RoomsAreTheAreasTheWallsEncloseWithTheirGivenFunctions()
         {
             Plan plan = MakePlan(false, complete: false);
+            // moving a plan leaves the outline of the next plan from the same input in place
+            var input = new ParseInput(Sample.Boundary, Sample.InternalWalls, Sample.Facades, Sample.Entrance.Point.ToIntPoint());
+            input.MakePlanGeometry(false, Sample.Rooms.Select(r => r.RoomFunction).ToList(), Sample.Rooms.Select(r => r.Boundary).ToList()).Translate(new IntPoint(1000, 0));
+            Plan next = input.MakePlanGeometry(false, Sample.Rooms.Select(r => r.RoomFunction).ToList(), Sample.Rooms.Select(r => r.Boundary).ToList());
+            Assert.True(new PFBoundingBox(next.Boundary).Same(new PFBoundingBox(Sample.Boundary)));
 
             Assert.True(plan.Meta.ParsedInputToRoomsCorrectly);
             Assert.Equal(6, plan.Rooms.Length);
@@ -108,12 +113,17 @@ namespace Tests
             }
 
             Room living = plan.Rooms.Single(r => r.RoomFunction == "Living");
-            var types = living.FurnitureDesigner.FurnitureOptions[0].Points.Select(p => p.FurnitureType).ToList();
+            var options = living.FurnitureDesigner.FurnitureOptions;
+            var types = options[0].Points.Select(p => p.FurnitureType).ToList();
             Assert.Contains(types, t => Dorvomex.Settings.Furniture.seatingTypesSizes.Contains(t));
-            Assert.Contains(types, t => t.ToString().StartsWith("Dining"));
+            Assert.Contains(options, o => o.Points.Any(p => p.FurnitureType.ToString().StartsWith("Dining")));
             Assert.Contains(FurnitureType.KitchenSink, types);
             Assert.Contains(FurnitureType.KitchenStove, types);
-            Assert.Equal(FurnitureType.Kitchen, living.FurnitureDesigner.FurnitureOptions[0].Polys[0].FurnitureType);
+            Assert.Equal(FurnitureType.Kitchen, options[0].Polys[0].FurnitureType);
+            // the 2800 wall that the corner kitchen joins still gives a whole kitchen of its own,
+            // and no kitchen runs along the facade from end to end
+            Assert.Contains(options, o => o.Polys[0].Polyline.Length() == 2800);
+            Assert.All(options, o => Assert.Contains(o.Polys, l => !living.Facade.Any(f => f.Touches(l.Polyline.Start())) || !living.Facade.Any(f => f.Touches(l.Polyline.End()))));
             // a bed stands against one wall, clear of the room's corners
             foreach (Room bedroom in plan.Rooms.Where(r => r.RoomFunction == "Bed"))
             {
@@ -121,6 +131,49 @@ namespace Tests
                 Assert.True(bedroom.Boundary.Touches(bed));
                 Assert.All(bedroom.Boundary.Points, c => Assert.True(Geo.Distance(c, bed) > 400));
             }
+        }
+
+        [Fact]
+        public void ABedMayStandCloseBesideAnInteriorWall()
+        {
+            // the upper bedroom is 2900 wide: a 2400 bed against its top wall clears the interior
+            // wall on its left only by the exterior wall's half width
+            var types = new List<string> { "Living", "Bed", "Bed", "Circulation" };
+            var rooms = new List<PFPolygon> { Box(0, 0, 5400, 7000), Box(5400, 3500, 8300, 7000), Box(5400, 0, 8300, 3500), Box(8300, 0, 9900, 7000) };
+            var walls = new[] { Wall(5400, 0, 5400, 7000), Wall(5400, 3500, 8300, 3500), Wall(8300, 0, 8300, 7000) };
+            Plan plan = new ParseInput(Box(0, 0, 9900, 7000), walls, new[] { Wall(0, 0, 0, 7000, 9900, 7000) }, new IntPoint(9100, 0))
+                .MakePlan(false, types, rooms, makeDrawing: false);
+
+            Room upper = plan.Rooms.Single(r => r.RoomFunction == "Bed" && r.Boundary.Touches(new IntPoint(6000, 7000)));
+            Assert.Contains(upper.FurnitureDesigner.FurnitureOptions, o => o.Points[0].Point.Y == 7000 && o.Points[0].Point.X - 1200 - 5400 < 100);
+        }
+
+        [Fact]
+        public void AFuseBoxGetsAMiniDoorOnWallsTooShortForAFullDoor()
+        {
+            // an 850 x 850 fuse box between the living room, the hall and the bedroom
+            var types = new List<string> { "Living", "Bed", "Circulation", "FuseBox" };
+            var rooms = new List<PFPolygon> { Box(0, 0, 5400, 7000), Box(5400, 2650, 9000, 7000), Box(5400, 0, 9000, 2650), Box(5400, 2650, 6250, 3500) };
+            var walls = new[] { Wall(5400, 0, 5400, 7000), Wall(5400, 2650, 9000, 2650), Wall(5400, 3500, 6250, 3500, 6250, 2650) };
+            Plan plan = new ParseInput(Box(0, 0, 9000, 7000), walls, new[] { Wall(0, 0, 0, 7000, 9000, 7000) }, new IntPoint(7200, 0))
+                .MakePlan(false, types, rooms, makeDrawing: false);
+
+            Room fuseBox = plan.Rooms.Single(r => r.RoomFunction == "FuseBox");
+            Assert.NotNull(fuseBox.Entrance);
+            Assert.Equal(FurnitureType.FuseBoxDoor, fuseBox.Entrance.DoorType);
+            Assert.Contains(plan.Rooms, r => r.RoomFunction != "Bed" && r != fuseBox && r.Boundary.Touches(fuseBox.Entrance.Point.ToIntPoint()));
+        }
+
+        [Fact]
+        public void TrainingDataIsCutFromThePlanItIsAskedFor()
+        {
+            Plan first = MakePlan(false, complete: false);
+            Plan second = new ParseInput(Box(0, 0, 6000, 4000), new[] { Wall(3000, 0, 3000, 4000) }, new[] { Wall(0, 0, 6000, 0) }, new IntPoint(3000, 4000))
+                .MakePlanGeometry(false, new List<string> { "Living", "Bed" }, new List<PFPolygon> { Box(0, 0, 3000, 4000), Box(3000, 0, 6000, 4000) });
+            var raster = new PlanRaster();
+
+            Assert.Equal(first.Rooms.Length, raster.CreateTrainingDataPlan(first).Count());
+            Assert.Equal(new PlanRaster(second).CreateTrainingDataPlan(second).Select(d => d.ToArray()), raster.CreateTrainingDataPlan(second).Select(d => d.ToArray()));
         }
 
         [Fact]

@@ -90,19 +90,22 @@ public static class DoorPlacer
       for (int index = 0; index < doorCoordinates.Count; ++index)
         ScoreDoorCoordinate(raster, indexGrid, indexLayer, doorCoordinates, index, list1, room, list);
       // No raster cell fell inside the thickened door lines, so no option has scores and the room
-      // is left without a door.
+      // is left without a door; its mark is cleared as below.
       if (!Enumerable.Any<Tuple<int, int>>((IEnumerable<Tuple<int, int>>) doorCoordinates))
+      {
+        Raster.Fill2D(matrix, raster.gridSizes[indexGrid], 32 /*0x20*/, room.Boundary, 5, 0.0);
         return;
-      // A living room that borders the entrance room must open onto it; only those options
-      // compete, and the one with the highest single score wins.
-      if (room.RoomFunction == "Living" && Enumerable.Any<DoorLine>((IEnumerable<DoorLine>) room.DoorDesigner.DoorOptions, (Func<DoorLine, bool>) (i => i.IndexConnectingRoom == plan.EntranceRoomIndex)))
-        room.DoorDesigner.PreferredDoorOptionIndex = Enumerable.ToList<DoorLine>((IEnumerable<DoorLine>) room.DoorDesigner.DoorOptions).IndexOf(Enumerable.Last<DoorLine>((IEnumerable<DoorLine>) Enumerable.OrderBy<DoorLine, double>(Enumerable.Where<DoorLine>((IEnumerable<DoorLine>) room.DoorDesigner.DoorOptions, (Func<DoorLine, bool>) (i => i.IndexConnectingRoom == plan.EntranceRoomIndex)), (Func<DoorLine, double>) (i => Common.MaxIfAny<ScoredPoint>(i.GetScoredPoints(), (Func<ScoredPoint, double>) (j => j.GetScore()))))));
+      }
+      // A living room that borders the entrance room must open onto it; only those options that
+      // hold scored points compete, and the one with the highest single score wins.
+      if (room.RoomFunction == "Living" && Enumerable.Any<DoorLine>((IEnumerable<DoorLine>) room.DoorDesigner.DoorOptions, (Func<DoorLine, bool>) (i => i.IndexConnectingRoom == plan.EntranceRoomIndex && i.GetScoredPoints().Any())))
+        room.DoorDesigner.PreferredDoorOptionIndex = Enumerable.ToList<DoorLine>((IEnumerable<DoorLine>) room.DoorDesigner.DoorOptions).IndexOf(Enumerable.Last<DoorLine>((IEnumerable<DoorLine>) Enumerable.OrderBy<DoorLine, double>(Enumerable.Where<DoorLine>((IEnumerable<DoorLine>) room.DoorDesigner.DoorOptions, (Func<DoorLine, bool>) (i => i.IndexConnectingRoom == plan.EntranceRoomIndex && i.GetScoredPoints().Any())), (Func<DoorLine, double>) (i => Common.MaxIfAny<ScoredPoint>(i.GetScoredPoints(), (Func<ScoredPoint, double>) (j => j.GetScore()))))));
       else
         room.DoorDesigner.PreferredDoorOptionIndex = Enumerable.ToList<DoorLine>((IEnumerable<DoorLine>) room.DoorDesigner.DoorOptions).IndexOf(Enumerable.Last<DoorLine>((IEnumerable<DoorLine>) Enumerable.OrderBy<DoorLine, double>((IEnumerable<DoorLine>) room.DoorDesigner.DoorOptions, (Func<DoorLine, double>) (i => Common.MaxIfAny<ScoredPoint>(i.GetScoredPoints(), (Func<ScoredPoint, double>) (j => j.GetScore()))))));
       PFPolygon pfPolygon = flag ? room.Boundary : plan.Rooms[room.DoorDesigner.PreferredDoorOption().IndexConnectingRoom].Boundary;
       // Within the chosen option the highest-scoring point becomes the door position.
       ScoredPoint tuple = Enumerable.Last<ScoredPoint>(Enumerable.OrderBy<ScoredPoint, double>(room.DoorDesigner.PreferredDoorOption().GetScoredPoints(), (Func<ScoredPoint, double>) (i => i.GetScore())));
-      room.Entrance = new PlacePoint.DoorPoint(tuple.GetPoint(), pfPolygon, flag, FurnitureType.Door);
+      room.Entrance = new PlacePoint.DoorPoint(tuple.GetPoint(), pfPolygon, flag, room.RoomFunction != "FuseBox" ? FurnitureType.Door : FurnitureType.FuseBoxDoor);
       // Clears the room's mark on the raster with value 0 so the next room is scored without this
       // room highlighted; it must stay after all cells are scored.
       Raster.Fill2D(matrix, raster.gridSizes[indexGrid], 32 /*0x20*/, room.Boundary, 5, 0.0);
@@ -217,9 +220,8 @@ public static class DoorPlacer
           {
             if (Furnish.publicRoomFunctions.Contains(room.DoorDesigner.DoorOptions[index2].ConnectingRoomFunction))
             {
-              // Every candidate option must hold at least one scored point; Max throws on an empty
-              // sequence.
-              double num4 = Enumerable.Max<ScoredPoint>((IEnumerable<ScoredPoint>) room.DoorDesigner.DoorOptions[index2].GetScoredPoints(), (Func<ScoredPoint, double>) (i => i.GetScore()));
+              // An option without scored points gives double.MinValue and is never chosen.
+              double num4 = Enumerable.Max<double>(Enumerable.DefaultIfEmpty<double>(Enumerable.Select<ScoredPoint, double>((IEnumerable<ScoredPoint>) room.DoorDesigner.DoorOptions[index2].GetScoredPoints(), (Func<ScoredPoint, double>) (i => i.GetScore())), double.MinValue));
               if (num4 > num1)
               {
                 num1 = num4;
@@ -267,9 +269,9 @@ public static class DoorPlacer
             {
               for (int index4 = 0; index4 < count; ++index4)
               {
-                double num3 = Enumerable.Max<ScoredPoint>((IEnumerable<ScoredPoint>) plan.Rooms[index3].DoorDesigner.DoorOptions[index4].GetScoredPoints(), (Func<ScoredPoint, double>) (i => i.GetScore()));
-                // Only options leading away from the shared bedroom are eligible; the best-scoring
-                // one across all these bathrooms wins.
+                double num3 = Enumerable.Max<double>(Enumerable.DefaultIfEmpty<double>(Enumerable.Select<ScoredPoint, double>((IEnumerable<ScoredPoint>) plan.Rooms[index3].DoorDesigner.DoorOptions[index4].GetScoredPoints(), (Func<ScoredPoint, double>) (i => i.GetScore())), double.MinValue));
+                // Only options leading away from the shared bedroom and holding scored points are
+                // eligible; the best-scoring one across all these bathrooms wins.
                 if (num3 > num1 && plan.Rooms[index3].DoorDesigner.DoorOptions[index4].IndexConnectingRoom != keyValuePair.Key)
                 {
                   num1 = num3;
@@ -279,8 +281,9 @@ public static class DoorPlacer
               }
             }
           }
-          // If no option qualified, index1 and num2 stay 0, so the first bathroom in the group is
-          // reset to option 0.
+          // If no option qualified, the bathrooms keep their doors.
+          if (num1 == double.MinValue)
+            continue;
           int index5 = keyValuePair.Value[index1];
           plan.Rooms[index5].DoorDesigner.PreferredDoorOptionIndex = num2;
           ScoredPoint tuple = Enumerable.Last<ScoredPoint>(Enumerable.OrderBy<ScoredPoint, double>((IEnumerable<ScoredPoint>) plan.Rooms[index5].DoorDesigner.PreferredDoorOption().GetScoredPoints(), (Func<ScoredPoint, double>) (i => i.GetScore())));

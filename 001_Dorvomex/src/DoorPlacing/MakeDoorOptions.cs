@@ -57,10 +57,10 @@ public static class MakeDoorOptions
             foreach (DoorLine item2 in MakeDoorOptions.DoorLinesForWall(plan, allowedRooms, roomIndex, item))
             {
                 //Assert that the linesegment has some size
-                if (item2.Line.Length() > Furniture.doorWidths[Dorvomex.Furnishing.FurnitureType.Door])
+                if (item2.Line.Length() > (plan.Rooms[roomIndex].RoomFunction != "FuseBox" ? Furniture.doorWidths[Dorvomex.Furnishing.FurnitureType.Door] : Furniture.doorWidths[Dorvomex.Furnishing.FurnitureType.MiniDoor]))
                 {
-                    // Only overlaps longer than a full door width are kept, even for a fuse box,
-                    // whose minimum is the mini door width.
+                    // Only overlaps longer than a door width are kept; a fuse box needs only the
+                    // mini door width.
                     yield return item2;
                 }
             }

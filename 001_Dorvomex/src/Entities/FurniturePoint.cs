@@ -87,12 +87,11 @@ public class FurniturePoint : FurnitureBase
 
     public FurniturePoint DeepCopy()
     {
-        // Only External items carry an Identifier into the copy, and SnapToWall and
-        // RotationAddition are not copied.
+        // Only External items carry an Identifier into the copy.
         if(FurnitureType == FurnitureType.External)
-            return new FurniturePoint(Point.DeepCopy(), FurnitureType, Mirrored, Rotation){Identifier = Identifier};
+            return new FurniturePoint(Point.DeepCopy(), FurnitureType, Mirrored, Rotation, SnapToWall){Identifier = Identifier, RotationAddition = RotationAddition};
         else
-            return new FurniturePoint(Point.DeepCopy(), FurnitureType, Mirrored, Rotation);
+            return new FurniturePoint(Point.DeepCopy(), FurnitureType, Mirrored, Rotation, SnapToWall){RotationAddition = RotationAddition};
     }
 
     public override PFPoint CheckPoint()

@@ -121,6 +121,8 @@ namespace Dorvomex.Furnishing
 
         public IEnumerable<DataPoint> CreateTrainingDataPlan(Plan plan)
         {
+            CheckIfPlanIsNew(plan);
+
             for (int i = 0; i < plan.Rooms.Length; i++)
             {
                 Room room = plan.Rooms[i];
@@ -163,15 +165,14 @@ namespace Dorvomex.Furnishing
         }
 
         /// <summary>
-        /// Room count is normalised by 16; with a single room the index term divides zero by zero
-        /// and yields NaN.
+        /// Room count is normalised by 16; with a single room the index term is 0.
         /// </summary>
         public double[] CreateMetaRoom(int roomCount, int roomIndex)
         {
             return new double[]
             {
                 roomCount / 16.0,
-                (double)roomIndex / (roomCount - 1)
+                roomCount > 1 ? (double)roomIndex / (roomCount - 1) : 0
             };
         }
 

@@ -177,10 +177,10 @@ namespace Dorvomex.FurniturePlacing
             {
                 // Segments that touch the point itself are skipped, because the bed stands against
                 // that wall. Other walls are thickened to exterior width if their midpoint lies on
-                // the boundary, otherwise to interior width, and any overlap with the footprint
-                // rejects the point.
+                // a facade or back wall, otherwise to interior width, and any overlap with the
+                // footprint rejects the point.
                 if (!j.Touches(point) &&
-                    (room.Boundary.Touches(j.Centroid()) ? j.Thicken(CustomSettingsPresenter.CustomSettings.SelectedWallWidthExterior) : j.Thicken(CustomSettingsPresenter.CustomSettings.SelectedWallWidthInterior)).Intersects(poison))
+                    (room.Facade.Concat(room.BackWall).Any(w => w.Touches(j.Centroid())) ? j.Thicken(CustomSettingsPresenter.CustomSettings.SelectedWallWidthExterior) : j.Thicken(CustomSettingsPresenter.CustomSettings.SelectedWallWidthInterior)).Intersects(poison))
                 {
                     return true;
                 }

@@ -51,14 +51,14 @@ namespace Dorvomex.Settings
         {
             try
             {
-                // Saves the field directly, so saving before any access writes a null object.
-                IO.SaveSerialized(customSettings, filePath, false);
+                // Saves through the property, so saving before any access writes the defaults.
+                IO.SaveSerialized(CustomSettings, filePath, false);
             }
             catch (Exception)
             {
-                // Save errors are swallowed; the caller gets no signal that the file was not
-                // written.
-                return;
+                // Save errors reach the caller, so a file that was not written is not taken for
+                // saved settings.
+                throw;
             }
         }
     }

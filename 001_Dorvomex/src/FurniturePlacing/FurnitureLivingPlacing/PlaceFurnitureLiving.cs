@@ -142,9 +142,9 @@ public static class PlaceFurnitureLiving
         for (var j=1; j<setsOrderedList.Count; j++)
         {
             var space = setsOrderedList[j].Polys;
-            // With no added kitchens, allow starts true, and sets without lines never clear it. So
-            // in that case only the best set survives.
-            var allow = !addKitchens;
+            // Sets without lines, as with no added kitchens, never clear allow, so in that case
+            // only the best set survives.
+            var allow = true;
             foreach (var s in space)
             {
                 var segmentPoints1 = s.Polyline.Start();

@@ -283,12 +283,12 @@ namespace Dorvomex.FurniturePlacing.FurnitureLivingPlacing
                     {
                         continue;
                     }
-                    PFLine line1 = lines[end];
+                    PFLine line1 = lines[end].DeepCopy();
                     double max = Math.Min(len, 5500);
                     if (totalLength > max)
                     {
-                        // Shortens the joined line at its far end so the two together reach at
-                        // most the allowed length.
+                        // Shortens a copy of the joined line at its far end so the two together
+                        // reach at most the allowed length; the candidate itself stays whole.
                         line1.ExtendOneSide(-Convert.ToInt64(Math.Round(totalLength - max)), touches.Item3 == 1);
                     }
                     var list = Geo.RandomlyJoinLines(new List<PFLine>() { startLine, line1 });

@@ -147,7 +147,8 @@ public static class PlaceSeating
         var hasFreeSpace= RoomHasFreeSpaceAroundFurniturePoint(plan, furniturePoint, plan.Rooms[roomIndex],
             conflictingPoints);
         // All three checks run every time, so a box that lies outside the room still pays for the
-        // clipping in the free-space check.
+        // clipping in the free-space check. Free space here is space the seat cuts off from the
+        // entrance, so a seat is placed only where it leaves none.
         return isInRoom && !isConflictingFurniture && !hasFreeSpace;
     }
 

@@ -99,13 +99,9 @@ namespace Dorvomex.PlanLibrary.Meta
             Train = train;
         }
 
-        /// <summary>
-        /// Copies only the fields the constructor takes; External, Name, Project, City and Year are
-        /// lost in the copy.
-        /// </summary>
         public Meta DeepCopy()
         {
-            return new Meta(Id, Country, String.Copy(Firm), Fit, Train);
+            return new Meta(Id, Country, Firm, Fit, Train) { External = External, Name = Name, Project = Project, City = City, Year = Year };
         }
     }
 }
