@@ -127,6 +127,19 @@ namespace Tests
         }
 
         [Fact]
+        public void Fit_ScoresThePlanAtTheScaleItWasPlacedAt()
+        {
+            Planlibrary library = Library();
+            // Plan 0 (9000 x 7000) stretched to 9900 wide fills the outline only at scale 1.1.
+            PFPolygon boundary = new PFPolygon(new[] { new IntPoint(0, 0), new IntPoint(9900, 0), new IntPoint(9900, 7000), new IntPoint(0, 7000) });
+            PFPolyline[] facades = { new PFPolyline(new[] { new IntPoint(9900, 0), new IntPoint(9900, 7000), new IntPoint(0, 7000), new IntPoint(0, 2600) }) };
+
+            Result result = Fit(library, new Outline(boundary, new PFPoint(4950, 0), facades), 2, 1, Country.NL).Compute();
+
+            Assert.InRange(result.Plans[0].Meta.FitScore, 0.97, 1.0 + 1e-9);
+        }
+
+        [Fact]
         public void Fit_PrefersThePlanWhoseEntranceIsAtTheGivenPoint()
         {
             Planlibrary library = Library();

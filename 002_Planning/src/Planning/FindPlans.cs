@@ -123,7 +123,7 @@ namespace Planning
                 if (!plan.Meta.ParsedInputToRoomsCorrectly)
                     continue;
 
-                plan.Meta.FitScore = CombinedScore(d.sourceGeometry);
+                plan.Meta.FitScore = CombinedScore(d.GetGeometry());
                 // The negated >= also rejects a NaN score.
                 if (!(plan.Meta.FitScore >= minimalAreaIntersectionPct))
                     continue;
