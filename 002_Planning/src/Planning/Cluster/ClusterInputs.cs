@@ -149,12 +149,12 @@ public static class ClusterInputs
         foreach (var p in givenPoints)
         {
             bool requiresAdd = true;
-            foreach ( LabeledPoint a in allPoints )
+            foreach ( LabeledPoint a in allPoints.Concat( newPoints ) )
             {
                 if ( a.Point.Same( p ) )
                 {
-                    // A point that is already listed gets the extra kind flag instead of a
-                    // duplicate entry.
+                    // A point that is already listed, or given earlier in this call, gets the
+                    // extra kind flag instead of a duplicate entry.
                     a.OneHot[(int)flags] = 1;
                     requiresAdd = false;
                     break;
