@@ -164,9 +164,10 @@ internal class Generator
                 {
                     var curveArr =
                         furnitureSegment.Offset(RhinoUtils.RhinoGeometry.XYPlane, furnitureThickness, 0.01, CurveOffsetCornerStyle.Sharp); // Move curves by exterior/interior half wall width
-                    // Only the first offset result is used, so an offset that returns no curve
-                    // makes this index throw.
-                    var offsetCurve = curveArr[0];
+                    // Only the first offset result is used; a segment the offset can't move adds no
+                    // furniture.
+                    var offsetCurve = curveArr?.FirstOrDefault();
+                    if (offsetCurve == null) continue;
                     var thickenedOffsetCurve =
                         offsetCurve.ThickenNonClosedCurveByOffset(conversion.DorvomexScalarToRhinoScalar(depth));
                     furnitureSegments.Add(thickenedOffsetCurve);
@@ -174,7 +175,7 @@ internal class Generator
                 else
                 {
                     var thickenedCurve = furnitureSegment.ThickenNonClosedCurveByOffset(conversion.DorvomexScalarToRhinoScalar(depth));
-                    furnitureSegments.Add(thickenedCurve);
+                    if (thickenedCurve != null) furnitureSegments.Add(thickenedCurve);
                 }
             }
         }

@@ -111,10 +111,12 @@ namespace Rhino.Geometry
 
         /// <summary>
         /// Moves the curve sideways by distance, to the right of its direction (for a counter-clockwise
-        /// closed curve: outwards); a negative distance moves it to the left. Corners stay sharp.
+        /// closed curve: outwards); a negative distance moves it to the left. Corners stay sharp. Null, as
+        /// in the host, when the offset fails: a curve of no length has no side to move to.
         /// </summary>
         public Curve[] Offset(Plane plane, double distance, double tolerance, CurveOffsetCornerStyle cornerStyle)
         {
+            if (GetLength() == 0) return null;
             var n = points.Length;
             var normals = Enumerable.Range(0, n - 1).Select(i => RightNormal(points[i], points[i + 1])).ToArray();
             var offset = new Point3d[n];

@@ -99,6 +99,23 @@ namespace Tests.Plugin
             Assert.Equal(new[] { (1900.0 * 600, 550.0, 1050.0, 2450.0, 1650.0) }, Outlines(doc, "Generated Closet"));
         }
 
+        // A kitchen line drawn with its first point twice has a segment of no length, which the
+        // offset can't move: the rest of the kitchen, the walls and the window are still made.
+        [Fact]
+        public void KitchenLineWithARepeatedPointStillMakesTheKitchen()
+        {
+            var doc = new RhinoDoc { ModelUnitSystem = UnitSystem.Millimeters };
+            Draw(doc, "Frame", -1000, -1000, 11000, -1000, 11000, 9000, -1000, 9000, -1000, -1000);
+            Draw(doc, "Exterior", 0, 0, 10000, 0, 10000, 8000, 0, 8000, 0, 0);
+            Draw(doc, "Window", 3000, 0, 5000, 0);
+            Draw(doc, "Kitchen", 0, 8000, 0, 8000, 4500, 8000);
+            Run(doc);
+
+            Assert.Equal(new[] { (4400.0 * 600, 100.0, 7300.0, 4500.0, 7900.0) }, Outlines(doc, "Generated Kitchen"));
+            Assert.Single(Outlines(doc, "Generated Wall"));
+            Assert.Equal(2, Outlines(doc, "Generated Window").Length);
+        }
+
         // A circle is not a polyline: on the Interior layer it makes no wall.
         [Fact]
         public void CircleOnAWallLayerIsSkipped()

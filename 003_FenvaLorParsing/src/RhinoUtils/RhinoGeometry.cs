@@ -38,12 +38,12 @@ public static class RhinoGeometry
 
     /// <summary>
     /// The closed outline between an open curve and its offset by distance (to the right of its direction
-    /// for a positive distance).
+    /// for a positive distance); null when the curve can't be offset, such as one of no length.
     /// </summary>
     public static Curve ThickenNonClosedCurveByOffset(this Curve curve, double distance)
     {
-        var offset = curve.Offset(XYPlane, distance, Tolerance, CurveOffsetCornerStyle.Sharp)[0];
-        return new PolylineCurve(curve.Points().Concat(offset.Points().Reverse()).Append(curve.PointAtStart));
+        var offset = curve.Offset(XYPlane, distance, Tolerance, CurveOffsetCornerStyle.Sharp)?.FirstOrDefault();
+        return offset == null ? null : new PolylineCurve(curve.Points().Concat(offset.Points().Reverse()).Append(curve.PointAtStart));
     }
 
     /// <summary>
