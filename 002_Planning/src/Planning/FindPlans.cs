@@ -322,9 +322,10 @@ namespace Planning
                         continue;
                 }
 
-                // Every plan that passes the filters starts with all eight orientation codes. If
+                // Every private plan that passes the filters gets all eight orientation codes. If
                 // the private library filter is on, these are returned unchanged. Otherwise the
-                // indexed filters below replace them per plan through SafeAdd.
+                // indexed filters below add the plans they pass, with the codes they allow, through
+                // SafeAdd; a private plan keeps all eight.
                 indexes.Add((ushort)i, defaultRotations);
             }
 

@@ -79,7 +79,8 @@ public static class ClusterInputs
         else
         {
             // In a reflected match the order runs backwards, so the edge into the matched point is
-            // used instead of the edge out of it.
+            // used instead of the edge out of it. That edge runs against u's mirror image (x to -x),
+            // as does u mirrored y to -y, so the angle between them is the rotation.
             var v = sortedB[matchIndex].Point - Common.Prev( sortedB, matchIndex ).Point;
             Point2D uReflected = u.DeepCopy();
             uReflected.ReflectXZ();
