@@ -109,9 +109,9 @@ internal class Generator
                     if (Furniture.doorWidths.ContainsKey(furnitureType))
                     {
                         var doorRadius =
-                            conversion.DorvomexScalarToRhinoScalar((long)Furniture.doorWidths[furnitureType]) / 2;
+                            conversion.DorvomexScalarToRhinoScalar(Furniture.doorWidths[furnitureType]) / 2;
                         var doorCircle = new Circle(doorLoc, doorRadius);
-                        var doorIntersection = Rhino.Geometry.Intersect.Intersection.CurveCurve(w, doorCircle.ToNurbsCurve(), 0.1, 0.1);
+                        var doorIntersection = Intersection.CurveCurve(w, doorCircle.ToNurbsCurve(), 0.1, 0.1);
                         if (doorIntersection != null)
                         {
                             for (var i = 0; i < doorIntersection.Count; i++)
@@ -162,11 +162,11 @@ internal class Generator
                 // starts at the wall face rather than inside the wall.
                 if (furnitureThickness > 0)
                 {
-                    var curveArr =
-                        furnitureSegment.Offset(RhinoUtils.RhinoGeometry.XYPlane, furnitureThickness, 0.01, CurveOffsetCornerStyle.Sharp); // Move curves by exterior/interior half wall width
+                    var offsetCurves =
+                        furnitureSegment.Offset(RhinoGeometry.XYPlane, furnitureThickness, 0.01, CurveOffsetCornerStyle.Sharp); // Move curves by exterior/interior half wall width
                     // Only the first offset result is used; a segment the offset can't move adds no
                     // furniture.
-                    var offsetCurve = curveArr?.FirstOrDefault();
+                    var offsetCurve = offsetCurves?.FirstOrDefault();
                     if (offsetCurve == null) continue;
                     var thickenedOffsetCurve =
                         offsetCurve.ThickenNonClosedCurveByOffset(conversion.DorvomexScalarToRhinoScalar(depth));
@@ -179,16 +179,16 @@ internal class Generator
                 }
             }
         }
-        var generatedFurniture = RhinoGeometry.CreateBooleanDifference(Rhino.Geometry.Curve.CreateBooleanUnion(furnitureSegments, 0.01), allWalls);
+        var generatedFurniture = RhinoGeometry.CreateBooleanDifference(Curve.CreateBooleanUnion(furnitureSegments, 0.01), allWalls);
         AddCurvesToDoc(doc, generatedFurniture, layerName);
     }
 
-    private double GetAdditionalDepth(Curve kitchenSegment, IEnumerable<Curve> centerLinesInteriorWalls, IEnumerable<Curve> centerLinesExteriorWalls, double interiorWallWidth, double exteriorWallWidth)
+    private double GetAdditionalDepth(Curve furnitureSegment, IEnumerable<Curve> centerLinesInteriorWalls, IEnumerable<Curve> centerLinesExteriorWalls, double interiorWallWidth, double exteriorWallWidth)
     {
         // Exterior walls are checked first, so a segment that touches both kinds takes the
         // exterior half-width.
-        if (kitchenSegment.SegmentBasedIntersectionBool(centerLinesExteriorWalls)) return exteriorWallWidth / 2;
-        if (kitchenSegment.SegmentBasedIntersectionBool(centerLinesInteriorWalls)) return interiorWallWidth / 2;
+        if (furnitureSegment.SegmentBasedIntersectionBool(centerLinesExteriorWalls)) return exteriorWallWidth / 2;
+        if (furnitureSegment.SegmentBasedIntersectionBool(centerLinesInteriorWalls)) return interiorWallWidth / 2;
         return 0;
     }
 }

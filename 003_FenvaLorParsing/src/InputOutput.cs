@@ -26,10 +26,10 @@ internal static class InputOutput
 
     private static string PickFolder()
     {
-        var cfp = new FolderPicker { InputPath = "c:" };
-        if (cfp.ShowDialog(null, false).GetValueOrDefault())
+        var folderPicker = new FolderPicker { InputPath = "c:" };
+        if (folderPicker.ShowDialog(null, false).GetValueOrDefault())
         {
-            return cfp.ResultPath;
+            return folderPicker.ResultPath;
         }
         return string.Empty;
     }
