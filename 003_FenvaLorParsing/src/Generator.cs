@@ -71,11 +71,11 @@ internal class Generator
         allExteriorWalls.AddRange(interiorWallPieces);
 
         // Generate Kitchen and Closet
-        AddLineBasedFurniture(doc, conversion, documentGeometry.CenterLinesInteriorWalls, documentGeometry.CenterLinesExteriorWalls, documentGeometry.KitchenLines, interiorWallWidth, exteriorWallWidth, allExteriorWalls, "Generated Kitchen", 600);
+        AddLineBasedFurniture(doc, conversion, documentGeometry.CenterLinesInteriorWalls, documentGeometry.CenterLinesExteriorWalls, documentGeometry.KitchenLines, interiorWallWidth, exteriorWallWidth, allExteriorWalls, "Generated Kitchen", Furniture.widthKitchen);
 
-        AddLineBasedFurniture(doc, conversion, documentGeometry.CenterLinesInteriorWalls, documentGeometry.CenterLinesExteriorWalls, documentGeometry.KitchenDeepLines, interiorWallWidth, exteriorWallWidth, allExteriorWalls, "Generated Kitchen", 900);
+        AddLineBasedFurniture(doc, conversion, documentGeometry.CenterLinesInteriorWalls, documentGeometry.CenterLinesExteriorWalls, documentGeometry.KitchenDeepLines, interiorWallWidth, exteriorWallWidth, allExteriorWalls, "Generated Kitchen", Furniture.widthKitchenThicc);
 
-        AddLineBasedFurniture(doc, conversion, documentGeometry.CenterLinesInteriorWalls, documentGeometry.CenterLinesExteriorWalls, documentGeometry.ClosetLines, interiorWallWidth, exteriorWallWidth, allExteriorWalls, "Generated Closet", 600);
+        AddLineBasedFurniture(doc, conversion, documentGeometry.CenterLinesInteriorWalls, documentGeometry.CenterLinesExteriorWalls, documentGeometry.ClosetLines, interiorWallWidth, exteriorWallWidth, allExteriorWalls, "Generated Closet", Furniture.widthCloset);
 
         // Union exterior walls
         var unitedExteriorWalls = RhinoGeometry.SafeCurveCreateBooleanUnion(generatedExteriorWalls);
@@ -83,7 +83,7 @@ internal class Generator
 
         // Generate Windows
         // 1. Exterior
-        var generatedExteriorWindowsExterior = joinedExteriorWindows.ThickenCurves(conversion.DorvomexScalarToRhinoScalar(60));
+        var generatedExteriorWindowsExterior = joinedExteriorWindows.ThickenCurves(conversion.DorvomexScalarToRhinoScalar(Drawing.glassWidth));
         var generatedInteriorWindowsExterior = joinedExteriorWindows.ThickenCurves(exteriorWallWidth);
 
         AddCurvesToDoc(doc, generatedExteriorWindowsExterior, "Generated Window");
