@@ -53,7 +53,7 @@ public static class InternalRoomGeometry
 
     private static IEnumerable<PFPolygon> BuildInteriorWallShapes(Plan plan)
     {
-        foreach (var wall in ((PFMultiPoint)plan.Boundary).ExplodeToLines())
+        foreach (var wall in plan.Boundary.ExplodeToLines())
         {
             // Each exterior boundary edge is thickened by the exterior wall width so its inner
             // half eats into rooms along the outside.
@@ -69,7 +69,7 @@ public static class InternalRoomGeometry
 
         // Squares of half the interior wall width at wall points fill the corners where thickened
         // wall ends leave gaps.
-        foreach (var square in interiorWalls.SelectMany(wall => Geo.CreateSquares(((PFMultiPoint)wall).Points, CustomSettingsPresenter.CustomSettings.HalfWallWidthInterior())))
+        foreach (var square in interiorWalls.SelectMany(wall => Geo.CreateSquares(wall.Points, CustomSettingsPresenter.CustomSettings.HalfWallWidthInterior())))
         {
             yield return square;
         }
@@ -98,7 +98,7 @@ public static class InternalRoomGeometry
             return null;
         }
 
-        ((PFPoly)internalBoundary).Simplify();
+        internalBoundary.Simplify();
         // Forced counter-clockwise after simplifying so later area and rectangle checks see one
         // winding.
         internalBoundary.MakeCCW();

@@ -75,18 +75,13 @@ namespace Dorvomex.PlanLibrary
 
             // Counts only rooms whose function is exactly "Bed" or "Bath"; a cast to byte wraps
             // past 255.
-            byte beds = (byte)plan.Rooms.Count(r => r.RoomFunction == "Bed");
-            Beds = beds;
-            byte baths = (byte)plan.Rooms.Count(r => r.RoomFunction == "Bath");
-            Baths = baths;
+            Beds = (byte)plan.Rooms.Count(r => r.RoomFunction == "Bed");
+            Baths = (byte)plan.Rooms.Count(r => r.RoomFunction == "Bath");
 
             // The country enum is stored as a byte, so enum values above 255 would wrap.
-            byte country = (byte)(int)plan.Meta.Country;
-            Country = country;
+            Country = (byte)plan.Meta.Country;
 
-            PFPolygon boundary = plan.Boundary;
-            PFPoly[] facades = plan.Facades;
-            FacadePatterns = GetFacadePatterns(boundary, facades);
+            FacadePatterns = GetFacadePatterns(plan.Boundary, plan.Facades);
             External = plan.Meta.External;
         }
 
@@ -102,9 +97,7 @@ namespace Dorvomex.PlanLibrary
 
             Country = (byte)country;
 
-            PFPolygon diffBoundary = boundary;
-            PFPoly[] diffFacades = facades;
-            FacadePatterns = GetFacadePatterns(diffBoundary, diffFacades);
+            FacadePatterns = GetFacadePatterns(boundary, facades);
         }
 
         private void UpdateAreaAndDims(PFPolygon p)
@@ -117,18 +110,15 @@ namespace Dorvomex.PlanLibrary
         {
             // Area is rounded then snapped to the nearest multiple of the area step, so plans
             // close in area share a key.
-            uint area = (uint)Common.NearestValue((long)Math.Round(p.Area()), Indexer.snappingDistanceArea);
-            Area = area;
+            Area = Common.NearestValue((long)Math.Round(p.Area()), Indexer.snappingDistanceArea);
         }
 
         private void UpdateDims(PFPolygon p)
         {
             PFBoundingBox boundingBox = p.MakeBoundingBox();
             // Bounding box width and height are snapped the same way, with the dimension step.
-            uint xDim = (uint)Common.NearestValue(boundingBox.DiffX(), Indexer.snappingDistanceDim);
-            XDim = xDim;
-            uint yDim = (uint)Common.NearestValue(boundingBox.DiffY(), Indexer.snappingDistanceDim);
-            YDim = yDim;
+            XDim = Common.NearestValue(boundingBox.DiffX(), Indexer.snappingDistanceDim);
+            YDim = Common.NearestValue(boundingBox.DiffY(), Indexer.snappingDistanceDim);
         }
 
         /// <summary>

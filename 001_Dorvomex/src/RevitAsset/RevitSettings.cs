@@ -12,13 +12,13 @@ namespace Dorvomex.RevitAsset
     /// </summary>
     public class RevitRoom
     {
-        public Geometry.Float.Polygon2DWithHoles Shape { get; set; }
+        public Polygon2DWithHoles Shape { get; set; }
         public string Name;
 
         // empty constructor for JSON.Net
         public RevitRoom() { }
 
-        public RevitRoom(Geometry.Float.Polygon2DWithHoles shape, string name)
+        public RevitRoom(Polygon2DWithHoles shape, string name)
         {
             Shape = shape;
             Name = name;
@@ -32,9 +32,9 @@ namespace Dorvomex.RevitAsset
     {
         public bool MirrorYZ { get; set; }
         public double Rotation { get; set; }
-        public Geometry.Float.Point2D Translation { get; set; }
+        public Point2D Translation { get; set; }
 
-        public Transform(bool mirrorYZ, double rotation, Geometry.Float.Point2D translation)
+        public Transform(bool mirrorYZ, double rotation, Point2D translation)
         {
             MirrorYZ = mirrorYZ;
             Rotation = rotation;
@@ -48,7 +48,7 @@ namespace Dorvomex.RevitAsset
         /// Records a turn by alpha about the point i: the rotation grows by alpha and Translation
         /// turns about i, so the record still places the asset where its geometry is.
         /// </summary>
-        internal void Transforms(Geometry.Float.Point2D i, double alpha)
+        internal void Transforms(Point2D i, double alpha)
         {
             Rotation += alpha;
             Translation.Rotate(i, alpha);
@@ -58,7 +58,7 @@ namespace Dorvomex.RevitAsset
         /// Moves Translation in place. Translation must be set first; it is null after the empty
         /// constructor unless JSON sets it.
         /// </summary>
-        internal void Transforms(Geometry.Float.Point2D i)
+        internal void Transforms(Point2D i)
         {
             Translation.Translate(i);
         }
@@ -78,7 +78,7 @@ namespace Dorvomex.RevitAsset.Filter
         /// By default the domain is 0 to max. Passes only checks filters whose Min is not almost
         /// zero, so this default turns the filter off.
         /// </summary>
-        public Geometry.Float.Domain1D AreaDomain { get; set; } = new Geometry.Float.Domain1D(0, double.MaxValue);
+        public Domain1D AreaDomain { get; set; } = new Domain1D(0, double.MaxValue);
     }
 
     /// <summary>
@@ -105,9 +105,9 @@ namespace Dorvomex.RevitAsset.Filter
     /// </summary>
     public class WidthFilter
     {
-        public Geometry.Float.Domain1D Domain { get; set; }
+        public Domain1D Domain { get; set; }
 
-        public WidthFilter(Geometry.Float.Domain1D domain)
+        public WidthFilter(Domain1D domain)
         {
             Domain = domain;
         }
@@ -176,7 +176,7 @@ namespace Dorvomex.RevitAsset.Filter
                     // Generate the two other filters
                     AreaFilter areaFilter = new();
                     // A width domain starting at 0 means this filter is off until Min is raised.
-                    WidthFilter widthFilter = new(new Geometry.Float.Domain1D(0, double.MaxValue));
+                    WidthFilter widthFilter = new(new Domain1D(0, double.MaxValue));
 
 
                     // Generate the RoomFilter
