@@ -50,7 +50,7 @@ namespace Dorvomex.Settings
         /// Wall widths and height are in millimetres: 100 interior, 200 exterior and 3000 high, the
         /// same values as the Drawing defaults for the widths.
         /// </summary>
-        int _selectedWallWidthInterior = 100, _selectedWallWidthExterior = 200, _selectedWallHeight = 3000;
+        int _selectedWallWidthInterior = Drawing.defaultWallWidthInterior, _selectedWallWidthExterior = Drawing.defaultWallWidthExterior, _selectedWallHeight = 3000;
 
         int _closetStyle, _wcInBathRoom, _maximizeDoubleBeds;
 
@@ -64,9 +64,9 @@ namespace Dorvomex.Settings
         /// A fitted home may be scaled between 0.98 and 1.05 of its size, so a 10000 mm side may
         /// end up between 9800 and 10500 mm.
         /// </summary>
-        double _minScalingTooSmall = 0.98, _maxScalingTooBig = 1.05;
+        double _minScalingTooSmall = HP.minimalScalingFit, _maxScalingTooBig = HP.maximalScalingFit;
 
-        int _amountPlansTooSmall = 10;
+        int _amountPlansTooSmall = HP.AmountPlansFit;
 
         private bool _filterOnPrivateLibrary;
 
@@ -768,7 +768,7 @@ namespace Dorvomex.Settings
         /// Starts equal to the field default so the first change event of MinimalScalingFit reports
         /// 0.98.
         /// </summary>
-        public double OldMinimalScalingFit { get; set; } = 0.98;
+        public double OldMinimalScalingFit { get; set; } = HP.minimalScalingFit;
 
         /// <summary>
         /// The minimum scaling of home after the fit.
@@ -786,7 +786,7 @@ namespace Dorvomex.Settings
             }
         }
 
-        public double OldMaximalScalingFit { get; set; } = 1.05;
+        public double OldMaximalScalingFit { get; set; } = HP.maximalScalingFit;
 
         /// <summary>
         /// The maximum scaling of home after the fit.
@@ -804,7 +804,7 @@ namespace Dorvomex.Settings
             }
         }
 
-        public int OldAmountPlansFit { get; set; } = 10;
+        public int OldAmountPlansFit { get; set; } = HP.AmountPlansFit;
 
         /// <summary>
         /// The amount of plans that are fitted per category (i.e 1 bed plan, 2 bed plan 3 bath plan).

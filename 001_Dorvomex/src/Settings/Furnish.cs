@@ -63,7 +63,7 @@ namespace Dorvomex.Settings
         /// <summary>
         /// 1200 mm clearance plus the 10 mm cutter offset.
         /// </summary>
-        public const int depthDoorCutterKitchen = 1200 + 10;
+        public const int depthDoorCutterKitchen = 1200 + offsetDoorCutterKitchen;
         public const int doorOnLineCutterKitchenAdditionOneSide = 300;
 
         public const int depthSeatingXS = 1500;

@@ -16,8 +16,7 @@ namespace Dorvomex.Settings
         public const int widthKitchenThicc = 900;
 
         /// <summary>
-        /// Furniture codes step by ten. Each private index matches a key in furnitureByIndex, so a
-        /// code changed here must also change there.
+        /// Furniture codes step by ten. Each index is a key in furnitureByIndex.
         /// </summary>
         private const int indexChair = 0;
         private const int indexSofaSmall = 10;
@@ -34,15 +33,11 @@ namespace Dorvomex.Settings
         private const int indexKitchenSink = 120;
         private const int indexKitchenStove = 130;
         private const int indexKitchenFridge = 140;
-        /// <summary>
-        /// heightShower and heightBath hold the codes for Shower and Bath (150 and 190 in
-        /// furnitureByIndex), not sizes, even though their names say height.
-        /// </summary>
-        public const int heightShower = 150;
+        public const int indexShower = 150;
         private const int indexSink = 160;
         private const int indexDoubleSink = 170;
         private const int indexToilet = 180;
-        public const int heightBath = 190;
+        public const int indexBath = 190;
         private const int indexDoor = 200;
         private const int indexDoorEntrance = 210;
         private const int indexDiningThree = 220;
@@ -78,67 +73,67 @@ namespace Dorvomex.Settings
         public static int doorWidth = 900;
         public static int entranceDoorWidth = 1000;
         /// <summary>
-        /// Depth of each furniture type that is laid along a line. The values repeat widthCloset,
+        /// Depth of each furniture type that is laid along a line. The values are widthCloset,
         /// widthKitchen and widthKitchenThicc, and its keys are the same as
         /// lineBasedFurnitureTypes.
         /// </summary>
         public static Dictionary<Dorvomex.Furnishing.FurnitureType, int> lineBasedFurnitureDepth = new Dictionary<Dorvomex.Furnishing.FurnitureType, int>{
-            { Dorvomex.Furnishing.FurnitureType.Closet, 600 },
-            { Dorvomex.Furnishing.FurnitureType.Kitchen, 600 },
-            { Dorvomex.Furnishing.FurnitureType.KitchenThicc, 900 }};
+            { Dorvomex.Furnishing.FurnitureType.Closet, widthCloset },
+            { Dorvomex.Furnishing.FurnitureType.Kitchen, widthKitchen },
+            { Dorvomex.Furnishing.FurnitureType.KitchenThicc, widthKitchenThicc }};
 
         /// <summary>
         /// Maps a furniture code to its type. Keys are multiples of ten from 0 to 460 with no gaps,
         /// and no two keys map to the same type.
         /// </summary>
         public static Dictionary<int, Dorvomex.Furnishing.FurnitureType> furnitureByIndex = new Dictionary<int, Dorvomex.Furnishing.FurnitureType>{
-            { 0, Furnishing.FurnitureType.Chair },
-            { 10, Furnishing.FurnitureType.SofaSmall},
-            { 20, Furnishing.FurnitureType.SofaLarge},
-            { 30, Furnishing.FurnitureType.CoffeeSmall},
-            { 40, Furnishing.FurnitureType.CoffeeLarge},
-            { 50, Furnishing.FurnitureType.TV},
-            { 60, Furnishing.FurnitureType.DiningTwo},
-            { 70, Furnishing.FurnitureType.DiningFour},
-            { 80, Furnishing.FurnitureType.DiningSix},
-            { 90, Furnishing.FurnitureType.Study},
-            { 100, Furnishing.FurnitureType.Bed},
-            { 110, Furnishing.FurnitureType.BedSingle},
-            { 120, Furnishing.FurnitureType.KitchenSink},
-            { 130, Furnishing.FurnitureType.KitchenStove},
-            { 140, Furnishing.FurnitureType.KitchenFridge},
-            { 150, Furnishing.FurnitureType.Shower},
-            { 160, Furnishing.FurnitureType.Sink},
-            { 170, Furnishing.FurnitureType.DoubleSink},
-            { 180, Furnishing.FurnitureType.Toilet},
-            { 190, Furnishing.FurnitureType.Bath},
-            { 200, Furnishing.FurnitureType.Door},
-            { 210, Furnishing.FurnitureType.DoorEntrance},
-            { 220, Furnishing.FurnitureType.DiningThree},
-            { 230, Furnishing.FurnitureType.SofaCorner},
-            { 240, Furnishing.FurnitureType.SofaBed},
-            { 250, Furnishing.FurnitureType.SquareCoffeeTable},
-            { 260, Furnishing.FurnitureType.DiningRound},
-            { 270, Furnishing.FurnitureType.BedWithoutSides},
-            { 280, Furnishing.FurnitureType.SinkToilet},
-            { 290, Dorvomex.Furnishing.FurnitureType.SeatingXS },
-            { 300, Dorvomex.Furnishing.FurnitureType.SeatingS },
-            { 310, Dorvomex.Furnishing.FurnitureType.SeatingSWide },
-            { 320, Dorvomex.Furnishing.FurnitureType.SeatingM },
-            { 330, Dorvomex.Furnishing.FurnitureType.SeatingMDeep },
-            { 340, Dorvomex.Furnishing.FurnitureType.SeatingMDeepest },
-            { 350, Dorvomex.Furnishing.FurnitureType.SeatingL },         
-            { 360, Dorvomex.Furnishing.FurnitureType.SeatingLWithoutTV },
-            { 370, Dorvomex.Furnishing.FurnitureType.MiniDoor },
-            { 380, Dorvomex.Furnishing.FurnitureType.SlidingDoor },
-            { 390, Furnishing.FurnitureType.DoubleDoor},
-            { 400, Furnishing.FurnitureType.SmallDoor},
-            { 410, Furnishing.FurnitureType.DiningEight},
-            { 420, Furnishing.FurnitureType.Laundry},
-            { 430, Furnishing.FurnitureType.Piano},
-            { 440, Dorvomex.Furnishing.FurnitureType.SeatingXSWide },
-            { 450, Furnishing.FurnitureType.SeatingXL},
-            { 460, Furnishing.FurnitureType.DiningSixB},
+            { indexChair, Furnishing.FurnitureType.Chair },
+            { indexSofaSmall, Furnishing.FurnitureType.SofaSmall},
+            { indexSofaLarge, Furnishing.FurnitureType.SofaLarge},
+            { indexCoffeeSmall, Furnishing.FurnitureType.CoffeeSmall},
+            { indexCoffeeLarge, Furnishing.FurnitureType.CoffeeLarge},
+            { indexTV, Furnishing.FurnitureType.TV},
+            { indexDiningTwo, Furnishing.FurnitureType.DiningTwo},
+            { indexDiningFour, Furnishing.FurnitureType.DiningFour},
+            { indexDiningSix, Furnishing.FurnitureType.DiningSix},
+            { indexStudy, Furnishing.FurnitureType.Study},
+            { indexBed, Furnishing.FurnitureType.Bed},
+            { indexBedSingle, Furnishing.FurnitureType.BedSingle},
+            { indexKitchenSink, Furnishing.FurnitureType.KitchenSink},
+            { indexKitchenStove, Furnishing.FurnitureType.KitchenStove},
+            { indexKitchenFridge, Furnishing.FurnitureType.KitchenFridge},
+            { indexShower, Furnishing.FurnitureType.Shower},
+            { indexSink, Furnishing.FurnitureType.Sink},
+            { indexDoubleSink, Furnishing.FurnitureType.DoubleSink},
+            { indexToilet, Furnishing.FurnitureType.Toilet},
+            { indexBath, Furnishing.FurnitureType.Bath},
+            { indexDoor, Furnishing.FurnitureType.Door},
+            { indexDoorEntrance, Furnishing.FurnitureType.DoorEntrance},
+            { indexDiningThree, Furnishing.FurnitureType.DiningThree},
+            { indexSofaCorner, Furnishing.FurnitureType.SofaCorner},
+            { indexSofaBed, Furnishing.FurnitureType.SofaBed},
+            { indexSquareCoffeeTable, Furnishing.FurnitureType.SquareCoffeeTable},
+            { indexDiningRound, Furnishing.FurnitureType.DiningRound},
+            { indexBedWithoutSides, Furnishing.FurnitureType.BedWithoutSides},
+            { indexSinkToilet, Furnishing.FurnitureType.SinkToilet},
+            { indexSeatingXS, Dorvomex.Furnishing.FurnitureType.SeatingXS },
+            { indexSeatingS, Dorvomex.Furnishing.FurnitureType.SeatingS },
+            { indexSeatingSWide, Dorvomex.Furnishing.FurnitureType.SeatingSWide },
+            { indexSeatingM, Dorvomex.Furnishing.FurnitureType.SeatingM },
+            { indexSeatingMDeep, Dorvomex.Furnishing.FurnitureType.SeatingMDeep },
+            { indexSeatingMDeepest, Dorvomex.Furnishing.FurnitureType.SeatingMDeepest },
+            { indexSeatingL, Dorvomex.Furnishing.FurnitureType.SeatingL },         
+            { indexSeatingLWithoutTV, Dorvomex.Furnishing.FurnitureType.SeatingLWithoutTV },
+            { indexMiniDoor, Dorvomex.Furnishing.FurnitureType.MiniDoor },
+            { indexSlidingDoor, Dorvomex.Furnishing.FurnitureType.SlidingDoor },
+            { indexDoubleDoor, Furnishing.FurnitureType.DoubleDoor},
+            { indexSmallDoor, Furnishing.FurnitureType.SmallDoor},
+            { indexDiningEight, Furnishing.FurnitureType.DiningEight},
+            { indexLaundry, Furnishing.FurnitureType.Laundry},
+            { indexPiano, Furnishing.FurnitureType.Piano},
+            { indexSeatingXSWide, Dorvomex.Furnishing.FurnitureType.SeatingXSWide },
+            { indexSeatingXL, Furnishing.FurnitureType.SeatingXL},
+            { indexDiningSixB, Furnishing.FurnitureType.DiningSixB},
         };
         /// <summary>
         /// Seating sizes ordered from smallest to largest. The Wide, Deep, L-without-TV and XL
