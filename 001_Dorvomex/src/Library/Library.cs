@@ -45,19 +45,19 @@ namespace Dorvomex.Library
     {
       // The orthogonal integer step is converted once and reused for every element, so all parts
       // turn by the same angle.
-      var r = Geo.OrthogonalIntRotationToRotation(rotation);
-      Entrance.Rotate(rotationAnchor, r);
-      Boundary.Rotate(rotationAnchor, r);
+      var angle = Geo.OrthogonalIntRotationToRotation(rotation);
+      Entrance.Rotate(rotationAnchor, angle);
+      Boundary.Rotate(rotationAnchor, angle);
       foreach (var f in Facades)
-        f.Rotate(rotationAnchor, r);
-      foreach (var r1 in Rooms)
-        r1.Rotate(rotationAnchor, r);
+        f.Rotate(rotationAnchor, angle);
+      foreach (var room in Rooms)
+        room.Rotate(rotationAnchor, angle);
       foreach (var i in InternalWalls)
-        i.Rotate(rotationAnchor, r);
+        i.Rotate(rotationAnchor, angle);
       foreach (var i in VirtualEntrances)
-        i.Rotate(rotationAnchor, r);
+        i.Rotate(rotationAnchor, angle);
       foreach (var d in Doors)
-        d.Rotate(rotationAnchor, r);
+        d.Rotate(rotationAnchor, angle);
     }
 
     public void Translate(IntPoint vector)
@@ -67,8 +67,8 @@ namespace Dorvomex.Library
       Boundary.Translate(vector);
       foreach (var f in Facades)
         f.Translate(vector);
-      foreach (var r1 in Rooms)
-        r1.Translate(vector);
+      foreach (var room in Rooms)
+        room.Translate(vector);
       foreach (var i in InternalWalls)
         i.Translate(vector);
       foreach (var i in VirtualEntrances)
@@ -90,8 +90,8 @@ namespace Dorvomex.Library
         // direction sense.
         i.Reverse();
       }
-      foreach (var r1 in Rooms)
-        r1.MirrorYZ();
+      foreach (var room in Rooms)
+        room.MirrorYZ();
       foreach (var i in InternalWalls)
         i.MirrorYZ();
       foreach (var d in Doors)
@@ -107,8 +107,8 @@ namespace Dorvomex.Library
       Boundary.Scale(anchor, scaler.Item1, scaler.Item2, snappingDistance);
       foreach (var f in Facades)
         f.Scale(anchor, scaler.Item1, scaler.Item2, snappingDistance);
-      foreach (var r1 in Rooms)
-        r1.Scale(anchor, scaler, snappingDistance);
+      foreach (var room in Rooms)
+        room.Scale(anchor, scaler, snappingDistance);
       foreach (var i in InternalWalls)
         i.Scale(anchor, scaler.Item1, scaler.Item2, snappingDistance);
       foreach (var i in VirtualEntrances)
@@ -142,18 +142,18 @@ namespace Dorvomex.Library
       lines.AddRange(InternalWalls.SelectMany(i => i.ExplodeToLines()).Where(i => rooms.Any(r => r.Boundary.FullyContains(i.Centroid()))));
       // Each living room's boundary is split by the lines and its pieces are sorted by area
       // ascending, so the largest piece comes last.
-      var circulationAsPolys = rooms.Select(r => r.Boundary.Split(lines).OrderBy(x => x.Area()));
+      var livingRoomPieces = rooms.Select(r => r.Boundary.Split(lines).OrderBy(x => x.Area()));
       // The largest piece of each living room stays the living space; a room that splits into
       // nothing would make Last throw.
-      var circulationPolys = circulationAsPolys.Select(x => x.Last());
+      var livingPolys = livingRoomPieces.Select(x => x.Last());
       // All smaller pieces become circulation. Example: pieces of areas 4, 6 and 20 give one
       // living room of 20 and circulation of 4 and 6.
-      var circulation = circulationAsPolys.SelectMany(x => x.TakeAllButLast());
+      var circulation = livingRoomPieces.SelectMany(x => x.TakeAllButLast());
       var all = new List<RoomBase>();
       // Non-living rooms keep their original Room objects, furniture included; the split living
       // pieces become plain RoomBase without furniture.
       all.AddRange(Rooms.Where(r => r.RoomFunction != "Living"));
-      all.AddRange(circulationPolys.Select(i => new RoomBase(i, "Living")));
+      all.AddRange(livingPolys.Select(i => new RoomBase(i, "Living")));
       all.AddRange(circulation.Select(i => new RoomBase(i, "Circulation")));
       return all;
     }

@@ -60,8 +60,8 @@ namespace Dorvomex.PlanLibrary
                 {
                     // Eight orientation slots per plan; with ushort ids this product wraps once
                     // plans reach 8192.
-                    ushort db = (ushort)(id * 8 + i);
-                    Indexer.FacadeOrientationTypes[indexerInfo.FacadePatterns[i]].SafeAdd(db);
+                    ushort orientationId = (ushort)(id * 8 + i);
+                    Indexer.FacadeOrientationTypes[indexerInfo.FacadePatterns[i]].SafeAdd(orientationId);
                 }
             }
 

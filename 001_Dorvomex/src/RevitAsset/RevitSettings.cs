@@ -45,22 +45,22 @@ namespace Dorvomex.RevitAsset
         public Transform() { }
 
         /// <summary>
-        /// Records a turn by alpha about the point i: the rotation grows by alpha and Translation
-        /// turns about i, so the record still places the asset where its geometry is.
+        /// Records a turn by alpha about the anchor: the rotation grows by alpha and Translation
+        /// turns about the anchor, so the record still places the asset where its geometry is.
         /// </summary>
-        internal void Transforms(Point2D i, double alpha)
+        internal void Transforms(Point2D anchor, double alpha)
         {
             Rotation += alpha;
-            Translation.Rotate(i, alpha);
+            Translation.Rotate(anchor, alpha);
         }
 
         /// <summary>
         /// Moves Translation in place. Translation must be set first; it is null after the empty
         /// constructor unless JSON sets it.
         /// </summary>
-        internal void Transforms(Point2D i)
+        internal void Transforms(Point2D vector)
         {
-            Translation.Translate(i);
+            Translation.Translate(vector);
         }
     }
 }

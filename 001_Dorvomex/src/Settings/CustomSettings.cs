@@ -450,13 +450,13 @@ namespace Dorvomex.Settings
             {
                 // Clamped to 10 to 500 millimetres; an out-of-range value is stored at the nearest
                 // bound instead of failing.
-                int value2 = CapValue(value, 10, 500);
+                int cappedWidth = CapValue(value, 10, 500);
                 // Events are raised only when the capped value really differs, unlike most other
                 // setters here.
-                if (_selectedWallWidthInterior != value2)
+                if (_selectedWallWidthInterior != cappedWidth)
                 {
                     OnPropertyChanged(nameof(SelectedWallWidthInterior));
-                    _selectedWallWidthInterior = value2;
+                    _selectedWallWidthInterior = cappedWidth;
                     OnPropertyChanged(nameof(SelectedWallWidthInterior));
                 }
             }
@@ -482,11 +482,11 @@ namespace Dorvomex.Settings
             }
             set
             {
-                int value2 = CapValue(value, 10, 500);
-                if (_selectedWallWidthExterior != value2)
+                int cappedWidth = CapValue(value, 10, 500);
+                if (_selectedWallWidthExterior != cappedWidth)
                 {
                     OnPropertyChanged(nameof(SelectedWallWidthExterior));
-                    _selectedWallWidthExterior = value2;
+                    _selectedWallWidthExterior = cappedWidth;
                     OnPropertyChanged(nameof(SelectedWallWidthExterior));
                 }
             }
@@ -514,11 +514,11 @@ namespace Dorvomex.Settings
             set
             {
                 // Height is clamped to 100 to 6000 millimetres.
-                int value2 = CapValue(value, 100, 6000);
-                if (_selectedWallHeight != value2)
+                int cappedHeight = CapValue(value, 100, 6000);
+                if (_selectedWallHeight != cappedHeight)
                 {
                     OnPropertyChanged(nameof(SelectedWallHeight));
-                    _selectedWallHeight = value2;
+                    _selectedWallHeight = cappedHeight;
                     OnPropertyChanged(nameof(SelectedWallHeight));
                 }
             }

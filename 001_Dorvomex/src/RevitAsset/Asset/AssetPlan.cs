@@ -26,19 +26,19 @@ namespace Dorvomex.RevitAsset.Asset
         /// Turns the geometry about the given point by the angle, and records the same rotation in
         /// the reference's transform.
         /// </summary>
-        internal void Transform(Point2D vector, double angle)
+        internal void Transform(Point2D anchor, double angle)
         {
-            Asset.Rotate(vector, angle);
-            AssetReference.Transform.Transforms(vector, angle);
+            Asset.Rotate(anchor, angle);
+            AssetReference.Transform.Transforms(anchor, angle);
         }
 
         /// <summary>
         /// Moves the geometry and adds the same offset to the recorded transform.
         /// </summary>
-        public void Translate(Point2D point2D)
+        public void Translate(Point2D vector)
         {
-            Asset.Translate(point2D);
-            AssetReference.Transform.Transforms(point2D);
+            Asset.Translate(vector);
+            AssetReference.Transform.Transforms(vector);
         }
     }
     
