@@ -154,8 +154,7 @@ namespace Dorvomex.PlanLibrary
                         }
                         deepCopyFacades[j].Rotate(Geo.origin, Geo.OrthogonalIntRotationToRotation(i));
                     }
-                    var fo = new FacadeOrientation(deepCopyBoundary, deepCopyFacades);
-                    patterns[i * 2 + axisSwitch] = fo.FacadePattern;
+                    patterns[i * 2 + axisSwitch] = new FacadeOrientation(deepCopyBoundary, deepCopyFacades).FacadePattern;
                 }
 
             }
