@@ -50,7 +50,7 @@ namespace Dorvomex.Settings
         /// Wall widths and height are in millimetres: 100 interior, 200 exterior and 3000 high, the
         /// same values as the Drawing defaults for the widths.
         /// </summary>
-        int _selectedWallWidthInterior = 100, _selectedWallWidthExterior = 200, _selectedWallHeight = 3000;
+        int _selectedWallWidthInterior = Drawing.defaultWallWidthInterior, _selectedWallWidthExterior = Drawing.defaultWallWidthExterior, _selectedWallHeight = 3000;
 
         int _closetStyle, _wcInBathRoom, _maximizeDoubleBeds;
 
@@ -64,9 +64,9 @@ namespace Dorvomex.Settings
         /// A fitted home may be scaled between 0.98 and 1.05 of its size, so a 10000 mm side may
         /// end up between 9800 and 10500 mm.
         /// </summary>
-        double _minScalingTooSmall = 0.98, _maxScalingTooBig = 1.05;
+        double _minScalingTooSmall = HP.minimalScalingFit, _maxScalingTooBig = HP.maximalScalingFit;
 
-        int _amountPlansTooSmall = 10;
+        int _amountPlansTooSmall = HP.AmountPlansFit;
 
         private bool _filterOnPrivateLibrary;
 
@@ -450,13 +450,13 @@ namespace Dorvomex.Settings
             {
                 // Clamped to 10 to 500 millimetres; an out-of-range value is stored at the nearest
                 // bound instead of failing.
-                int value2 = CapValue(value, 10, 500);
+                int cappedWidth = CapValue(value, 10, 500);
                 // Events are raised only when the capped value really differs, unlike most other
                 // setters here.
-                if (_selectedWallWidthInterior != value2)
+                if (_selectedWallWidthInterior != cappedWidth)
                 {
                     OnPropertyChanged(nameof(SelectedWallWidthInterior));
-                    _selectedWallWidthInterior = value2;
+                    _selectedWallWidthInterior = cappedWidth;
                     OnPropertyChanged(nameof(SelectedWallWidthInterior));
                 }
             }
@@ -482,11 +482,11 @@ namespace Dorvomex.Settings
             }
             set
             {
-                int value2 = CapValue(value, 10, 500);
-                if (_selectedWallWidthExterior != value2)
+                int cappedWidth = CapValue(value, 10, 500);
+                if (_selectedWallWidthExterior != cappedWidth)
                 {
                     OnPropertyChanged(nameof(SelectedWallWidthExterior));
-                    _selectedWallWidthExterior = value2;
+                    _selectedWallWidthExterior = cappedWidth;
                     OnPropertyChanged(nameof(SelectedWallWidthExterior));
                 }
             }
@@ -514,11 +514,11 @@ namespace Dorvomex.Settings
             set
             {
                 // Height is clamped to 100 to 6000 millimetres.
-                int value2 = CapValue(value, 100, 6000);
-                if (_selectedWallHeight != value2)
+                int cappedHeight = CapValue(value, 100, 6000);
+                if (_selectedWallHeight != cappedHeight)
                 {
                     OnPropertyChanged(nameof(SelectedWallHeight));
-                    _selectedWallHeight = value2;
+                    _selectedWallHeight = cappedHeight;
                     OnPropertyChanged(nameof(SelectedWallHeight));
                 }
             }
@@ -768,7 +768,7 @@ namespace Dorvomex.Settings
         /// Starts equal to the field default so the first change event of MinimalScalingFit reports
         /// 0.98.
         /// </summary>
-        public double OldMinimalScalingFit { get; set; } = 0.98;
+        public double OldMinimalScalingFit { get; set; } = HP.minimalScalingFit;
 
         /// <summary>
         /// The minimum scaling of home after the fit.
@@ -786,7 +786,7 @@ namespace Dorvomex.Settings
             }
         }
 
-        public double OldMaximalScalingFit { get; set; } = 1.05;
+        public double OldMaximalScalingFit { get; set; } = HP.maximalScalingFit;
 
         /// <summary>
         /// The maximum scaling of home after the fit.
@@ -804,7 +804,7 @@ namespace Dorvomex.Settings
             }
         }
 
-        public int OldAmountPlansFit { get; set; } = 10;
+        public int OldAmountPlansFit { get; set; } = HP.AmountPlansFit;
 
         /// <summary>
         /// The amount of plans that are fitted per category (i.e 1 bed plan, 2 bed plan 3 bath plan).
