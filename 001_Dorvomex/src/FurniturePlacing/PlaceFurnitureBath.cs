@@ -23,9 +23,7 @@ namespace Dorvomex.FurniturePlacing
             IO.DeserializedObjectFromFilePath<NeuralNetwork>(HP.modelDirectory + "bath_set_classifier.json", true);
 
         /// <summary>
-        /// This constant is never read; the 300 spacing used for sampling is written directly at
-        /// the call to Common.Steps.
-        /// </summary>
+        /// Spacing of the positions tried along a wall line for components that can rotate.
         private const int step = 300;
 
         /// <summary>
@@ -38,12 +36,10 @@ namespace Dorvomex.FurniturePlacing
             // Without an entrance no layout is suggested and the list is empty.
             if (room.Entrance == null)
                 return new List<FurnitureSet>();
-            var result = Compute_(plan, room, roomIndex).ToList();
-
-            return result;
+            return EnumerateSets(plan, room, roomIndex).ToList();
         }
 
-        private static IEnumerable<FurnitureSet> Compute_(Plan plan, Room room, int roomIndex)
+        private static IEnumerable<FurnitureSet> EnumerateSets(Plan plan, Room room, int roomIndex)
         {
             var steps = new[] { -100, 100 };
             const int candidateCount = 6;
@@ -52,7 +48,7 @@ namespace Dorvomex.FurniturePlacing
             var featureSet = CreateFeatureSet(plan, room);
             foreach (var currentSet in featureSet)
             {
-                var previousPoints = new List<Tuple<int, ClipperLib.IntPoint>>();
+                var previousPoints = new List<Tuple<int, IntPoint>>();
                 for (var i = 0; i < currentSet.Count; i++)
                 {
                     var componentIndex = currentSet[i];
@@ -62,7 +58,7 @@ namespace Dorvomex.FurniturePlacing
                     var componentLength = (int) FurnitureLibrary.GetFurnitureWidth(FurnitureGroups.bathroomComponentOrder[componentIndex]);
                     var neuralNetInput = CreateNeuralNetInput(currentSet, i);
 
-                    var candidatePoints = new List<Tuple<ClipperLib.IntPoint, double, int, int>>();
+                    var candidatePoints = new List<Tuple<IntPoint, double, int, int>>();
                     for (var candidateIndex = 0; candidateIndex < candidates.Count; candidateIndex++)
                     {
                         var candidate = candidates[candidateIndex];
@@ -72,14 +68,14 @@ namespace Dorvomex.FurniturePlacing
                         // Rotatable components are tried every 300 along the line starting at 100.
                         // The others are tried only at 100 from each end.
                         var iterateOver = possibleRotation
-                            ? Common.Steps(100, (int) candidate.Length(), 300)
+                            ? Common.Steps(100, (int) candidate.Length(), step)
                             : new[] { 100, (int) Math.Round(candidate.Length()) - 100 };
                         foreach (var offset in iterateOver)
                         {
-                            var candidatePoint = candidate.PointOnAbsoluteLength((double) offset);
-                            var result = ComputeNeuralNetValue(plan, room, roomIndex, candidatePoint, previousPoints,
+                            var candidatePoint = candidate.PointOnAbsoluteLength(offset);
+                            var score = ComputeNeuralNetValue(plan, room, roomIndex, candidatePoint, previousPoints,
                                 doorPoints, candidateCount, currentSet, i, neuralNetInput);
-                            candidatePoints.Add(Tuple.Create(candidatePoint, result, candidateIndex, offset));
+                            candidatePoints.Add(Tuple.Create(candidatePoint, score, candidateIndex, offset));
                         }
                     }
 
@@ -90,19 +86,19 @@ namespace Dorvomex.FurniturePlacing
                         // Only the three best positions are refined, each by shifting 100 along
                         // its wall line in both directions. The shifted points keep the original
                         // offset in Item4.
-                        var truckatedCandidates = candidatePoints.OrderByDescending(item => item.Item2).Take(3).ToList();
-                        foreach (var item in truckatedCandidates)
+                        var truncatedCandidates = candidatePoints.OrderByDescending(item => item.Item2).Take(3).ToList();
+                        foreach (var item in truncatedCandidates)
                         {
-                            foreach (var rotation in steps)
+                            foreach (var shift in steps)
                             {
                                 var newCandidatePoint = candidates[item.Item3]
-                                    .PointOnAbsoluteLength((double) (item.Item4 + rotation));
-                                var result2 = ComputeNeuralNetValue(plan, room, roomIndex, newCandidatePoint, previousPoints,
+                                    .PointOnAbsoluteLength(item.Item4 + shift);
+                                var shiftedScore = ComputeNeuralNetValue(plan, room, roomIndex, newCandidatePoint, previousPoints,
                                     doorPoints, candidateCount,
                                     currentSet, i, neuralNetInput);
                                 candidatePoints.Add(Tuple.Create(
                                     newCandidatePoint,
-                                    result2, item.Item3, item.Item4));
+                                    shiftedScore, item.Item3, item.Item4));
                             }
                         }
                     }
@@ -140,7 +136,7 @@ namespace Dorvomex.FurniturePlacing
             }
         }
 
-        private static FurnitureSet CreateFurnitureSet(Room room, List<Tuple<int, ClipperLib.IntPoint>> previouslyPlaced)
+        private static FurnitureSet CreateFurnitureSet(Room room, List<Tuple<int, IntPoint>> previouslyPlaced)
         {
             List<FurnitureCorner> corners = new List<FurnitureCorner>();
             List<FurniturePoint> points = new List<FurniturePoint>();
@@ -213,54 +209,54 @@ namespace Dorvomex.FurniturePlacing
                 var boundingBox2 = CreateBoundingBox(boundary, room, conversion.FurnitureType, point2);
                 boundingBoxes.Add(boundingBox2);
             }
-            var intersectsSelf = IntersectsSelf(boundingBoxes, room, boundary);
+            var intersectsWalls = IntersectsWalls(boundingBoxes, room, boundary);
             var entrance = room.Entrance.Point.ToIntPoint();
             // The door clearance box is 850 deep for inward-opening doors. Otherwise it is the
             // interior half wall width plus 500. Furniture boxes and the door box must not overlap
             // one another.
             var doorBox = new PFBoundingBox(CustomSettingsPresenter.CustomSettings.InwardFacingDoor(room.RoomFunction)
-                ? room.Boundary.PerpRectangleFromCenterline(entrance, 0, 850, Settings.Furniture.doorWidths[FurnitureType.Door] / 2)
+                ? room.Boundary.PerpRectangleFromCenterline(entrance, 0, 850, Furniture.doorWidths[FurnitureType.Door] / 2)
                 : room.Boundary.PerpRectangleFromCenterline(entrance, 0,
                     CustomSettingsPresenter.CustomSettings.HalfWallWidthInterior() + 500,
-                    Settings.Furniture.doorWidths[FurnitureType.Door] / 2));
+                    Furniture.doorWidths[FurnitureType.Door] / 2));
             boundingBoxes.Add(doorBox);
-            var intersectsWalls = Geo.BBIntersection(boundingBoxes);
+            var boxesOverlap = Geo.BBIntersection(boundingBoxes);
             // Every point-placed component has to lie on the room boundary.
-            var doorPerpPoints = furnitureSet.Points.All(i => room.Boundary.Touches(i.Point.ToIntPoint()));
+            var pointsOnBoundary = furnitureSet.Points.All(i => room.Boundary.Touches(i.Point.ToIntPoint()));
 
-            return !intersectsSelf && !intersectsWalls && doorPerpPoints;
+            return !intersectsWalls && !boxesOverlap && pointsOnBoundary;
         }
 
         private static PFBoundingBox CreateBoundingBox(PFPolygon boundary, Room room, FurnitureType furnitureType, IntPoint point)
         {
-            var obj = FurnitureLibrary.GetFurniture(furnitureType, null);
-            var objhlf = (int) FurnitureLibrary.GetFurnitureWidth(furnitureType);
-            var objvlf = (int) FurnitureLibrary.GetFurnitureDepth(furnitureType);
+            var furniture = FurnitureLibrary.GetFurniture(furnitureType, null);
+            var width = (int) FurnitureLibrary.GetFurnitureWidth(furnitureType);
+            var depth = (int) FurnitureLibrary.GetFurnitureDepth(furnitureType);
             if (furnitureType == FurnitureType.Toilet)
             {
                 // The toilet footprint gets 130 of extra depth in front and 140 on each side at
                 // the wall, which keeps room to use it.
-                var i1 = new IntPoint(-objhlf / 2, objvlf + 130);
-                var i2 = new IntPoint(objhlf / 2, objvlf + 130);
-                var i3 = new IntPoint(-objhlf / 2 - 140, 0);
-                var i4 = new IntPoint(objhlf / 2 + 140, 0);
+                var i1 = new IntPoint(-width / 2, depth + 130);
+                var i2 = new IntPoint(width / 2, depth + 130);
+                var i3 = new IntPoint(-width / 2 - 140, 0);
+                var i4 = new IntPoint(width / 2 + 140, 0);
                 var hatch = new PFPolyline(new List<IntPoint> { i1, i2, i3, i4 });
-                obj.Polylines.Add(hatch);
+                furniture.Polylines.Add(hatch);
             }
             else if (furnitureType == FurnitureType.Sink || furnitureType == FurnitureType.DoubleSink)
             {
                 // Sinks get 250 of extra depth in front.
-                var i1 = new IntPoint(-objhlf / 2, objvlf + 250);
-                var i2 = new IntPoint(objhlf / 2, objvlf + 250);
+                var i1 = new IntPoint(-width / 2, depth + 250);
+                var i2 = new IntPoint(width / 2, depth + 250);
                 var hatch = new PFPolyline(new List<IntPoint> { i1, i2 });
-                obj.Polylines.Add(hatch);
+                furniture.Polylines.Add(hatch);
             }
-            obj.Translate(point);
+            furniture.Translate(point);
             var rotationRef = room.Boundary.FindPerpVector(point);
             var angle = Geo.Angle(point,
                 new IntPoint(point.X, point.Y + 10),
                 new IntPoint(point.X + rotationRef.X, point.Y + rotationRef.Y));
-            obj.Rotate(obj.BasePoint.ToIntPoint(), angle);
+            furniture.Rotate(furniture.BasePoint.ToIntPoint(), angle);
             // Points on the plan's outer boundary are pushed inward by half the exterior wall
             // width, all other points by half the interior width, so each box starts at the wall
             // face.
@@ -268,11 +264,11 @@ namespace Dorvomex.FurniturePlacing
                 CustomSettingsPresenter.CustomSettings.HalfWallWidthExterior() : 
                 CustomSettingsPresenter.CustomSettings.HalfWallWidthInterior();
             rotationRef = Geo.ScaleVectorToAbsoluteLength(rotationRef, translation);
-            obj.Translate(rotationRef);
-            return new PFBoundingBox(obj.Polylines);
+            furniture.Translate(rotationRef);
+            return new PFBoundingBox(furniture.Polylines);
         }
 
-        private static bool IntersectsSelf(List<PFBoundingBox> polygons, Room room, PFPolygon boundary)
+        private static bool IntersectsWalls(List<PFBoundingBox> polygons, Room room, PFPolygon boundary)
         {
             var innerBoundary = room.GetInternalSpacePolygon(boundary);
             foreach (var pf in polygons)
@@ -327,39 +323,38 @@ namespace Dorvomex.FurniturePlacing
         }
 
         private static double ComputeNeuralNetValue(Plan plan, Room room, int roomIndex,
-            ClipperLib.IntPoint candidatePoint, List<Tuple<int, ClipperLib.IntPoint>> previouslyPlacePoints,
+            IntPoint candidatePoint, List<Tuple<int, IntPoint>> previouslyPlacePoints,
             IEnumerable<DoorPlacing.PlacePoint.DoorPoint> doorPoints, int candidateCount, List<int> componentOrder,
-            int currentIndex, Matrix norm)
+            int currentIndex, Matrix meta)
         {
             var points = CreatePointsOfInterest(plan, room, roomIndex, candidatePoint, previouslyPlacePoints);
 
-            var maskOuputs = new CircularArray<double[]>();
+            var pointFeatures = new CircularArray<double[]>();
             for (var i = 0; i < points.Count; i++)
             {
                 var pointFeature = CreatePointFeatures(room, doorPoints,
                     previouslyPlacePoints, points, i, true);
-                maskOuputs.Add(pointFeature);
+                pointFeatures.Add(pointFeature);
             }
 
             // The candidate was added to the point list in CreatePointsOfInterest, so it is found
             // here as long as it touches a boundary line. The window is centred on it.
             var indexedPoint = points.IndexOf(candidatePoint);
-            var serie = FlattenFeatures(candidateCount, maskOuputs, indexedPoint);
-            var image = new Dictionary<string, Matrix>
+            var image = FlattenFeatures(candidateCount, pointFeatures, indexedPoint);
+            var inputs = new Dictionary<string, Matrix>
             {
-                {"image", serie},
-                {"meta", norm}
+                {"image", image},
+                {"meta", meta}
             };
             // The network returns one score per component type. Only the score for the component
             // being placed is used.
-            var p2 = NN.PassForward(image).First().Value.Values[componentOrder[currentIndex]];
-            return p2;
+            return NN.PassForward(inputs).First().Value.Values[componentOrder[currentIndex]];
         }
 
         public static List<IntPoint> CreatePointsOfInterest(Plan plan, Room room, int roomIndex,
-            IntPoint candidate, IEnumerable<Tuple<int, ClipperLib.IntPoint>> prevPoints)
+            IntPoint candidate, IEnumerable<Tuple<int, IntPoint>> prevPoints)
         {
-            var points = new List<ClipperLib.IntPoint>();
+            var points = new List<IntPoint>();
             var boundaryPoints = room.Boundary.Points;
             var pointsToTest =
                 plan.FindEntrancePointsOnRoom(roomIndex).Select(i => i.Point.ToIntPoint()).ToList();
@@ -387,16 +382,16 @@ namespace Dorvomex.FurniturePlacing
 
         public static double[] CreatePointFeatures(Room room,
             IEnumerable<DoorPlacing.PlacePoint.DoorPoint> doorPoints,
-            IEnumerable<Tuple<int, ClipperLib.IntPoint>> previouslyPlacePoints,
-            List<ClipperLib.IntPoint> points, int pointIndex, bool normalize)
+            IEnumerable<Tuple<int, IntPoint>> previouslyPlacePoints,
+            List<IntPoint> points, int pointIndex, bool normalize)
         {
             var point = points[pointIndex];
             var pointFeatures = new double[12];
-            var i = room.Boundary.IndexClosestPoint(point);
+            var closestIndex = room.Boundary.IndexClosestPoint(point);
             // The corner flag is only set when the point sits exactly on a boundary vertex.
             // Otherwise it stays 0.
-            if (room.Boundary.Points[i].Distance(point) < 0.00001)
-                pointFeatures[0] = room.Boundary.ConvexCorner(i) ? 1 : 0;
+            if (room.Boundary.Points[closestIndex].Distance(point) < 0.00001)
+                pointFeatures[0] = room.Boundary.ConvexCorner(closestIndex) ? 1 : 0;
             pointFeatures[1] = room.Facade.Any(a => a.Touches(point)) ? 1 : 0;
             pointFeatures[2] = room.BackWall.Any(a => a.Touches(point)) ? 1 : 0;
             pointFeatures[3] = room.NonRoomWall.Any(a => a.Touches(point)) ? 1 : 0;
@@ -425,12 +420,12 @@ namespace Dorvomex.FurniturePlacing
             return pointFeatures;
         }
 
-        private static Matrix FlattenFeatures(int candidateCount, CircularArray<double[]> maskOuputs, int indexedPoint)
+        private static Matrix FlattenFeatures(int candidateCount, CircularArray<double[]> pointFeatures, int indexedPoint)
         {
             // The window runs from candidateCount points before the candidate to candidateCount
             // after it, wrapping around the room, so with candidateCount 6 the network sees 12
             // neighbouring points. Each row of the matrix is one feature across those points.
-            var aggregatedMask = maskOuputs.GetSubArray(indexedPoint - candidateCount, indexedPoint + candidateCount)
+            var aggregatedMask = pointFeatures.GetSubArray(indexedPoint - candidateCount, indexedPoint + candidateCount)
                 .ToArray();
             double[] blobMask = new double[aggregatedMask.Length * aggregatedMask[0].Length];
             for (int j = 0; j < 12; j++)
@@ -451,28 +446,28 @@ namespace Dorvomex.FurniturePlacing
             // Each wall line becomes a 890-deep rectangle. The rectangles of opposite walls, those
             // whose angle differs by pi, are later cut out of each line, so positions too close to
             // the facing wall are dropped.
-            var candidatePointsBoundary = room.Boundary.ExplodeToLines().Select(i => i.RectangleByOffset(minDist)).ToList();
+            var wallRectangles = room.Boundary.ExplodeToLines().Select(i => i.RectangleByOffset(minDist)).ToList();
             // Door openings are also cut out of every wall line.
-            var doorPolies = plan.FindEntrancePointsOnRoom(roomIndex).Select(i => Geo.RectangleFromCenter(i.Point.ToIntPoint(), Settings.Furniture.doorWidth / 2)).ToList();
-            var explode = room.Boundary.ExplodeToLines();
-            var mergedCollections = new List<PFLine>();
-            for (var i = 0; i < explode.Length; i++)
+            var doorPolies = plan.FindEntrancePointsOnRoom(roomIndex).Select(i => Geo.RectangleFromCenter(i.Point.ToIntPoint(), Furniture.doorWidth / 2)).ToList();
+            var lines = room.Boundary.ExplodeToLines();
+            var candidateLines = new List<PFLine>();
+            for (var i = 0; i < lines.Length; i++)
             {
-                var angle = explode[i].Angle();
+                var angle = lines[i].Angle();
                 var intersectingPolygons = new List<PFPolygon>();
-                for (int j = 0; j < candidatePointsBoundary.Count; j++)
-                    if (Common.EqualDoubles(Math.Abs(explode[j].Angle() - angle), Math.PI))
-                        intersectingPolygons.Add(candidatePointsBoundary[j]);
+                for (int j = 0; j < wallRectangles.Count; j++)
+                    if (Common.EqualDoubles(Math.Abs(lines[j].Angle() - angle), Math.PI))
+                        intersectingPolygons.Add(wallRectangles[j]);
                 intersectingPolygons.AddRange(doorPolies);
-                var original = explode[i].DeepCopy();
+                var original = lines[i].DeepCopy();
                 // Shortens the line by 300 at both ends. When the line is too short, its direction
                 // flips and the line is skipped.
-                explode[i].Extend(-300,- 300);
-                if (!Common.EqualDoubles(explode[i].Angle(), original.Angle())) continue;
-                var difference = explode[i].Difference(intersectingPolygons);
-                mergedCollections.AddRange(difference);
+                lines[i].Extend(-300,- 300);
+                if (!Common.EqualDoubles(lines[i].Angle(), original.Angle())) continue;
+                var difference = lines[i].Difference(intersectingPolygons);
+                candidateLines.AddRange(difference);
             }
-            return mergedCollections;
+            return candidateLines;
         }
     }
 }
