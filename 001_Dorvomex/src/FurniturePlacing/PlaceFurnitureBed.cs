@@ -71,16 +71,16 @@ namespace Dorvomex.FurniturePlacing
                             transposedNN[featureIndex * windowLength * 2 + i] = nearestNeighbors[i][featureIndex];
                         }
                     }
-                    Matrix F = new Matrix(transposedNN, new[] {windowLength * 2, 7 });
+                    Matrix image = new Matrix(transposedNN, new[] {windowLength * 2, 7 });
 
                     // Meta inputs are [largest bedroom flag, 1 when single]. Note that the second
                     // flag is inverted relative to isDouble, so the order and polarity must match
                     // what the network was trained on.
                     double[] metaFeatures = new double[] { plan.LargestBedroom(indexRoom) ? 1 : 0, isDouble ? 0 : 1 };
-                    Matrix M = new Matrix(metaFeatures, metaFeatures.Length);
+                    Matrix meta = new Matrix(metaFeatures, metaFeatures.Length);
                     // Only the first value of the first output is read, as the score for this
                     // point.
-                    double prob = _neuralNetwork.PassForward(new Dictionary<string, Matrix> {{"image", F }, { "meta", M }}).First().Value.Values[0];
+                    double prob = _neuralNetwork.PassForward(new Dictionary<string, Matrix> {{"image", image }, { "meta", meta }}).First().Value.Values[0];
                     
                     probs.Add(Tuple.Create(point, prob));
                 }
@@ -90,32 +90,32 @@ namespace Dorvomex.FurniturePlacing
             var probsSorted = probs.OrderByDescending(prob => prob.Item2).ToList();
             
             var result = new List<FurnitureSet>();
-            int placedBeds = 3;
+            int maxBeds = 3;
             int placedBedsCounter = 0;
 
             for (int i = 0; i < probsSorted.Count; i++)
             {
                 // stop when there are 3 beds
-                if (IsCloseToDoors(probsSorted[i].Item1, doorPoints, room, true, isDouble) && placedBedsCounter < placedBeds)
+                if (IsClearOfWallsAndDoors(probsSorted[i].Item1, doorPoints, room, true, isDouble) && placedBedsCounter < maxBeds)
                 {
                     IntPoint boundaryPoint = room.Boundary.CPPoint(probsSorted[i].Item1);
-                    result.AddRange(IntermediateFunction(room, doorPoints, boundaryPoint, isDouble ? FurnitureType.Bed : FurnitureType.BedSingle));
+                    result.AddRange(CreateBedSets(room, doorPoints, boundaryPoint, isDouble ? FurnitureType.Bed : FurnitureType.BedSingle));
                     placedBedsCounter++;
                 }
             }
             return result;
         }
 
-        private static bool IsCloseToDoors(IntPoint point, IEnumerable<DoorPoint> doorPoints, Room room, bool withSides, bool isDouble)
+        private static bool IsClearOfWallsAndDoors(IntPoint point, IEnumerable<DoorPoint> doorPoints, Room room, bool withSides, bool isDouble)
         {
             // The first check tests the bed footprint against the room walls, the second against
             // the door swing areas. The point passes only if both checks report no clash.
-            bool firstCheck = IsCloseToDoors(point, room, withSides, isDouble);
-            bool secondCheck = IsCloseToDoors(point, room, withSides, isDouble, doorPoints);
-            return !firstCheck && !secondCheck;
+            bool intersectsWalls = IntersectsWalls(point, room, withSides, isDouble);
+            bool intersectsDoors = IntersectsDoors(point, room, withSides, isDouble, doorPoints);
+            return !intersectsWalls && !intersectsDoors;
         }
 
-        private static bool IsCloseToDoors(IntPoint point, Room room, bool withSides, bool isDouble, IEnumerable<DoorPoint> doorPoints)
+        private static bool IntersectsDoors(IntPoint point, Room room, bool withSides, bool isDouble, IEnumerable<DoorPoint> doorPoints)
         {
             bool result = false;
             foreach (DoorPoint doorPoint in doorPoints)
@@ -123,9 +123,9 @@ namespace Dorvomex.FurniturePlacing
                 // Builds a door rectangle 850 deep and door-width wide at the door point. One
                 // corner is then pushed 200 further along the diagonal, on the side chosen by the
                 // entrance mirroring, to cover the swing.
-                PFPolygon furnitureDoorRect = room.Boundary.PerpRectangleFromCenterline(doorPoint.Point.ToIntPoint(), depth: -10, height: 850, offset: Dorvomex.Settings.Furniture.doorWidths[FurnitureType.Door] / 2);
+                PFPolygon furnitureDoorRect = room.Boundary.PerpRectangleFromCenterline(doorPoint.Point.ToIntPoint(), depth: -10, height: 850, offset: Furniture.doorWidths[FurnitureType.Door] / 2);
 
-                PFPolygon poison;
+                PFPolygon bedFootprint;
                 if (room.Entrance.Mirrored)
                 {
                     IntPoint vectorBoundaryFurnitureTranslateVector = Geo.ScaleVectorToAbsoluteLength(Geo.VectorTwoPoint(furnitureDoorRect.Points[2], furnitureDoorRect.Points[0]), 200);
@@ -140,20 +140,20 @@ namespace Dorvomex.FurniturePlacing
                 // Builds the bed footprint with its width reduced by 800, so the strip is 400
                 // narrower on each side. When withSides is set, it is checked together with a
                 // 400-deep full-width strip at the wall.
-                poison = room.Boundary.PerpRectangleFromCenterline(point, depth: -10, height: (int)FurnitureLibrary.GetFurnitureDepth(FurnitureType.Bed), offset: (FurnitureLibrary.GetFurnitureWidth(FurnitureType.Bed) - 800) / 2);
+                bedFootprint = room.Boundary.PerpRectangleFromCenterline(point, depth: -10, height: (int)FurnitureLibrary.GetFurnitureDepth(FurnitureType.Bed), offset: (FurnitureLibrary.GetFurnitureWidth(FurnitureType.Bed) - 800) / 2);
                 if (withSides)
                 {
                     PFPolygon furnitureLargeQuadrangle = room.Boundary.PerpRectangleFromCenterline(point, depth: -10, height: 400, offset: FurnitureLibrary.GetFurnitureWidth(FurnitureType.Bed) / 2);
-                    if (poison.Intersects(furnitureDoorRect) || furnitureLargeQuadrangle.Intersects(furnitureDoorRect))
+                    if (bedFootprint.Intersects(furnitureDoorRect) || furnitureLargeQuadrangle.Intersects(furnitureDoorRect))
                     {
                         result = true;
                     }
                 }
                 else if (!isDouble)
                 {
-                    poison = room.Boundary.PerpRectangleFromCenterline(point, depth: -10, height: (int)FurnitureLibrary.GetFurnitureDepth(FurnitureType.BedSingle), offset: FurnitureLibrary.GetFurnitureWidth(FurnitureType.BedSingle) / 2);
+                    bedFootprint = room.Boundary.PerpRectangleFromCenterline(point, depth: -10, height: (int)FurnitureLibrary.GetFurnitureDepth(FurnitureType.BedSingle), offset: FurnitureLibrary.GetFurnitureWidth(FurnitureType.BedSingle) / 2);
                 }
-                if (poison.Intersects(furnitureDoorRect))
+                if (bedFootprint.Intersects(furnitureDoorRect))
                 {
                     result = true;
                 }
@@ -161,26 +161,26 @@ namespace Dorvomex.FurniturePlacing
             return result;
         }
 
-        private static bool IsCloseToDoors(IntPoint point, Room room, bool withSides, bool isDouble)
+        private static bool IntersectsWalls(IntPoint point, Room room, bool withSides, bool isDouble)
         {
             // Builds a footprint of bed depth and half-width offset. It is replaced by the
             // single-bed footprint when the bed is not double.
-            PFPolygon poison = withSides
+            PFPolygon bedFootprint = withSides
                 ? room.Boundary.PerpRectangleFromCenterline(point, depth: -10, height: (int)FurnitureLibrary.GetFurnitureDepth(FurnitureType.Bed), offset: FurnitureLibrary.GetFurnitureWidth(FurnitureType.Bed) / 2)
                 : room.Boundary.PerpRectangleFromCenterline(point, depth: -10, height: (int)FurnitureLibrary.GetFurnitureDepth(FurnitureType.Bed), offset: FurnitureLibrary.GetFurnitureWidth(FurnitureType.BedWithoutSides) / 2);
 
             if (!isDouble)
             {
-                poison = room.Boundary.PerpRectangleFromCenterline(point, depth: -10, height: (int)FurnitureLibrary.GetFurnitureDepth(FurnitureType.BedSingle), offset: FurnitureLibrary.GetFurnitureWidth(FurnitureType.BedSingle) / 2);
+                bedFootprint = room.Boundary.PerpRectangleFromCenterline(point, depth: -10, height: (int)FurnitureLibrary.GetFurnitureDepth(FurnitureType.BedSingle), offset: FurnitureLibrary.GetFurnitureWidth(FurnitureType.BedSingle) / 2);
             }
-            foreach (var j in room.Boundary.ExplodeToLines())
+            foreach (var wall in room.Boundary.ExplodeToLines())
             {
                 // Segments that touch the point itself are skipped, because the bed stands against
                 // that wall. Other walls are thickened to exterior width if their midpoint lies on
                 // a facade or back wall, otherwise to interior width, and any overlap with the
                 // footprint rejects the point.
-                if (!j.Touches(point) &&
-                    (room.Facade.Concat(room.BackWall).Any(w => w.Touches(j.Centroid())) ? j.Thicken(CustomSettingsPresenter.CustomSettings.SelectedWallWidthExterior) : j.Thicken(CustomSettingsPresenter.CustomSettings.SelectedWallWidthInterior)).Intersects(poison))
+                if (!wall.Touches(point) &&
+                    (room.Facade.Concat(room.BackWall).Any(w => w.Touches(wall.Centroid())) ? wall.Thicken(CustomSettingsPresenter.CustomSettings.SelectedWallWidthExterior) : wall.Thicken(CustomSettingsPresenter.CustomSettings.SelectedWallWidthInterior)).Intersects(bedFootprint))
                 {
                     return true;
                 }
@@ -188,26 +188,26 @@ namespace Dorvomex.FurniturePlacing
             return false;
         }
 
-        private static IEnumerable<FurnitureSet> IntermediateFunction(Room room, IEnumerable<DoorPoint> doorPoints, IntPoint boundaryPoint,FurnitureType furnitureType)
+        private static IEnumerable<FurnitureSet> CreateBedSets(Room room, IEnumerable<DoorPoint> doorPoints, IntPoint boundaryPoint,FurnitureType furnitureType)
         {
             double direction = room.Boundary.FindRotationPerpVector(boundaryPoint);
-            var doublepop = new FurniturePoint(new PFPoint(boundaryPoint), furnitureType, false, direction);
+            var bed = new FurniturePoint(new PFPoint(boundaryPoint), furnitureType, false, direction);
 
             IEnumerable<FurnitureLine> combinations = CreateClosetBetweenBedAndDoors(
                 room,
-                doublepop,
+                bed,
                 doorPoints,
                 furnitureType == FurnitureType.Bed || furnitureType == FurnitureType.BedWithoutSides);
             // With no closet line found, the bed is still returned alone as one set. Otherwise
             // there is one set per closet line, each with its own copy of the bed.
             if (!combinations.Any())
             {
-                yield return new FurnitureSet(new List<FurniturePoint> {doublepop}, new List<FurnitureLine>(), new List<FurnitureCorner>());
+                yield return new FurnitureSet(new List<FurniturePoint> {bed}, new List<FurnitureLine>(), new List<FurnitureCorner>());
                 yield break;
             }
             foreach (var combination in combinations)
             {
-                yield return new FurnitureSet(new List<FurniturePoint> {doublepop.DeepCopy()}, new List<FurnitureLine> {combination }, new List<FurnitureCorner>());
+                yield return new FurnitureSet(new List<FurniturePoint> {bed.DeepCopy()}, new List<FurnitureLine> {combination }, new List<FurnitureCorner>());
             }
             
         }
@@ -272,25 +272,25 @@ namespace Dorvomex.FurniturePlacing
             // Each wall is offset by 1990 into a strip. The strips of exactly opposite walls, with
             // an angle difference of pi, are cut from each wall, so a bed is not placed closer
             // than that to an opposite wall.
-            int w = 1990;
+            int stripDepth = 1990;
             PFLine[] lines = room.Boundary.ExplodeToLines();
-            var lineCandidates = lines.Select(segment => segment.RectangleByOffset(offset: w)).ToList();
-            var entrancedoors = plan.FindEntrancePointsOnRoom(i).Select(x => Geo.RectangleFromCenter(x.Point.ToIntPoint(), Dorvomex.Settings.Furniture.doorWidth / 2));
+            var wallStrips = lines.Select(segment => segment.RectangleByOffset(offset: stripDepth)).ToList();
+            var entrancedoors = plan.FindEntrancePointsOnRoom(i).Select(x => Geo.RectangleFromCenter(x.Point.ToIntPoint(), Furniture.doorWidth / 2));
 
             var result = new List<PFLine>();
             for (int j = 0; j < lines.Length; j++)
             {
                 var angleLine = lines[j].Angle();
-                var lineCandidateDifferences = new List<PFPolygon>();
-                for (int l = 0; l < lineCandidates.Count(); l++)
+                var cutouts = new List<PFPolygon>();
+                for (int l = 0; l < wallStrips.Count(); l++)
                 {
                     if (Common.EqualDoubles(Math.Abs(lines[l].Angle() - angleLine), Math.PI))
                     {
-                        lineCandidateDifferences.Add(lineCandidates[l]); // so that the opposite lines wouldnt overlap
+                        cutouts.Add(wallStrips[l]); // so that the opposite lines wouldnt overlap
                     }
                 }
-                lineCandidateDifferences.AddRange(entrancedoors); // so that no beds are near doors
-                var clippedLine = lines[j].Difference(lineCandidateDifferences);
+                cutouts.AddRange(entrancedoors); // so that no beds are near doors
+                var clippedLine = lines[j].Difference(cutouts);
                 result.AddRange(clippedLine);
             }
             return result;
@@ -307,23 +307,23 @@ namespace Dorvomex.FurniturePlacing
         {
             //create long closet rectangles
 
-            List<Tuple<PFPolygon, IntPoint>> result = CreateBedClosetLinePolygonsByFurniture(room, bed, doorPoints, isDouble);
+            List<Tuple<PFPolygon, IntPoint>> obstacles = CreateBedClosetLinePolygonsByFurniture(room, bed, doorPoints, isDouble);
 
             IEnumerable<PFPolygon> lengthPolys = RectanglesFromLongLines(room);
 
-            List<PFLine> results = refineResults(room, result, lengthPolys.ToList());
+            List<PFLine> closetLines = CutWallsByObstacles(room, obstacles, lengthPolys.ToList());
 
-            results = SortBedClosetLinesByFacade(room, results);
+            closetLines = SortBedClosetLinesByFacade(room, closetLines);
 
-            ExtendBedClosetLinesByFacade(room, results);
+            ExtendBedClosetLinesByFacade(room, closetLines);
 
-            List<FurnitureLine> newResult = new List<FurnitureLine>();
-            foreach (var segment in results)
+            List<FurnitureLine> closets = new List<FurnitureLine>();
+            foreach (var segment in closetLines)
             {
-                newResult.Add(new FurnitureLine(new PFPolyline(segment.Points.ToList()), FurnitureType.Closet));
+                closets.Add(new FurnitureLine(new PFPolyline(segment.Points.ToList()), FurnitureType.Closet));
             }
 
-            return newResult;
+            return closets;
         }
 
         private static void ExtendBedClosetLinesByFacade(Room room, List<PFLine> results)
@@ -346,52 +346,52 @@ namespace Dorvomex.FurniturePlacing
         {
             // Rooms over 15E6 in area keep lines of at least 1200, others at least 900. If no line
             // passes at 1200, the 900 limit is tried.
-            long facadeDepth = room.Boundary.Area() > 15E6 ? 12 * 100 : 9 * 100;
-            IEnumerable<PFLine> lengthFacadeDist = Geo.KeepLongLines(results, (int)facadeDepth);
+            long minLength = room.Boundary.Area() > 15E6 ? 1200 : 900;
+            IEnumerable<PFLine> longLines = Geo.KeepLongLines(results, (int)minLength);
 
-            if (!lengthFacadeDist.Any() && facadeDepth == 12 * 100)
+            if (!longLines.Any() && minLength == 1200)
             {
-                lengthFacadeDist = lengthFacadeDist.Concat(Geo.KeepLongLines(results, 9 * 100));
+                longLines = longLines.Concat(Geo.KeepLongLines(results, 900));
             }
-            var listWithIndexes = new List<PFLine>();
-            foreach (var segment in lengthFacadeDist)
+            var awayFromFacade = new List<PFLine>();
+            foreach (var segment in longLines)
             {
-                double resultDist1 = double.MaxValue;
+                double farEndDistance = double.MaxValue;
                 foreach (var facadeSegment in room.Facade)
                 {
                     var max = Math.Max(facadeSegment.Distance(segment.Start()), facadeSegment.Distance(segment.End()));
-                    resultDist1 = Math.Min(resultDist1, max);
+                    farEndDistance = Math.Min(farEndDistance, max);
                 }
                 // Drops lines whose farther end still lies on the facade, i.e. lines lying along
                 // it. The rest are sorted by the nearer end's distance to the facade.
-                if (resultDist1 > 0)
+                if (farEndDistance > 0)
                 {
-                    listWithIndexes.Add(segment);
+                    awayFromFacade.Add(segment);
                 }
             }
-            if (listWithIndexes.Count == 0)
+            if (awayFromFacade.Count == 0)
                 return new List<PFLine>();
 
-            double[] d = new double[listWithIndexes.Count];
+            double[] facadeDistances = new double[awayFromFacade.Count];
             int iter = 0;
-            foreach (var segment in listWithIndexes)
+            foreach (var segment in awayFromFacade)
             {
                 var distFirst = Geo.CPDistancePolylines(room.Facade, segment.Start());
                 var distSec = Geo.CPDistancePolylines(room.Facade, segment.End());
-                d[iter] = Math.Min(distFirst, distSec);
+                facadeDistances[iter] = Math.Min(distFirst, distSec);
                 iter++;
             }
-            return Common.SortListByOtherList(listWithIndexes, d, true);
+            return Common.SortListByOtherList(awayFromFacade, facadeDistances, true);
         }
 
-        private static List<PFLine> refineResults(Room room, List<Tuple<PFPolygon, IntPoint>> result, List<PFPolygon> longPoly)
+        private static List<PFLine> CutWallsByObstacles(Room room, List<Tuple<PFPolygon, IntPoint>> obstacles, List<PFPolygon> longPoly)
         {
             PFLine[] lines = room.Boundary.ExplodeToLines();
-            var combinedPolys = new List<PFLine>();
+            var closetLines = new List<PFLine>();
             for (int j = 0; j < lines.Length; j++)
             {
                 var listfilter = new List<PFPolygon>();
-                foreach (var polyTupleResult in result)
+                foreach (var polyTupleResult in obstacles)
                 {
                     // An obstacle rectangle is subtracted from a wall unless its own wall is
                     // parallel in the same direction; a parallel wall of the same length is
@@ -423,9 +423,9 @@ namespace Dorvomex.FurniturePlacing
                     }
                 }
                 IEnumerable<PFLine> diffLine = lines[j].Difference(listfilter);
-                combinedPolys.AddRange(diffLine);
+                closetLines.AddRange(diffLine);
             }
-            return combinedPolys;
+            return closetLines;
         }
 
         private static IEnumerable<PFPolygon> RectanglesFromLongLines(Room room)
@@ -446,15 +446,15 @@ namespace Dorvomex.FurniturePlacing
             List<Tuple<PFPolygon, IntPoint>> result = new List<Tuple<PFPolygon, IntPoint>>();
             // The bed zone is 3290 deep for a double bed and 2290 for a single, with a half-width
             // of 2020. Door zones are 1200 deep with a half-width of 1050.
-            int height = isDouble ? 329 * 10 : 229 * 10;
-            IntPoint posChanged = room.Boundary.ClosestSegment(bed.Point.ToIntPoint()).ToVector();
+            int height = isDouble ? 3290 : 2290;
+            IntPoint bedWallVector = room.Boundary.ClosestSegment(bed.Point.ToIntPoint()).ToVector();
             result.Add(Tuple.Create(room.Boundary.PerpRectangleFromCenterline(bed.Point.ToIntPoint(), depth: 100, height: height,
-                offset: 202 * 10), posChanged));
-            foreach (var d in doorPoints)
+                offset: 2020), bedWallVector));
+            foreach (var doorPoint in doorPoints)
             {
-                IntPoint posChanged2 = room.Boundary.ClosestSegment(d.Point.ToIntPoint()).ToVector();
-                result.Add(Tuple.Create(room.Boundary.PerpRectangleFromCenterline(d.Point.ToIntPoint(), depth: 100, height: 120 * 10, offset: 105 * 10),
-                    posChanged2));
+                IntPoint doorWallVector = room.Boundary.ClosestSegment(doorPoint.Point.ToIntPoint()).ToVector();
+                result.Add(Tuple.Create(room.Boundary.PerpRectangleFromCenterline(doorPoint.Point.ToIntPoint(), depth: 100, height: 1200, offset: 1050),
+                    doorWallVector));
             }
             return result;
         }
