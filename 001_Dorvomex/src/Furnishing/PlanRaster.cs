@@ -69,7 +69,7 @@ namespace Dorvomex.Furnishing
             // Rasters are built lazily, once per grid size, and reused until a different plan is
             // assigned.
             if (PlanRasters[gridSizeIndex] == null)
-                CheckIfPlanIsNew(gridSizeIndex);
+                CreatePlanRaster(gridSizeIndex);
 
             return PlanRasters[gridSizeIndex];
         }
@@ -88,7 +88,7 @@ namespace Dorvomex.Furnishing
             PlanRasters = new Matrix[gridSizes.Length];
         }
 
-        void CheckIfPlanIsNew(int gridSizeIndex)
+        void CreatePlanRaster(int gridSizeIndex)
         {
             int gridSize = gridSizes[gridSizeIndex];
             // Side length in cells: the larger bounding-box side divided by the cell size, plus
@@ -179,10 +179,10 @@ namespace Dorvomex.Furnishing
         public Matrix CreateRoomRaster(PFPolygon roomPolygon, int gridSizeIndex)
         {
             int gridSize = gridSizes[gridSizeIndex];
-            Matrix channels = GetPlanRaster(gridSizeIndex);
+            Matrix planRaster = GetPlanRaster(gridSizeIndex);
             // The room is marked on the shared cached raster, so this method must not run for two
             // rooms at once on the same instance.
-            Fill2D(channels, gridSize, padding, roomPolygon, channelIndexRoom);
+            Fill2D(planRaster, gridSize, padding, roomPolygon, channelIndexRoom);
 
             var roomCenter = roomPolygon.MakeBoundingBox().Centroid();
             PFPolygon gridAtRoomCenter = Geo.RectangleFromCenter(roomCenter, gridSize / 2);
@@ -194,11 +194,11 @@ namespace Dorvomex.Furnishing
             // Slice spans roomSliceRadius * 2 = 16 cells per side and keeps only the first six
             // channels, interior wall through room.
             Matrix roomRasters =
-                channels.Get2DSliceFromCenter(center.Item1, center.Item2, roomSliceRadius, 0, channelsRoomClassification);
+                planRaster.Get2DSliceFromCenter(center.Item1, center.Item2, roomSliceRadius, 0, channelsRoomClassification);
 
             // The room channel is cleared again so the plan raster cached for this grid size
             // carries no room marking into the next room's sample.
-            Fill2D(channels, gridSize, padding, roomPolygon, channelIndexRoom, 0);
+            Fill2D(planRaster, gridSize, padding, roomPolygon, channelIndexRoom, 0);
 
             return roomRasters;
         }
@@ -217,15 +217,15 @@ namespace Dorvomex.Furnishing
 
         public IEnumerable<byte[]> CreateTrainingDataDoorsPatch(Plan plan)
         {
-            var gridSizesRasters = 1;
+            var gridSizeIndex = 1;
 
             // Door samples use grid size index 1, 400 units per cell; circulation, living and
             // door-line channels are filled first.
-            FillRasterForDoorPlacing(plan, gridSizesRasters);
+            FillRasterForDoorPlacing(plan, gridSizeIndex);
 
-            int gridSize = gridSizes[gridSizesRasters];
+            int gridSize = gridSizes[gridSizeIndex];
             int doorSliceRadius = 6;
-            var dataStore = GetPlanRaster(gridSizesRasters);
+            var dataStore = GetPlanRaster(gridSizeIndex);
 
             for (int i = 0; i < plan.Rooms.Length; i++)
             {
@@ -248,8 +248,8 @@ namespace Dorvomex.Furnishing
                     continue;
                 }
 
-                List<PFPolygon> polygons = EnsureDoorLineLength(doorLines, gridSizesRasters)
-                                               .Select(i => i.Thicken(gridSizes[gridSizesRasters])).ToList();
+                List<PFPolygon> polygons = EnsureDoorLineLength(doorLines, gridSizeIndex)
+                                               .Select(i => i.Thicken(gridSizes[gridSizeIndex])).ToList();
 
                 PFPolygon entrancePoly = Geo.RectangleFromCenter(plan.Rooms[i].Entrance.Point.ToIntPoint(), gridSize / 2);
                 // The first cell under the room's entrance point marks the positive sample.
@@ -263,7 +263,7 @@ namespace Dorvomex.Furnishing
                     {
                         // Every cell covered by each thickened door line gives one sample; the
                         // label is 1 only when that cell is the room entrance cell.
-                        yield return CreateTrainingDataDoor(gridSizesRasters, point, doorSliceRadius, room, j, entrancePolyPoint);
+                        yield return CreateTrainingDataDoor(gridSizeIndex, point, doorSliceRadius, room, j, entrancePolyPoint);
                     }
                 }
 
@@ -273,21 +273,21 @@ namespace Dorvomex.Furnishing
 
         byte[] CreateTrainingDataDoor(int gridSizeIndex, Tuple<int, int> point, int sliceRadius, Room room, int doorIndex, Tuple<int, int> entrancePoint)
         {
-            DataElement p1 = new
+            DataElement slice = new
             (GetPlanRaster(gridSizeIndex).Get2DSliceFromCenter(point.Item1, point.Item2, sliceRadius, 0, channels).ToByteArray(),
              new[] { channels, sliceRadius * 2, sliceRadius * 2 });
 
-            DataElement p2 = new
+            DataElement meta = new
             (
                 GetLatentDoorInformationToTrainingMeta(room.RoomFunction,
                                                        room.DoorDesigner.DoorOptions[doorIndex]
                                                            .ConnectingRoomFunction).ToByteArray());
 
             // Label is a single byte, 1 for the entrance cell and 0 otherwise.
-            DataElement p3 = new
+            DataElement label = new
                 (point.Item1 == entrancePoint.Item1 && point.Item2 == entrancePoint.Item2 ? (byte)1 : (byte)0);
 
-            return new DataPoint(p1, p2, p3).ToArray();
+            return new DataPoint(slice, meta, label).ToArray();
         }
 
         internal double[] GetLatentDoorInformationToTrainingMeta(string from, string to)
@@ -356,22 +356,22 @@ namespace Dorvomex.Furnishing
         {
             CheckIfPlanIsNew(plan);
 
-            Matrix channels = GetPlanRaster(gridSizeIndex);
-            Fill2D(channels,
+            Matrix planRaster = GetPlanRaster(gridSizeIndex);
+            Fill2D(planRaster,
                    gridSizes[gridSizeIndex],
                    padding,
                    plan.Rooms.Where(i => i.RoomFunction == "Circulation").Select(i => i.Boundary), channelIndexCirculation);
 
-            Fill2D(channels,
+            Fill2D(planRaster,
                    gridSizes[gridSizeIndex],
                    padding,
                    plan.Rooms.Where(i => i.RoomFunction == "Living").Select(i => i.Boundary), channelIndexLiving);
 
-            var rooms = AllDoorLinesExtended(plan, gridSizeIndex, true)
+            var doorPolygons = AllDoorLinesExtended(plan, gridSizeIndex, true)
                 .Select(i => i.Thicken(gridSizes[gridSizeIndex]));
 
             // Extended door lines are written into the channel named Empty.
-            Fill2D(channels, gridSizes[gridSizeIndex], padding, rooms, channelIndexEmpty);
+            Fill2D(planRaster, gridSizes[gridSizeIndex], padding, doorPolygons, channelIndexEmpty);
         }
     }
 }

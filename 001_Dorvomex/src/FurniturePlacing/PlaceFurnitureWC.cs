@@ -11,8 +11,8 @@ using Utils;
 namespace Dorvomex.FurniturePlacing {
     public static class PlaceFurnitureWC {
         /// <param name="room">WCRoom with entrance</param>
-        public static System.Collections.Generic.List<FurnitureSet> Compute(Room room) {
-            var result = new System.Collections.Generic.List<FurnitureSet>();
+        public static List<FurnitureSet> Compute(Room room) {
+            var result = new List<FurnitureSet>();
             // Without an entrance there is nothing to measure distance from, so no candidate sets
             // are produced.
             if (room.Entrance == null) {
@@ -23,21 +23,21 @@ namespace Dorvomex.FurniturePlacing {
             // than 500 units to the entrance are dropped, so the first set is the preferred one.
             foreach (IntPoint wcPose in room.Boundary
                                             .ExplodeToLines()
-                                            .FurthestLines()
+                                            .CandidateWallCentroids()
                                             .ToList()
                                             .OrderByDescending(wcPoint => Geo.Distance(wcPoint, room.Entrance.Point.ToIntPoint()))
                                             .Where(wcPoint => Geo.Distance(wcPoint, room.Entrance.Point.ToIntPoint()) >= 500)) {
                 FurniturePoint furniturePoint = new FurniturePoint(new PFPoint(wcPose), FurnitureType.Toilet, false,
                                                                    room.Boundary.FindRotationPerpVector(wcPose));
 
-                result.Add(new FurnitureSet(new System.Collections.Generic.List<FurniturePoint> {furniturePoint},
-                                            new System.Collections.Generic.List<FurnitureLine>(),
-                                            new System.Collections.Generic.List<FurnitureCorner>()));
+                result.Add(new FurnitureSet(new List<FurniturePoint> {furniturePoint},
+                                            new List<FurnitureLine>(),
+                                            new List<FurnitureCorner>()));
             }
             return result;
         }
 
-        private static System.Collections.Generic.IEnumerable<IntPoint> FurthestLines(this PFLine[] lines) {
+        private static IEnumerable<IntPoint> CandidateWallCentroids(this PFLine[] lines) {
             double minLength = lines.MinIfAny(x => x.Length());
 
             // When even the shortest wall is at least 800 long, every wall qualifies, so only the

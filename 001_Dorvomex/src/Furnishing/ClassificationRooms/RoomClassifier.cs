@@ -15,7 +15,7 @@ public class RoomClassifier
     /// <summary>
     /// Loaded once per process from the model directory and shared by all instances.
     /// </summary>
-    private static readonly ML.NeuralNetwork.NeuralNetwork model = IO.DeserializedObjectFromFilePath<ML.NeuralNetwork.NeuralNetwork>($"{HP.modelDirectory}room_classifier.json", true);
+    private static readonly NeuralNetwork model = IO.DeserializedObjectFromFilePath<NeuralNetwork>($"{HP.modelDirectory}room_classifier.json", true);
     private readonly Plan plan;
     private readonly PlanRaster raster;
     public RoomClassifier(Plan plan, PlanRaster raster)
@@ -68,7 +68,6 @@ public class RoomClassifier
         var metaAdditional = raster.CreateMetaRoom(plan.Rooms.Length, roomIndex).Select(x => Math.Round(x * 255) / 255).ToArray();
         Matrix metaMatrix = new Matrix(metaAdditional, new int[]{metaAdditional.Length});
         inputRepresentation.Add("meta", metaMatrix);
-        double[] output = model.PassForward(inputRepresentation).First().Value.Values;
-        return output;
+        return model.PassForward(inputRepresentation).First().Value.Values;
     }
 }

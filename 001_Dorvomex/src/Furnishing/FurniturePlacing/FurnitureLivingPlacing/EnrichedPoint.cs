@@ -20,7 +20,7 @@ namespace Dorvomex.Furnishing.FurniturePlacing.FurnitureLivingPlacing
         /// Candidate is not set by the constructor and starts false.
         /// </summary>
         public bool Candidate { get; set; }
-        public EnrichedPoint(ClipperLib.IntPoint point, bool facade, bool backWall, bool boundary, bool door, bool convexCorner, bool kitchen)
+        public EnrichedPoint(IntPoint point, bool facade, bool backWall, bool boundary, bool door, bool convexCorner, bool kitchen)
         {
             Point = point;
             Facade = facade;
