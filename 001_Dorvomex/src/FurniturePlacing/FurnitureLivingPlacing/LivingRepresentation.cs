@@ -36,7 +36,7 @@ namespace Dorvomex.FurniturePlacing.FurnitureLivingPlacing {
         /// </summary>
         public LivingRepresentation(Plan plan, int livingIndex) {
             ChangePolySizesApartments(plan, livingIndex);
-            System.Collections.Generic.IEnumerable<IntPoint> facade = plan.EnumerateAllRoomVertices(livingIndex);
+            IEnumerable<IntPoint> facade = plan.EnumerateAllRoomVertices(livingIndex);
 
             BoundaryWithoutHallwayWithNonRoomWalls = MakeDefaultRepresentation(
                                                                                plan.Rooms[livingIndex].FurnitureDesigner.Estimator.MaxHallwayWidth,
@@ -63,9 +63,9 @@ namespace Dorvomex.FurniturePlacing.FurnitureLivingPlacing {
 
             // Only non-room walls strictly inside the kept piece are merged back; walls whose
             // centroid touches its edge are left out.
-            var lines1 = plan.Rooms[livingIndex].NonRoomWall.Where(i => largestArea.Contains(i.Centroid()) &&
+            var innerNonRoomWalls = plan.Rooms[livingIndex].NonRoomWall.Where(i => largestArea.Contains(i.Centroid()) &&
                                                                         !largestArea.Touches(i.Centroid())).ToList();
-            BoundaryWithoutHallwayWithNonRoomWalls = lines1.IntegrateNonRoomWalls(largestArea);
+            BoundaryWithoutHallwayWithNonRoomWalls = innerNonRoomWalls.IntegrateNonRoomWalls(largestArea);
             BoundaryWithoutHallwayWithNonRoomWalls.Simplify();
 
             VirtualEntrances = roomDividers.SelectMany(i => i.ExplodeToLines()).ToList();
@@ -84,12 +84,12 @@ namespace Dorvomex.FurniturePlacing.FurnitureLivingPlacing {
             }
         }
 
-        private PFPolygon MakeDefaultRepresentation(int hallwayNotThickEnough, PFPolygon boundaryWithoutHallway,
-                                                    System.Collections.Generic.IEnumerable<IntPoint> facadeOfBack,
+        private PFPolygon MakeDefaultRepresentation(int maxHallwayWidth, PFPolygon boundaryWithoutHallway,
+                                                    IEnumerable<IntPoint> facadeOfBack,
                                                     Room room) {
             VirtualEntrances.Clear();
             PFPolygon boundary = boundaryWithoutHallway;
-            List<PFPolygon> tmp = new List<PFPolygon>();
+            List<PFPolygon> bestPieces = new List<PFPolygon>();
             int cntr = 0;
             bool found = true;
             List<PFLine> lines = new List<PFLine>();
@@ -106,13 +106,13 @@ namespace Dorvomex.FurniturePlacing.FurnitureLivingPlacing {
                     // k starts at 2 so the lines on each side of line i are excluded from the
                     // closest-point search.
                     for (int k = 2; k < boundaryLines.Length / 2; k++) {
-                        IntPoint closest = MakeEndLine(startLine, boundaryLines, i, k);
+                        IntPoint closest = ClosestPointOnFarLines(startLine, boundaryLines, i, k);
 
                         int distance = (int)Geo.VectorLength(Geo.VectorTwoPoint(startLine, closest));
 
                         // A cut is kept only if it is longer than 800, shorter than the maximum
                         // hallway width, and its midpoint lies inside the room.
-                        if (distance <= 800 || distance >= hallwayNotThickEnough ||
+                        if (distance <= 800 || distance >= maxHallwayWidth ||
                             !boundaryWithoutHallway.Contains(new IntPoint((startLine.X + closest.X) / 2, (startLine.Y + closest.Y) / 2))) {
                             continue;
                         }
@@ -125,27 +125,27 @@ namespace Dorvomex.FurniturePlacing.FurnitureLivingPlacing {
 
                         // The smaller piece is the hallway candidate; the larger piece is what
                         // stays as the room.
-                        PFPolygon a = newPolygonGenerated[0].Area() < newPolygonGenerated[1].Area()
+                        PFPolygon smallerPiece = newPolygonGenerated[0].Area() < newPolygonGenerated[1].Area()
                                           ? newPolygonGenerated[0]
                                           : newPolygonGenerated[1];
-                        double area = a.Area();
+                        double area = smallerPiece.Area();
 
-                        List<PFPolyline> lps = a.IntersectLineLevel(room.Facade);
-                        bool line = MakeLine(lps, room.Facade);
+                        List<PFPolyline> facadeInPiece = smallerPiece.IntersectLineLevel(room.Facade);
+                        bool coversFacade = CoversFacade(facadeInPiece, room.Facade);
 
                         // Among valid cuts the one cutting off the largest smaller piece wins; a
                         // piece with a CP value of 0.1 or more against the back facade, or
                         // covering over 20% of the facade, is rejected.
                         if (area <= maxArea ||
-                            a.CP(facadeOfBack) >= 0.1 ||
-                            line)
+                            smallerPiece.CP(facadeOfBack) >= 0.1 ||
+                            coversFacade)
                         {
                             continue;
                         }
 
                         found = true;
                         maxArea = area;
-                        tmp =  newPolygonGenerated;
+                        bestPieces =  newPolygonGenerated;
                         // Every cut that improves maxArea is recorded, not only the final winner,
                         // so MakeVirtualEntrance filters them by whether they lie on the result.
                         lines.Add(new PFLine(startLine, closest));
@@ -153,7 +153,7 @@ namespace Dorvomex.FurniturePlacing.FurnitureLivingPlacing {
                 }
 
                 if (found) {
-                    boundary = tmp[0].Area() > tmp[1].Area() ? tmp[0] : tmp[1];
+                    boundary = bestPieces[0].Area() > bestPieces[1].Area() ? bestPieces[0] : bestPieces[1];
                     boundary.Simplify();
                 }
 
@@ -165,8 +165,8 @@ namespace Dorvomex.FurniturePlacing.FurnitureLivingPlacing {
             return boundary;
         }
 
-        private bool MakeLine(List<PFPolyline> lps, List<PFPolyline> roomFacade) {
-            double lpsLength = Geo.SumLengthMultiPoints(lps.ToArray());
+        private bool CoversFacade(List<PFPolyline> facadeInPiece, List<PFPolyline> roomFacade) {
+            double lpsLength = Geo.SumLengthMultiPoints(facadeInPiece.ToArray());
             double facadeLength = Geo.SumLengthMultiPoints(roomFacade);
             // True when more than 20% of the room facade length falls inside the candidate piece.
             // An empty facade makes this a division by zero.
@@ -181,19 +181,19 @@ namespace Dorvomex.FurniturePlacing.FurnitureLivingPlacing {
             }
         }
 
-        private IntPoint MakeEndLine(IntPoint startLine, PFLine[] allLines, int i, int lineIndex) {
-            System.Collections.Generic.IEnumerable<int> indexes = ListDiff(i, allLines.Length, lineIndex);
-            var centerOfSegment = Common.SelectByIndexes(allLines, indexes);
+        private IntPoint ClosestPointOnFarLines(IntPoint startLine, PFLine[] allLines, int i, int lineIndex) {
+            IEnumerable<int> indexes = ListDiff(i, allLines.Length, lineIndex);
+            var farLines = Common.SelectByIndexes(allLines, indexes);
 
-            return Geo.CPLines(centerOfSegment, startLine);
+            return Geo.CPLines(farLines, startLine);
         }
 
         /// <summary>
         /// Returns the indexes outside the window [index-toAdd, index+toAdd), wrapping around.
         /// Example: index 0, max 10, toAdd 2 excludes 8, 9, 0 and 1.
         /// </summary>
-        private System.Collections.Generic.IEnumerable<int> ListDiff(int index, int max, int toAdd) {
-            var set = new System.Collections.Generic.HashSet<int>();
+        private IEnumerable<int> ListDiff(int index, int max, int toAdd) {
+            var set = new HashSet<int>();
             for (int i = -toAdd; i < toAdd; i++) {
                 set.Add((index + i + max) % max);
             }

@@ -49,7 +49,7 @@ public static class PlaceKitchenFurniture
             // point.
             if (kitchenLine.Points.Length > 2)
             {
-                kitchenSinkPoint = PutSinkFurther(kitchenLine.Points[1], kitchenSinkPoint, 1000);
+                kitchenSinkPoint = MoveAwayFrom(kitchenLine.Points[1], kitchenSinkPoint, 1000);
             }
 
             var kitchenSinkToAssign = new FurniturePoint(new PFPoint(kitchenSinkPoint), FurnitureType.KitchenSink);
@@ -66,7 +66,7 @@ public static class PlaceKitchenFurniture
             // both.
             var cornerLines = FindCornerLines(kitchenLine);
             double totalLength = cornerLines.Sum(x => x.Length());
-            double storagePercentage = 0.45;
+            double stovePercentage = 0.45;
             double longestMinDis = 0;
 
             // Tries 10% to 90% in 5% steps and keeps the spot with the largest distance to its
@@ -79,15 +79,15 @@ public static class PlaceKitchenFurniture
                 if (minDis > longestMinDis)
                 {
                     longestMinDis = minDis;
-                    storagePercentage = i;
+                    stovePercentage = i;
                 }
             }
 
-            var stoveLocation = CalcPointOnCornerLines(cornerLines, storagePercentage * totalLength);
+            var stoveLocation = CalcPointOnCornerLines(cornerLines, stovePercentage * totalLength);
             // Both passes move the stove, not the sink; the second pass can bring it back within
             // 600 of the fridge.
-            stoveLocation = PutSinkFurther(fridgePoint, stoveLocation, 600);
-            stoveLocation = PutSinkFurther(kitchenSinkPoint, stoveLocation,600);
+            stoveLocation = MoveAwayFrom(fridgePoint, stoveLocation, 600);
+            stoveLocation = MoveAwayFrom(kitchenSinkPoint, stoveLocation,600);
 
             var stoveLocationFurniture = new FurniturePoint(new PFPoint(stoveLocation), FurnitureType.KitchenStove);
 
@@ -148,18 +148,18 @@ public static class PlaceKitchenFurniture
 
 
     /// <summary>
-    /// If the second point is closer than relDis to the first, returns it moved along the same
-    /// direction to exactly relDis away; points that coincide leave that direction undefined.
+    /// If the second point is closer than minDistance to the first, returns it moved along the same
+    /// direction to exactly minDistance away; points that coincide leave that direction undefined.
     /// </summary>
-    private static IntPoint PutSinkFurther(IntPoint kitchenSinkPoint, IntPoint stovePoint, int relDis)
+    private static IntPoint MoveAwayFrom(IntPoint fixedPoint, IntPoint point, int minDistance)
     {
-        if ((int)(kitchenSinkPoint.Distance(stovePoint)) < relDis)
+        if ((int)(fixedPoint.Distance(point)) < minDistance)
         {
-            var vector = kitchenSinkPoint.VectorTwoPoint(stovePoint);
-            var newVector = vector.ScaleVectorToAbsoluteLength(relDis);
-            return kitchenSinkPoint.TranslatePoint(newVector);
+            var vector = fixedPoint.VectorTwoPoint(point);
+            var newVector = vector.ScaleVectorToAbsoluteLength(minDistance);
+            return fixedPoint.TranslatePoint(newVector);
         }
-        return stovePoint;
+        return point;
 
     }
 
@@ -169,21 +169,21 @@ public static class PlaceKitchenFurniture
     /// </summary>
     private static int CalcDistanceWallFridge(IntPoint point, Room room, PFPolygon planBoundary)
     {
-        var closestPoint = room.Boundary.IndexClosestPoint(point);
-        var closestWallCorner = room.Boundary.Points[closestPoint];
-        var isCorner = room.Boundary.ConvexCorner(closestPoint);
+        var closestIndex = room.Boundary.IndexClosestPoint(point);
+        var closestWallCorner = room.Boundary.Points[closestIndex];
+        var isCorner = room.Boundary.ConvexCorner(closestIndex);
         var dis = point.Distance(closestWallCorner);
 
         if (isCorner && dis < 500)
         {
-            var nextCorner = room.Boundary.Points.Next(closestPoint);
+            var nextCorner = room.Boundary.Points.Next(closestIndex);
             var nextWall = new PFLine(closestWallCorner, nextCorner);
 
             // The point lies on the wall after the corner, so the wall before it decides whether
             // it is exterior.
             if (nextWall.Touches(point))
             {
-                var prevCorner = room.Boundary.Points.Prev(closestPoint);
+                var prevCorner = room.Boundary.Points.Prev(closestIndex);
                 var prevWall = new PFLine(prevCorner, closestWallCorner);
 
                 if (planBoundary.Touches(prevWall.PointOnRelativeLength(0.9)))
