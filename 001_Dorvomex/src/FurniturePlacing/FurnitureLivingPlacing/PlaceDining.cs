@@ -14,7 +14,7 @@ namespace Dorvomex.FurniturePlacing.FurnitureLivingPlacing {
         public static List<FurniturePoint> Compute(Plan plan, int livingIndex,
                                                    FurniturePoint seatingPoint, FurnitureSet kitchen) {
             var livingRoom = plan.Rooms[livingIndex] as LivingRoom;
-            var toExclude = plan.AssemblePlanExludedMultipoints(livingIndex,
+            var toExclude = plan.AssembleExclusions(livingIndex,
                                                                 seatingPoint, kitchen);
             var boundaryWithoutHallwayWithNWSubtractedExclusions =
                     livingRoom.LivingRepresentation.BoundaryWithoutHallwayWithNonRoomWalls
@@ -41,7 +41,7 @@ namespace Dorvomex.FurniturePlacing.FurnitureLivingPlacing {
                     // A round table is always centred; four- and six-seat tables are centred only
                     // when the free box is over 2000 in both directions.
                     if (largestEmpty.MinSize() > 2000 || castedFurniture.Item2 == FurnitureType.DiningRound) {
-                        var point = MakeBallance(largestEmpty, diningRoom);
+                        var point = ShiftedCenter(largestEmpty, diningRoom);
                         return (true,
                             new FurniturePoint(new PFPoint(point), castedFurniture.Item2, false,
                                                longerThanWidth ? Math.PI / 2 : 0));
@@ -51,8 +51,8 @@ namespace Dorvomex.FurniturePlacing.FurnitureLivingPlacing {
                 // Picks the box edge touching the room boundary, preferring the shortest such
                 // edge; the +10000 bonus makes any touching edge beat any non-touching one.
                 PFLine[] split = largestEmpty.ToPolygon().ExplodeToLines();
-                double max1 = double.MinValue;
-                int id = 0;
+                double bestScore = double.MinValue;
+                int bestEdge = 0;
                 bool touch = false;
                 for (int i = 0; i < split.Length; i++) {
                     double current = -split[i].Length();
@@ -61,29 +61,29 @@ namespace Dorvomex.FurniturePlacing.FurnitureLivingPlacing {
                         touch = true;
                     }
                     current += touchBuilding ? 10000 : 0;
-                    if (current > max1) {
-                        max1 = current;
-                        id = i;
+                    if (current > bestScore) {
+                        bestScore = current;
+                        bestEdge = i;
                     }
                 }
                 // If no edge touches the room boundary, the table is centred the same way as a
                 // free-standing one.
                 if (!touch) {
-                    var point = MakeBallance(largestEmpty, diningRoom);
+                    var point = ShiftedCenter(largestEmpty, diningRoom);
                     return (true, new FurniturePoint(new PFPoint(point), castedFurniture.Item2, false,
                         longerThanWidth ? Math.PI / 2 : 0));
                     
                 }
                 // Index +1 mod 4 is the edge next to the chosen one, meaning the box's depth away
                 // from the wall; this assumes the box polygon has four edges.
-                double length = split[(id + 1) % 4].Length();
+                double length = split[(bestEdge + 1) % 4].Length();
 
                 // Under 2000 of depth a six-seat table is downgraded to four seats.
                 if (castedFurniture.Item2 == FurnitureType.DiningSix && length < 2000) {
                     castedFurniture = (true, FurnitureType.DiningFour);
                 }
 
-                return (true, new FurniturePoint(new PFPoint(split[id].Centroid()), castedFurniture.Item2, false, 0
+                return (true, new FurniturePoint(new PFPoint(split[bestEdge].Centroid()), castedFurniture.Item2, false, 0
                     ));
             }
             // The point is null when nothing fits; callers must check Item1 first.
@@ -94,16 +94,16 @@ namespace Dorvomex.FurniturePlacing.FurnitureLivingPlacing {
         /// Moves the centre by half the table's Y extent, along X for wide boxes and toward -Y for
         /// tall ones.
         /// </summary>
-        private static IntPoint MakeBallance(PFBoundingBox largestEmpty, PFBoundingBox diningRoom) {
-            var x = largestEmpty.Centroid();
+        private static IntPoint ShiftedCenter(PFBoundingBox largestEmpty, PFBoundingBox diningRoom) {
+            var center = largestEmpty.Centroid();
             if (largestEmpty.DiffX() > largestEmpty.DiffY()) {
-                x.X += diningRoom.DiffY() / 2;
+                center.X += diningRoom.DiffY() / 2;
             }
             else {
-                x.Y -= diningRoom.DiffY() / 2;
+                center.Y -= diningRoom.DiffY() / 2;
             }
 
-            return x;
+            return center;
         }
 
         /// <summary>
@@ -116,8 +116,8 @@ namespace Dorvomex.FurniturePlacing.FurnitureLivingPlacing {
             long maxEmpty = largest.MaxSize();
             int index = 0;
             for (int index1 = 0; index1 < FurnitureLibrary.diningSizesSorted.Length; index1++) {
-                var i = FurnitureLibrary.diningSizesSorted[index1];
-                if (current == i) {
+                var type = FurnitureLibrary.diningSizesSorted[index1];
+                if (current == type) {
                     index = index1;
                 }
             }
@@ -176,7 +176,7 @@ namespace Dorvomex.FurniturePlacing.FurnitureLivingPlacing {
             return largestEmpty;
         }
 
-        private static List<PFPolygon> AssemblePlanExludedMultipoints(this Plan plan, int currentLivingIndex, 
+        private static List<PFPolygon> AssembleExclusions(this Plan plan, int currentLivingIndex, 
             FurniturePoint seatingPoint, FurnitureSet kitchen) {
             LivingRoom livingRoom = plan.Rooms[currentLivingIndex] as LivingRoom;
             PFPolygon livingBoundary = livingRoom.Boundary;
@@ -199,32 +199,32 @@ namespace Dorvomex.FurniturePlacing.FurnitureLivingPlacing {
                 }
             }
 
-            PFPolygon one = new PFPolygon(new PFBoundingBox(
+            PFPolygon seatingFootprint = new PFPolygon(new PFBoundingBox(
                                    FurnitureLibrary.GetFurniture(seatingPoint.FurnitureType).Polylines)
                                .Corners());
 
             // Seating sitting on the plan boundary is moved away by half the exterior wall width;
             // otherwise by half the interior wall width.
             if (plan.Boundary.Touches(seatingPoint.Point.ToIntPoint())) {
-                one.Translate(new IntPoint(0,
+                seatingFootprint.Translate(new IntPoint(0,
                                            CustomSettingsPresenter.CustomSettings.HalfWallWidthExterior()));
             }
             else {
-                one.Translate(new IntPoint(0,
+                seatingFootprint.Translate(new IntPoint(0,
                                            CustomSettingsPresenter.CustomSettings.HalfWallWidthInterior()));
             }
 
             if (seatingPoint.Mirrored) {
-                one.MirrorYZ();
+                seatingFootprint.MirrorYZ();
             }
 
             // Translation must come before the rotation, because the rotation pivots on the
             // seating point.
-            one.Translate(seatingPoint.Point.ToIntPoint());
-            one.Rotate(seatingPoint.Point.ToIntPoint(), livingBoundary.FindRotationPerpVector(seatingPoint.Point.ToIntPoint()));
+            seatingFootprint.Translate(seatingPoint.Point.ToIntPoint());
+            seatingFootprint.Rotate(seatingPoint.Point.ToIntPoint(), livingBoundary.FindRotationPerpVector(seatingPoint.Point.ToIntPoint()));
 
             // A 501 margin around the seating footprint is kept clear.
-            PFPolygon seating = one.Offset(501)[0];
+            PFPolygon seating = seatingFootprint.Offset(501)[0];
             toExclude.Add(seating);
             foreach (IntPoint facadePoint in plan.EnumerateAllRoomVertices(currentLivingIndex)) {
                 if (representation.Touches(facadePoint)) {

@@ -14,7 +14,7 @@ public static class PlaceSeating
     {
         var potentialPoints = plan.GenerateSeatingPotentialPoints(livingRoomIndex);
         var placedSeatingPoints = PlaceSeatingPoints(
-            GeneratePlacingPointsAtWalls(GetPotentialPlacingPoints(plan, livingRoomIndex, potentialPoints), plan,
+            GeneratePlacingPointsAtWalls(GetPotentialPlacingLines(plan, livingRoomIndex, potentialPoints), plan,
                 livingRoomIndex),
             plan, livingRoomIndex, potentialPoints);
 
@@ -86,14 +86,14 @@ public static class PlaceSeating
         var offsettedFurniture = GetSeatingFurnitureBoundingBoxAtPlacingPoint(furniturePoint, plan, room).Offset(500)[0];
 
         //Check at least on side there is some more space
-        var furniturePlaced = room.Boundary.ClipDifference(offsettedFurniture);
-        foreach (var spaceAll in furniturePlaced)
+        var freePieces = room.Boundary.ClipDifference(offsettedFurniture);
+        foreach (var piece in freePieces)
         {
             // A piece away from the entrance counts as free space when its smaller bounding side
             // is at least 1000.
-            if (!spaceAll.Touches(room.Entrance.Point.ToIntPoint()))
+            if (!piece.Touches(room.Entrance.Point.ToIntPoint()))
             {
-                if (new PFBoundingBox(spaceAll).MinSize() >= 1000) return true;
+                if (new PFBoundingBox(piece).MinSize() >= 1000) return true;
                 continue;
             }
 
@@ -101,7 +101,7 @@ public static class PlaceSeating
             // With no conflicting points, this piece never does.
             foreach (var iP in conflictingPoints)
             {
-                if (!spaceAll.Touches(iP)) return true;
+                if (!piece.Touches(iP)) return true;
             }
         }
 
@@ -154,24 +154,24 @@ public static class PlaceSeating
 
     private static bool FurnitureIsInRoom(Plan plan, FurniturePoint p, Room room)
     {
-        var pLayer = GetSeatingFurnitureBoundingBoxAtPlacingPoint(p, plan, room);
+        var box = GetSeatingFurnitureBoundingBoxAtPlacingPoint(p, plan, room);
 
         foreach (var b in room.NonRoomWall)
         {
             var wn = new PFLine(b.Start(), b.End());
             // The box is rejected if any non-room wall crosses it or has an end inside it.
-            if (pLayer.IntersectsLine(wn).Any() || pLayer.Contains(b.Points.First()) || pLayer.Contains(b.Points.Last()))
+            if (box.IntersectsLine(wn).Any() || box.Contains(b.Points.First()) || box.Contains(b.Points.Last()))
             {
                 return false;
             }
         }
 
         var isInRoom = false;
-        var diffPoly = room.GetInternalSpacePolygon(plan.Boundary).ClipIntersection(pLayer);
-        if (diffPoly.Any())
+        var insidePieces = room.GetInternalSpacePolygon(plan.Boundary).ClipIntersection(box);
+        if (insidePieces.Any())
         {
-            var area1 = diffPoly.First().Area();
-            var area2 = pLayer.Area();
+            var area1 = insidePieces.First().Area();
+            var area2 = box.Area();
             // The box counts as in the room only when the first clipped piece has the same area as
             // the whole box, so partial overlaps fail.
             isInRoom = area1.EqualDoubles(area2);
@@ -182,7 +182,7 @@ public static class PlaceSeating
 
     private static PFPolygon GetSeatingFurnitureBoundingBoxAtPlacingPoint(FurniturePoint fp, Plan plan, Room room)
     {
-        var angl = room.Boundary.FindRotationPerpVector(fp.Point.ToIntPoint());
+        var angle = room.Boundary.FindRotationPerpVector(fp.Point.ToIntPoint());
 
         var furnitureType = fp.FurnitureType;
         var furniturePart = FurnitureLibrary.GetFurniture(furnitureType);
@@ -214,7 +214,7 @@ public static class PlaceSeating
 
         // Rotation comes last, about the placing point, so the mirror and the offsets above stay
         // in the box's own frame.
-        rect.Rotate(fp.Point.ToIntPoint(), angl);
+        rect.Rotate(fp.Point.ToIntPoint(), angle);
 
         return rect;
     }
@@ -329,17 +329,17 @@ public static class PlaceSeating
     }
 
     private static FurniturePoint GetSeatingFurniturePoint(Tuple<IntPoint, PFLine, int> pl,
-        FurnitureType furnitureType, int x)
+        FurnitureType furnitureType, int distance)
     {
-        // x is measured from the same end the placing point was made from. Seats measured from the
+        // distance is measured from the same end the placing point was made from. Seats measured from the
         // start end are mirrored.
-        var p = pl.Item2.PointOnAbsoluteLength(x, pl.Item3);
-        var m = pl.Item3 == 0;
-        return new FurniturePoint(p.ToPFPoint(), furnitureType, m);
+        var placingPoint = pl.Item2.PointOnAbsoluteLength(distance, pl.Item3);
+        var mirrored = pl.Item3 == 0;
+        return new FurniturePoint(placingPoint.ToPFPoint(), furnitureType, mirrored);
     }
     
     
-    private static IEnumerable<PFLine> GetPotentialPlacingPoints(Plan plan, int roomIndex,
+    private static IEnumerable<PFLine> GetPotentialPlacingLines(Plan plan, int roomIndex,
         IEnumerable<IntPoint> conflictingPoints)
     {
         var backWalls = new List<PFLine>();
@@ -351,13 +351,13 @@ public static class PlaceSeating
         backWalls = Geo.SplitLinesWithPoints(backWalls, conflictingPoints);
         // Only pieces touching a facade and longer than 1510 are kept, which is just over the
         // smallest seat length of 1500.
-        var lines = KeepWallsThatAreNotFacade(Geo.KeepLongLines(KeepClosestToFacades(plan.Facades, backWalls), 1510),
+        var lines = AlignWithBoundary(Geo.KeepLongLines(KeepClosestToFacades(plan.Facades, backWalls), 1510),
             plan.Rooms[roomIndex].Boundary);
 
         return lines;
     }
     
-    private static IEnumerable<PFLine> KeepWallsThatAreNotFacade(IEnumerable<PFLine> plValid, PFPolygon poly)
+    private static IEnumerable<PFLine> AlignWithBoundary(IEnumerable<PFLine> plValid, PFPolygon poly)
     {
         foreach (var pl in plValid)
         {
