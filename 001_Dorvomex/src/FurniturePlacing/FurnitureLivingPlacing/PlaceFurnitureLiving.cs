@@ -57,8 +57,8 @@ public static class PlaceFurnitureLiving
                     var kitchenPolys = new List<FurnitureLine> ();
                     kitchenPolys.AddRange (kitchenSet.Polys);
 
-                    var d = new FurnitureSet(kitchenPoints, kitchenPolys, new List<FurnitureCorner>());
-                    setsSeating.Add(d);
+                    var set = new FurnitureSet(kitchenPoints, kitchenPolys, new List<FurnitureCorner>());
+                    setsSeating.Add(set);
                 }
             }
             else
@@ -71,9 +71,9 @@ public static class PlaceFurnitureLiving
                 if (diningPoint.Count > 0)
                     setPoints.Add(diningPoint[0]);
 
-                var w = new List<FurnitureLine> ();
-                var d = new FurnitureSet(setPoints, w, new List<FurnitureCorner>());
-                setsSeating.Add(d);
+                var lines = new List<FurnitureLine> ();
+                var set = new FurnitureSet(setPoints, lines, new List<FurnitureCorner>());
+                setsSeating.Add(set);
             }
         }
 
@@ -82,11 +82,11 @@ public static class PlaceFurnitureLiving
         for (var i=0; i<setsSeating.Count; i++)
         {
             distTotal[i] = 0;
-            var pr = RoomFacadeIntersection(livingRoom, setsSeating[i].Polys);
+            var facadeDistance = KitchenFacadeDistance(livingRoom, setsSeating[i].Polys);
             // The distance from the facade is subtracted, so kitchen lines farther from the facade
             // rank earlier. It is scaled per 1000 plan units; a distance of 3000 takes off 3 ×
             // ScaleFactor1.
-            distTotal[i] -= pr / 1000d * HP.ScaleFactor1;
+            distTotal[i] -= facadeDistance / 1000d * HP.ScaleFactor1;
 
             
             foreach (var p in setsSeating[i].Points)
@@ -121,7 +121,7 @@ public static class PlaceFurnitureLiving
                     // This assumes every set in the kitchen branch has at least one line, since it
                     // reads Polys[0]. Seating that sits far from the first kitchen line ranks
                     // earlier, scaled per 5000 units.
-                    if (Settings.Furniture.seatingTypesSizes.Contains(p.FurnitureType))
+                    if (seatingTypesSizes.Contains(p.FurnitureType))
                         distTotal[i] -= setsSeating[i].Polys[0].Polyline.Distance(p.Point.ToIntPoint()) / 5000d * HP.ScaleFactor5;
                 }
             }
@@ -192,7 +192,7 @@ public static class PlaceFurnitureLiving
         // corner, the last one wins.
         static double SetKitchenRotationDirectly(FurnitureSet seatingSet, FurniturePoint point)
         {
-            double direct = 0;
+            double rotation = 0;
 
             for (var i = 0; i < seatingSet.Polys.Count; i++)
             {
@@ -202,12 +202,12 @@ public static class PlaceFurnitureLiving
                             if (line.Touches(point.Point.ToIntPoint()))
                             {
                                 var vector = line.ToVector();
-                                direct = Rotate90Wrap(AngleBetweenPositive(unitY, vector));
+                                rotation = Rotate90Wrap(AngleBetweenPositive(unitY, vector));
                             }
             }
-            return direct;
+            return rotation;
         }
-        static double RoomFacadeIntersection(Room room, List<FurnitureLine> poly)
+        static double KitchenFacadeDistance(Room room, List<FurnitureLine> poly)
         {
             // With no lines the result is 0, because Min over an empty sequence would throw. This
             // is always the case for sets built without kitchens.
@@ -234,7 +234,7 @@ public static class PlaceFurnitureLiving
         {
             enrichedPointsModified.Add(enrichedPoints[i]);
 
-            var deletedPoints = new List<EnrichedPoint>();
+            var insertedPoints = new List<EnrichedPoint>();
 
             if (i == segmentIndex)
             {
@@ -242,7 +242,7 @@ public static class PlaceFurnitureLiving
                     enrichedPoints[i].Candidate = true;
                 else
                 {
-                    deletedPoints.Add(new EnrichedPoint(candidate, livingRoom.Facade.Any(f => f.Touches(candidate)),
+                    insertedPoints.Add(new EnrichedPoint(candidate, livingRoom.Facade.Any(f => f.Touches(candidate)),
                         livingRoom.BackWall.Any(f => f.Touches(candidate)), livingRoom.Boundary.Touches(candidate),
                         false, false, false) { Candidate = true });
                 }
@@ -255,7 +255,7 @@ public static class PlaceFurnitureLiving
                         enrichedPoints[i].Kitchen = true;
                     else
                     {
-                        deletedPoints.Add(new EnrichedPoint(startPoint,
+                        insertedPoints.Add(new EnrichedPoint(startPoint,
                             livingRoom.Facade.Any(f =>
                                 f.Touches(startPoint)),
                             livingRoom.BackWall.Any(f =>
@@ -266,8 +266,8 @@ public static class PlaceFurnitureLiving
                     }              
             }
 
-            var l = deletedPoints.OrderBy(f => Distance(f.Point, enrichedPoints[i].Point));
-            enrichedPointsModified.AddRange(l);
+            var sorted = insertedPoints.OrderBy(f => Distance(f.Point, enrichedPoints[i].Point));
+            enrichedPointsModified.AddRange(sorted);
         }
 
         return enrichedPointsModified;
@@ -279,12 +279,12 @@ public static class PlaceFurnitureLiving
     {
         var listPoints = CreatePointsOfInterestKitchen(livingRoom, candidate, integratedLineIndex, prevPoints, enrichedPoints);
 
-        var aux = new CircularArray<double[]>();
+        var pointFeatures = new CircularArray<double[]>();
 
         for (var j = 0; j < listPoints.Count; j++)
         {
             var features = CreatePointFeatures(livingRoom, listPoints, j, normalize, random);
-            aux.Add(features);
+            pointFeatures.Add(features);
         }
 
         // This throws if nothing is flagged as candidate. The flag is then cleared because it was
@@ -293,20 +293,20 @@ public static class PlaceFurnitureLiving
         listPoints[index].Candidate = false;
         // The window runs from offset1D points before the candidate to offset1D points after it.
         // The circular array wraps past either end of the boundary.
-        var subset = aux.GetSubArray(index - offset1D, index + offset1D).ToArray();
-        var old = new double[subset.Length * subset[0].Length];
+        var subset = pointFeatures.GetSubArray(index - offset1D, index + offset1D).ToArray();
+        var flattened = new double[subset.Length * subset[0].Length];
         for (var i = 0; i < 8; i++)
         {
             for (var j = 0; j < subset.Length; j++)
             {
                 // The layout is feature-major: feature i for window slot j goes to i × 2·offset1D
                 // + j. With offset1D = 3, feature 1 of slot 2 lands at 8.
-                old[i * offset1D * 2 + j] = subset[j][i];
+                flattened[i * offset1D * 2 + j] = subset[j][i];
             }
             
         }
 
-        return old;
+        return flattened;
 }
 
     public static List<EnrichedPoint> GetEnrichedPoints(Plan plan, LivingRoom livingRoom, int roomIndex)
@@ -325,20 +325,20 @@ public static class PlaceFurnitureLiving
                 livingRoom.LivingRepresentation!.BoundaryWithNonRoomWalls.ConvexCorner(i), false);
             allPoints.Add(p);
 
-            var l = new List<EnrichedPoint>();
-            var auxL = new Geometry.PFLine(boundaries[i], boundaries.Next(i));
+            var doorPoints = new List<EnrichedPoint>();
+            var segment = new PFLine(boundaries[i], boundaries.Next(i));
             // Entrance points on this segment are ordered from its start, so the list follows the
             // boundary direction.
-            var points = livingRoomPoints.Where(l => auxL.Touches(l.ToIntPoint()))
+            var points = livingRoomPoints.Where(l => segment.Touches(l.ToIntPoint()))
                 .OrderBy(x => x.Distance(boundaryPoint))
                 .Select(l => l.ToIntPoint());
             foreach (var point in points)
             {
                 // Door points count as boundary points and are never marked as facade.
-                l.Add(new EnrichedPoint(point, false, livingRoom.BackWall.Any(f => f.Touches(point)), true, true, false, false));
+                doorPoints.Add(new EnrichedPoint(point, false, livingRoom.BackWall.Any(f => f.Touches(point)), true, true, false, false));
             }
 
-            allPoints.AddRange(l);
+            allPoints.AddRange(doorPoints);
         }
 
         return allPoints;
@@ -367,8 +367,8 @@ public static class PlaceFurnitureLiving
         {
             const double rang = 0.1;
             // When not normalizing, the distance is jittered by a factor in [0.95, 1.05).
-            var num = 0.95 + random.NextDouble() * (0.95 + rang - 0.95);
-            dist *= num;
+            var jitter = 0.95 + random.NextDouble() * (0.95 + rang - 0.95);
+            dist *= jitter;
         }
         // The distance is clamped to 8000 and mapped to 0–255. For example, 2000 gives 63.75,
         // which rounds to 64. When normalizing, that becomes about 0.25.

@@ -23,7 +23,7 @@ namespace Dorvomex.FurniturePlacing.FurnitureLivingPlacing
         /// Loaded once when the class is first used; ComputeNN depends on it, and a missing or
         /// unreadable model file shows up as a type initialisation failure on first access.
         /// </summary>
-        private static NeuralNetwork nn = IO. DeserializedObjectFromFilePath<NeuralNetwork>(HP.modelDirectory + "living_furnisher.json", true);
+        private static NeuralNetwork nn = IO.DeserializedObjectFromFilePath<NeuralNetwork>(HP.modelDirectory + "living_furnisher.json", true);
 
         public static List<FurnitureSet> Compute(Plan plan, int livingIndex, FurniturePoint seatingPoint)
         {
@@ -33,12 +33,12 @@ namespace Dorvomex.FurniturePlacing.FurnitureLivingPlacing
             var virtualEntrances = KitchenPolylines(living.LivingRepresentation.BoundaryWithoutHallwayWithNonRoomWalls, doors.ToList(), allVirtualEntrances);
             // Order matters: the seating exclusion is cut from the walls first, so lines shorter
             // than 1400 after cutting are dropped before the depth and distance checks.
-            var candidates = FilterVirtualEntrance(FilterLines(Geometry.Geo.KeepLongLines(
+            var candidates = FilterVirtualEntrance(FilterLines(Geo.KeepLongLines(
                 DearbornPreference(plan, livingIndex, virtualEntrances, seatingPoint), 1400), living), living, seatingPoint.Point.ToIntPoint());
-            var candidates2 = FilterCandidates(candidates, plan.Rooms[livingIndex],
+            var kitchenCandidates = FilterCandidates(candidates, plan.Rooms[livingIndex],
                 living.FurnitureDesigner.Estimator);
             List<FurnitureSet> sets = new List<FurnitureSet>();
-            foreach (List<PFPolyline> candidate in candidates2)
+            foreach (List<PFPolyline> candidate in kitchenCandidates)
             {
                 List<FurniturePoint> points = PlaceKitchenFurniture.Compute(plan.Boundary, living, candidate);
                 List<FurnitureLine> lines = new List<FurnitureLine>();
@@ -71,12 +71,12 @@ namespace Dorvomex.FurniturePlacing.FurnitureLivingPlacing
                     for (int pos = 0; pos < pts.Count; pos++)
                     {
                         IntPoint pt = pts[pos];
-                        var fur = PlaceFurnitureLiving.CreateCore(living, NN_FURNITURE_LENGTH, pt, line, topLines, allpoints, true);
+                        var features = PlaceFurnitureLiving.CreateCore(living, NN_FURNITURE_LENGTH, pt, line, topLines, allpoints, true);
                         // Input shape is twice the furniture length by 8, for example 6 gives a 12
                         // by 8 matrix; it must match what the loaded network expects.
-                        Matrix input = new Matrix(fur, new int[] { NN_FURNITURE_LENGTH * 2, 8 });
-                        Matrix m = new Matrix(new double[] { meta }, new int[] { 1 });
-                        var output = nn.PassForward(new Dictionary<string, Matrix>() { { "image", input }, { "meta", m } });
+                        Matrix input = new Matrix(features, new int[] { NN_FURNITURE_LENGTH * 2, 8 });
+                        Matrix metaInput = new Matrix(new double[] { meta }, new int[] { 1 });
+                        var output = nn.PassForward(new Dictionary<string, Matrix>() { { "image", input }, { "meta", metaInput } });
                         double prob = output.First().Value.Values[0];
                         probabilities.Add(Tuple.Create(line, pos, pt, prob));
                     }
@@ -84,7 +84,7 @@ namespace Dorvomex.FurniturePlacing.FurnitureLivingPlacing
                 // Picks the single highest-scoring sample point over all walls; the first pass
                 // (meta 0) gives one end of the kitchen run and the second pass (meta 1) the
                 // other, with the first pick passed back into CreateCore through topLines.
-                Tuple<int, int, IntPoint, double> best = probabilities.OrderByDescending(l_1 => l_1.Item4).First(); // (line, position, point, probability)
+                Tuple<int, int, IntPoint, double> best = probabilities.OrderByDescending(sample => sample.Item4).First(); // (line, position, point, probability)
                 topLines.Add(Tuple.Create(best.Item1, best.Item2, best.Item3));
             }
             Tuple<int, int, IntPoint> first = topLines[0];
@@ -212,19 +212,19 @@ namespace Dorvomex.FurniturePlacing.FurnitureLivingPlacing
             return returnList;
         }
 
-        private static void AlignWithBoundaryKitchen(PFPolyline poly, PFPolygon poi)
+        private static void AlignWithBoundaryKitchen(PFPolyline poly, PFPolygon boundary)
         {
             PFLine[] lines = poly.ExplodeToLines();
             foreach (PFLine line in lines)
             {
                 IntPoint r1 = line.PointOnAbsoluteLength(2);
                 IntPoint r2 = line.PointOnAbsoluteLength(5);
-                if (!poi.Touches(r1) || !poi.Touches(r2))
+                if (!boundary.Touches(r1) || !boundary.Touches(r2))
                 {
                     continue;
                 }
-                double dist1 = poi.Evaluate(r1);
-                double dist2 = poi.Evaluate(r2);
+                double dist1 = boundary.Evaluate(r1);
+                double dist2 = boundary.Evaluate(r2);
                 // Makes the polyline run in the same direction as the room boundary, judged by the
                 // boundary parameter at two points 2 and 5 along the first segment lying on it;
                 // only the first such segment decides.
@@ -258,7 +258,7 @@ namespace Dorvomex.FurniturePlacing.FurnitureLivingPlacing
             return length - 600 - 800;
         }
 
-        private static Tuple<PFPolyline, int, bool> ConnectAllowedLine(Room living, List<PFLine> lines, int start, double len, double after)
+        private static Tuple<PFPolyline, int, bool> ConnectAllowedLine(Room living, List<PFLine> lines, int start, double maxLength, double minLength)
         {
             PFLine startLine = lines[start];
             List<Tuple<PFPolyline, int, bool>> connectionResults = new List<Tuple<PFPolyline, int, bool>>();
@@ -270,7 +270,7 @@ namespace Dorvomex.FurniturePlacing.FurnitureLivingPlacing
                 {
                     Tuple<bool, int, int> touches = startLine.ConnectsToOtherLine(lines[end]);
                     double totalLength = startLine.Length() + lines[end].Length();
-                    if (!touches.Item1 || !(totalLength > after))
+                    if (!touches.Item1 || !(totalLength > minLength))
                     {
                         continue;
                     }
@@ -283,16 +283,16 @@ namespace Dorvomex.FurniturePlacing.FurnitureLivingPlacing
                     {
                         continue;
                     }
-                    PFLine line1 = lines[end].DeepCopy();
-                    double max = Math.Min(len, 5500);
+                    PFLine joinedLine = lines[end].DeepCopy();
+                    double max = Math.Min(maxLength, 5500);
                     if (totalLength > max)
                     {
                         // Shortens a copy of the joined line at its far end so the two together
                         // reach at most the allowed length; the candidate itself stays whole.
-                        line1.ExtendOneSide(-Convert.ToInt64(Math.Round(totalLength - max)), touches.Item3 == 1);
+                        joinedLine.ExtendOneSide(-Convert.ToInt64(Math.Round(totalLength - max)), touches.Item3 == 1);
                     }
-                    var list = Geo.RandomlyJoinLines(new List<PFLine>() { startLine, line1 });
-                    var poly = list[0];
+                    var joined = Geo.RandomlyJoinLines(new List<PFLine>() { startLine, joinedLine });
+                    var poly = joined[0];
                     poly.AlignWithPolygon(living.Boundary);
                     connectionResults.Add(Tuple.Create(poly, end, true));
                 }
@@ -308,9 +308,9 @@ namespace Dorvomex.FurniturePlacing.FurnitureLivingPlacing
                 Geo.CPDistancePolylines(living.BackWall, lines[c.Item2].Centroid())).FirstOrDefault();
         }
         
-        private static PFLine ConnectAllowedLine(Room living, PFLine line, double len)
+        private static PFLine ConnectAllowedLine(Room living, PFLine line, double maxLength)
         {
-            double max = Math.Min(len, 5000);
+            double max = Math.Min(maxLength, 5000);
             bool validStart = line.Start().ToPFPoint().Same(living.Boundary.Points[
                 living.Boundary.IndexClosestPoint(line.Start())].ToPFPoint());
             bool validEnd = line.End().ToPFPoint().Same(living.Boundary.Points[
@@ -337,19 +337,19 @@ namespace Dorvomex.FurniturePlacing.FurnitureLivingPlacing
 
         private static List<PFLine> FilterVirtualEntrance(IEnumerable<PFLine> candidates, Room living, IntPoint seatingPoint)
         {
-            PFLine[] array = candidates.ToArray();
-            double[] weights = new double[array.Length];
-            for (int i = 0; i < array.Length; i++)
+            PFLine[] lines = candidates.ToArray();
+            double[] weights = new double[lines.Length];
+            for (int i = 0; i < lines.Length; i++)
             {
                 weights[i] = 0;
-                double distToInternalDoor = Geo.CPDistanceLines(Geo.PolylinesToLines(living.Facade), array[i].Centroid());
+                double distToFacade = Geo.CPDistanceLines(Geo.PolylinesToLines(living.Facade), lines[i].Centroid());
                 // Lower weight is better; distance to the facade counts once and distance to the
                 // seating point 2.2 times, both scaled by 10000.
-                weights[i] += distToInternalDoor / 10000;
-                double distToExternalDoor = Geo.Distance(array[i].Centroid(), seatingPoint);
-                weights[i] += (distToExternalDoor / 10000) * 2.2;
+                weights[i] += distToFacade / 10000;
+                double distToSeating = Geo.Distance(lines[i].Centroid(), seatingPoint);
+                weights[i] += (distToSeating / 10000) * 2.2;
             }
-            return Common.SortListByOtherList(array, weights, true);
+            return Common.SortListByOtherList(lines, weights, true);
         }
 
         private static List<PFLine> DearbornPreference(Plan plan, int roomIndex, List<PFLine> lines, FurniturePoint seatingPoint)
@@ -433,7 +433,7 @@ namespace Dorvomex.FurniturePlacing.FurnitureLivingPlacing
             }
             List<PFLine> virtualEntrances1 = new List<PFLine>();
             // Clearance kept free on each side of a door: half a standard door width plus 300.
-            long space = Settings.Furniture.doorWidths[FurnitureType.Door] / 2 + 300;
+            long space = Furniture.doorWidths[FurnitureType.Door] / 2 + 300;
             for (int i = 0; i < normalKitchen.Count; i++)
             {
                 List<double> dists = new List<double>();
@@ -490,8 +490,8 @@ namespace Dorvomex.FurniturePlacing.FurnitureLivingPlacing
             foreach (DoorPoint door in validDoors)
             {
                 PFPolygon exclusionZone = Geo.RectangleTwoPoint(
-                    new IntPoint(-Settings.Furnish.widthDoorCutterKitchen / 2, 10),
-                    new IntPoint(Settings.Furnish.widthDoorCutterKitchen / 2, (long)(1200 + 10)));
+                    new IntPoint(-Furnish.widthDoorCutterKitchen / 2, 10),
+                    new IntPoint(Furnish.widthDoorCutterKitchen / 2, 1200 + 10));
                 exclusionZone.Translate(door.Point.ToIntPoint());
                 exclusionZone.Rotate(door.Point.ToIntPoint(),
                     kitchenBoundary.FindRotationPerpVector(door.Point.ToIntPoint()));
