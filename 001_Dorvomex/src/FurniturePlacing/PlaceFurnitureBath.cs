@@ -24,6 +24,7 @@ namespace Dorvomex.FurniturePlacing
 
         /// <summary>
         /// Spacing of the positions tried along a wall line for components that can rotate.
+        /// </summary>
         private const int step = 300;
 
         /// <summary>
