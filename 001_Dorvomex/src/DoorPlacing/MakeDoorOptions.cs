@@ -11,24 +11,24 @@ public static class MakeDoorOptions
     /// <summary>
     /// Create door lines per plan for a specific room
     /// </summary>
-    internal static IEnumerable<DoorLine> CreateDoorLines(Plan plan, Entities.Room room, int roomIndex)
+    internal static IEnumerable<DoorLine> CreateDoorLines(Plan plan, Room room, int roomIndex)
     {
         // A fuse box only needs room for a mini door; every other room needs the width of a full
         // door.
         int minlength = room.RoomFunction != "FuseBox" ? Settings.Furniture.doorWidths[Dorvomex.Furnishing.FurnitureType.Door] : Settings.Furniture.doorWidths[Dorvomex.Furnishing.FurnitureType.MiniDoor];
         // Interior walls are cut where they meet non-room walls, and pieces shorter than one door
         // width are dropped before any neighbour check.
-        IEnumerable<Geometry.PFLine> doorWalls = ((IEnumerable<Geometry.PFLine>)Geo.PolylinesToLines(room.InternalWall).SelectMany<Geometry.PFLine, Geometry.PFLine>((Geometry.PFLine j) => j.SplitWithLines(plan.NonRoomWall)).Where((Geometry.PFLine j) => j.Length() >= minlength).ToList());
-        foreach (DoorLine item in from j in MakeDoorOptions.DoorLinesForWalls(doorWalls, plan, roomIndex)
-                                  let offset = MakeDoorOptions.WallOffset(plan.Boundary, j.Line.Start())
-                                  let offset2 = MakeDoorOptions.WallOffset(plan.Boundary, j.Line.End())
-                                  where j.Line.Length() >= minlength + offset + offset2 //Assert that the line is larger than the wall width required at either side of the wall
-                                  select j)
+        IEnumerable<PFLine> doorWalls = Geo.PolylinesToLines(room.InternalWall).SelectMany(j => j.SplitWithLines(plan.NonRoomWall)).Where(j => j.Length() >= minlength).ToList();
+        foreach (DoorLine doorLine in from j in DoorLinesForWalls(doorWalls, plan, roomIndex)
+                                      let startOffset = WallOffset(plan.Boundary, j.Line.Start())
+                                      let endOffset = WallOffset(plan.Boundary, j.Line.End())
+                                      where j.Line.Length() >= minlength + startOffset + endOffset //Assert that the line is larger than the wall width required at either side of the wall
+                                      select j)
         {
             // Shrinking each end by half a door plus the wall offset leaves the range of door
             // centre points, so a door centred anywhere on the result stays clear of both walls.
-            item.Line.Extend(-(minlength / 2 + MakeDoorOptions.WallOffset(plan.Boundary, item.Line.Start())), -(minlength / 2 + MakeDoorOptions.WallOffset(plan.Boundary, item.Line.End())));
-            yield return item;
+            doorLine.Line.Extend(-(minlength / 2 + WallOffset(plan.Boundary, doorLine.Line.Start())), -(minlength / 2 + WallOffset(plan.Boundary, doorLine.Line.End())));
+            yield return doorLine;
         }
     }
 
@@ -36,7 +36,7 @@ public static class MakeDoorOptions
     /// Returns the distance to keep from the wall towards nonwall, so that the wall has the correct width given the such as the 
     /// exterior and interior wall width 
     /// </summary>
-    private static int WallOffset(Geometry.PFPolygon boundary, IntPoint point)
+    private static int WallOffset(PFPolygon boundary, IntPoint point)
     {
         // An end point touching the plan boundary meets an exterior wall and gets the exterior
         // half width; any other end point gets the interior half width.
@@ -47,21 +47,21 @@ public static class MakeDoorOptions
         return CustomSettingsPresenter.CustomSettings.HalfWallWidthExterior();
     }
 
-    private static IEnumerable<DoorLine> DoorLinesForWalls(IEnumerable<Geometry.PFLine> walls, Plan plan, int roomIndex)
+    private static IEnumerable<DoorLine> DoorLinesForWalls(IEnumerable<PFLine> walls, Plan plan, int roomIndex)
     {
         // A room function with no entry in the table gets an empty set, and DoorLinesForWall then
         // allows it to connect to any room.
         HashSet<string> allowedRooms = (Furnish.allowedDoorConnections.ContainsKey(plan.Rooms[roomIndex].RoomFunction) ? Furnish.allowedDoorConnections[plan.Rooms[roomIndex].RoomFunction] : new HashSet<string>());
-        foreach (Geometry.PFLine item in walls)
+        foreach (PFLine wall in walls)
         {
-            foreach (DoorLine item2 in MakeDoorOptions.DoorLinesForWall(plan, allowedRooms, roomIndex, item))
+            foreach (DoorLine doorLine in DoorLinesForWall(plan, allowedRooms, roomIndex, wall))
             {
                 //Assert that the linesegment has some size
-                if (item2.Line.Length() > (plan.Rooms[roomIndex].RoomFunction != "FuseBox" ? Furniture.doorWidths[Dorvomex.Furnishing.FurnitureType.Door] : Furniture.doorWidths[Dorvomex.Furnishing.FurnitureType.MiniDoor]))
+                if (doorLine.Line.Length() > (plan.Rooms[roomIndex].RoomFunction != "FuseBox" ? Furniture.doorWidths[Dorvomex.Furnishing.FurnitureType.Door] : Furniture.doorWidths[Dorvomex.Furnishing.FurnitureType.MiniDoor]))
                 {
                     // Only overlaps longer than a door width are kept; a fuse box needs only the
                     // mini door width.
-                    yield return item2;
+                    yield return doorLine;
                 }
             }
         }
@@ -70,7 +70,7 @@ public static class MakeDoorOptions
     /// <summary>
     /// Create a door combination for a specific wall
     /// </summary>
-    private static IEnumerable<DoorLine> DoorLinesForWall(Plan plan, HashSet<string> allowedRooms, int roomIndex, Geometry.PFLine wall)
+    private static IEnumerable<DoorLine> DoorLinesForWall(Plan plan, HashSet<string> allowedRooms, int roomIndex, PFLine wall)
     {
         for (int j = 0; j < plan.Rooms.Length; j++)
         {
@@ -79,7 +79,7 @@ public static class MakeDoorOptions
                 continue;
             }
             
-            Entities.Room otherRoom = plan.Rooms[j];
+            Room otherRoom = plan.Rooms[j];
             
             //Skip rooms to which no door may be connected from this room
             if (Furnish.allowedDoorConnections.ContainsKey(plan.Rooms[roomIndex].RoomFunction)
@@ -91,9 +91,9 @@ public static class MakeDoorOptions
             
             // Each part of this wall lying on the other room's boundary is a shared segment, and
             // each becomes its own door candidate.
-            foreach (Geometry.PFLine item in (plan.Rooms[j].Boundary).IntersectLineLevel(wall))
+            foreach (PFLine sharedSegment in plan.Rooms[j].Boundary.IntersectLineLevel(wall))
             {
-                yield return new DoorLine(item, plan.Rooms[j].RoomFunction, j);
+                yield return new DoorLine(sharedSegment, plan.Rooms[j].RoomFunction, j);
             }
         }
     }

@@ -9,14 +9,14 @@ namespace Dorvomex.DoorPlacing.PlacePoint;
 /// </summary>
 public class DoorPoint
 {
-    private Geometry.PFPoint _point;
+    private PFPoint _point;
 
     private bool _inwards;
 
     private bool _mirrored;
 
-    private Dorvomex.Furnishing.FurnitureType _doorType;
-    public Geometry.PFPoint Point
+    private FurnitureType _doorType;
+    public PFPoint Point
     {
         get
         {
@@ -64,7 +64,7 @@ public class DoorPoint
         }
     }
 
-    public DoorPoint(Geometry.PFPoint point, Geometry.PFPolygon boundaryForDoorGuiding, bool inwards, FurnitureType doorType)
+    public DoorPoint(PFPoint point, PFPolygon boundaryForDoorGuiding, bool inwards, FurnitureType doorType)
     {
         Point = point;
         Inwards = inwards;
@@ -74,7 +74,7 @@ public class DoorPoint
         DoorType = doorType;
     }
 
-    public DoorPoint(IntPoint point, Geometry.PFPolygon boundaryForDoorGuiding, bool inwards, FurnitureType doorType)
+    public DoorPoint(IntPoint point, PFPolygon boundaryForDoorGuiding, bool inwards, FurnitureType doorType)
     {
         Point = point.ToPFPoint();
         Inwards = inwards;
@@ -82,7 +82,7 @@ public class DoorPoint
         DoorType = doorType;
     }
 
-    public DoorPoint(Geometry.PFPoint point, bool inwards, bool mirrored, FurnitureType doorType)
+    public DoorPoint(PFPoint point, bool inwards, bool mirrored, FurnitureType doorType)
     {
         Point = point;
         Inwards = inwards;
@@ -93,26 +93,26 @@ public class DoorPoint
     /// <summary>
     /// Returns true when the hinge goes on the right, which Mirrored stores.
     /// </summary>
-    public bool HingeOnRightSide(Geometry.PFPolygon boundaryForDoorGuiding)
+    public bool HingeOnRightSide(PFPolygon boundaryForDoorGuiding)
     {
         IntPoint perpVector = boundaryForDoorGuiding.FindPerpVector(Point.ToIntPoint());
-        Geometry.PFLine closestSegment = boundaryForDoorGuiding.ClosestSegment(Point.ToIntPoint());
+        PFLine closestSegment = boundaryForDoorGuiding.ClosestSegment(Point.ToIntPoint());
 
         // A corner decides the hinge side only when the point is more than 701 from one end of its
         // closest segment and within 701 of the other.
         if (Math.Max(Geo.Distance(closestSegment.Start(), Point.ToIntPoint()), Geo.Distance(closestSegment.End(), Point.ToIntPoint())) > 701.0)
         {
-            int num = boundaryForDoorGuiding.IndexClosestPoint(closestSegment.Start());
+            int cornerIndex = boundaryForDoorGuiding.IndexClosestPoint(closestSegment.Start());
            
             // A convex corner close to the segment start puts the hinge on the right; one close to
             // the end puts it on the left.
-            if (Geo.Distance(Point.ToIntPoint(), closestSegment.Start()) < 701.0 && boundaryForDoorGuiding.ConvexCorner(num))
+            if (Geo.Distance(Point.ToIntPoint(), closestSegment.Start()) < 701.0 && boundaryForDoorGuiding.ConvexCorner(cornerIndex))
             {
                 return true;
             }
            
-            num = boundaryForDoorGuiding.IndexClosestPoint(closestSegment.End());
-            if (Geo.Distance(Point.ToIntPoint(), closestSegment.End()) < 701.0 && boundaryForDoorGuiding.ConvexCorner(num))
+            cornerIndex = boundaryForDoorGuiding.IndexClosestPoint(closestSegment.End());
+            if (Geo.Distance(Point.ToIntPoint(), closestSegment.End()) < 701.0 && boundaryForDoorGuiding.ConvexCorner(cornerIndex))
             {
                 return false;
             }
