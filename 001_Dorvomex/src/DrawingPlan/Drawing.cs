@@ -201,7 +201,7 @@ namespace Dorvomex.DrawingPlan
             // door gap is cut together with the back wall below. apartmentFacadeLines keeps only
             // the other facade lines.
             _findEntranceWalls(ref apartmentFacadeLines, ref backWallOffsets);
-            IEnumerable<PFPolygon> entranceWalls = CreateWallSquares(apartmentFacadeLines, CustomSettingsPresenter.CustomSettings.HalfWallWidthExterior());
+            IEnumerable<PFPolygon> facadeSquares = CreateWallSquares(apartmentFacadeLines, CustomSettingsPresenter.CustomSettings.HalfWallWidthExterior());
 
             // Wall stubs next to windows, and whole short facade lines, are treated as solid
             // exterior wall.
@@ -211,28 +211,28 @@ namespace Dorvomex.DrawingPlan
             // thickening.
             IEnumerable<PFPolygon> exteriorWallsAbove = Geo.ThickenMultiPoints(Geo.KeepLongLines(_findDifferenceOfOuterWallsAndDoors(backWallOffsets, false), 1), CustomSettingsPresenter.CustomSettings.SelectedWallWidthExterior);
 
-            List<PFPolygon> _wall = new List<PFPolygon>();
-            _wall.AddRange(interiorWalls);
-            _wall.AddRange(exteriorWallsAbove);
-            _wall.AddRange(backWallSquares);
-            _wall.AddRange(interiorWallCorners);
-            _wall.AddRange(entranceWalls);
+            List<PFPolygon> allWalls = new List<PFPolygon>();
+            allWalls.AddRange(interiorWalls);
+            allWalls.AddRange(exteriorWallsAbove);
+            allWalls.AddRange(backWallSquares);
+            allWalls.AddRange(interiorWallCorners);
+            allWalls.AddRange(facadeSquares);
 
             // Walls is the union of everything. ExteriorWalls and InteriorWalls are built from the
             // same pieces, split by kind.
-            Walls = Geo.Union(_wall).ToList();
+            Walls = Geo.Union(allWalls).ToList();
 
-            List<PFPolygon> _exteriorWalls = new List<PFPolygon>();
-            _exteriorWalls.AddRange(exteriorWallsAbove);
-            _exteriorWalls.AddRange(backWallSquares);
-            _exteriorWalls.AddRange(entranceWalls);
-            ExteriorWalls = Geo.Union(_exteriorWalls).ToList();
+            List<PFPolygon> exteriorWalls = new List<PFPolygon>();
+            exteriorWalls.AddRange(exteriorWallsAbove);
+            exteriorWalls.AddRange(backWallSquares);
+            exteriorWalls.AddRange(facadeSquares);
+            ExteriorWalls = Geo.Union(exteriorWalls).ToList();
 
-            List<PFPolygon> _interiorWalls = new List<PFPolygon>();
-            _interiorWalls.AddRange(interiorWalls);
-            _interiorWalls.AddRange(interiorWallCorners);
+            List<PFPolygon> interiorWallPieces = new List<PFPolygon>();
+            interiorWallPieces.AddRange(interiorWalls);
+            interiorWallPieces.AddRange(interiorWallCorners);
 
-            IEnumerable<PFPolygon> interiorWallUnion = Geo.Union(_interiorWalls);
+            IEnumerable<PFPolygon> interiorWallUnion = Geo.Union(interiorWallPieces);
 
             // Must run after ExteriorWalls is set: interior pieces are clipped against it, so no
             // interior area overlaps an exterior wall.
@@ -411,7 +411,7 @@ namespace Dorvomex.DrawingPlan
                     FurnitureSet furnitureOption = room.FurnitureDesigner.Current();
                     // Furniture lines are drawn before the points, so kitchen lines exist when a
                     // fridge is snapped to them below.
-                    DrawFurniureWithLines(room, furnitureOption.Polys, _plan.Boundary);
+                    DrawFurnitureWithLines(room, furnitureOption.Polys, _plan.Boundary);
                     DrawFurnitureSet(room, furnitureOption, i);
                 }
             }
@@ -421,12 +421,12 @@ namespace Dorvomex.DrawingPlan
         private void DrawFurnitureSet(Room room, FurnitureSet furnitureOption, int roomIndex)
         {
             DrawFurniturePoints(room, furnitureOption, true, roomIndex);
-            DrawPolysFurniureWithLines(room, furnitureOption.Corners);
+            DrawFurnitureCorners(room, furnitureOption.Corners);
         }
 
-        private void DrawPolysFurniureWithLines(Room room, List<FurnitureCorner> polysFurnitureWithLines)
+        private void DrawFurnitureCorners(Room room, List<FurnitureCorner> furnitureCorners)
         {
-            foreach (var x in polysFurnitureWithLines)
+            foreach (var x in furnitureCorners)
             {
                 DrawFurnitureCorner(room, x);
             }
@@ -448,15 +448,15 @@ namespace Dorvomex.DrawingPlan
             var wallPoint = firstPointInside ? furnitureCorner.Line.Start() : furnitureCorner.Line.End();
             var innerPoint = firstPointInside ? furnitureCorner.Line.End() : furnitureCorner.Line.Start();
             var inner = Geo.VectorTwoPoint(wallPoint, innerPoint);
-            var p = room.Boundary.Points.ToList().IndexOf(wallPoint);
-            if (p == -1)
+            var wallPointIndex = room.Boundary.Points.ToList().IndexOf(wallPoint);
+            if (wallPointIndex == -1)
                 return new FurniturePoint(
                   new PFPoint(0, 0),
                   FurnitureType.Chair,
                   false, 0d, false);
 
 
-            bool[] adjacentWallIsPlanWall = room.GetAdjacentWalls().IsAdjacentWallPlanWall()[p];
+            bool[] adjacentWallIsPlanWall = room.GetAdjacentWalls().IsAdjacentWallPlanWall()[wallPointIndex];
             // The gap from the wall uses the exterior half width when the adjacent wall on that
             // side is a plan wall, and the interior half width otherwise.
             int furnitureToWallSpacing =
@@ -495,14 +495,14 @@ namespace Dorvomex.DrawingPlan
         private void DrawKitchenFurnitureOnLines()
         {
             List<PFPolygon> clipWith = new List<PFPolygon>();
-            DefaultDictionary<FurnitureType, List<PFPolygon>> purge = new DefaultDictionary<FurnitureType, List<PFPolygon>>();
+            DefaultDictionary<FurnitureType, List<PFPolygon>> basesByType = new DefaultDictionary<FurnitureType, List<PFPolygon>>();
             foreach (LineFurnitureDrawing furniturePolyline in FurnitureLines)
             {
                 var base_ = furniturePolyline.GetBasePolygon().ClipDifference(Walls);
                 clipWith.AddRange(base_);
-                Common.SafeAdd(purge[furniturePolyline.FurnitureType], base_);
+                Common.SafeAdd(basesByType[furniturePolyline.FurnitureType], base_);
             }
-            foreach (var item in purge)
+            foreach (var item in basesByType)
             {
                 var unionized = Geo.Union(item.Value);
                 FurniturePolygons.AddRange(unionized.Select(i => new FurniturePolygon(i, item.Key)));
@@ -545,23 +545,23 @@ namespace Dorvomex.DrawingPlan
                     // it.
                     var offset = current.Offset(300);
                     ClosetsContents.Add(offset);
-                    ClosetsContents.AddRange(RandomJoinLine(offset));
+                    ClosetsContents.AddRange(HangerMarks(offset));
                 }
             }
         }
 
-        private void DrawFurniureWithLines(Room room, List<FurnitureLine> polysFurnitureWithLines, PFPolygon boundary)
+        private void DrawFurnitureWithLines(Room room, List<FurnitureLine> polysFurnitureWithLines, PFPolygon boundary)
         {
             var roomBoundaryWithNonRoomWalls = Geo.IntegrateNonRoomWalls(room.NonRoomWall, room.Boundary);
 
             foreach (FurnitureLine furnitureLine in polysFurnitureWithLines)
             {
-                DrawFurniureWithLines(room, boundary, furnitureLine, roomBoundaryWithNonRoomWalls);
+                DrawFurnitureWithLines(room, boundary, furnitureLine, roomBoundaryWithNonRoomWalls);
             }
 
         }
 
-        private void DrawFurniureWithLines(Room room, PFPolygon boundary, FurnitureLine furnitureLine, PFPolygon roomBoundaryWithNonRoomWalls)
+        private void DrawFurnitureWithLines(Room room, PFPolygon boundary, FurnitureLine furnitureLine, PFPolygon roomBoundaryWithNonRoomWalls)
         {
 
             foreach (PFLine i in furnitureLine.Polyline.ExplodeToLines())
@@ -589,7 +589,7 @@ namespace Dorvomex.DrawingPlan
                         {
                             var v = j == 0 ? roomBoundaryWithNonRoomWalls.ExplodeToLines()[index].ToVector() :
                                 Common.Prev(roomBoundaryWithNonRoomWalls.ExplodeToLines(), index).ToVector();
-                            var angle = Math.Abs(Geometry.Geo.AngleBetween(i.ToVector(), v));
+                            var angle = Math.Abs(Geo.AngleBetween(i.ToVector(), v));
                             if (angle < bestFit)
                             {
                                 bestFit = angle;
@@ -611,14 +611,14 @@ namespace Dorvomex.DrawingPlan
                     // exterior for plan walls, interior otherwise.
                     if (convexCornerBound & convexCornerNonPlanWall)
                     {
-                        bool firstPointInside = boundary.ConvexCorner(indexOfClosestBoundaryPoint);
-                        bool secondPointOutside = roomBoundaryWithNonRoomWalls.ConvexCorner(indexOfClosestBoundaryWithNonPalnWallPoint);
+                        bool planCornerConvex = boundary.ConvexCorner(indexOfClosestBoundaryPoint);
+                        bool roomCornerConvex = roomBoundaryWithNonRoomWalls.ConvexCorner(indexOfClosestBoundaryWithNonPalnWallPoint);
 
-                        if (firstPointInside)
+                        if (planCornerConvex)
                         {
                             adjustments[j] = -CustomSettingsPresenter.CustomSettings.HalfWallWidthExterior();
                         }
-                        else if (secondPointOutside)
+                        else if (roomCornerConvex)
                         {
                             bool inOutPoint = boundary.Touches(movedI);
                             if (!inOutPoint)
@@ -660,24 +660,24 @@ namespace Dorvomex.DrawingPlan
                     // inset records how far this end must move off the wall it touches: the
                     // exterior half width on the plan boundary, and the interior half width on the
                     // room boundary or on a non-room wall. It stays 0 otherwise.
-                    DrawFurniureWithLinesDrawSquares(room, boundary, movedI, inset, j);
+                    SetWallInset(room, boundary, movedI, inset, j);
                 }
 
-                var copy_1 = i.DeepCopy();
-                copy_1.Extend(adjustments[0], adjustments[1]);
-                ClipperLib.IntPoint midWall = room.GetVectorTowardsMidPoint(i);
-                var greater = copy_1.DeepCopy();
+                var adjusted = i.DeepCopy();
+                adjusted.Extend(adjustments[0], adjustments[1]);
+                IntPoint midWall = room.GetVectorTowardsMidPoint(i);
+                var greater = adjusted.DeepCopy();
                 // greater is moved toward the room middle by the larger inset and is used for the
                 // kitchen and closet outlines. smaller uses the smaller inset and is kept with the
                 // inset range for the base polygon.
-                ClipperLib.IntPoint offsetter = Geo.ScaleVectorToAbsoluteLength(midWall, inset.Max());
+                IntPoint offsetter = Geo.ScaleVectorToAbsoluteLength(midWall, inset.Max());
                 greater.Translate(offsetter);
 
-                var smaller = copy_1.DeepCopy();
-                ClipperLib.IntPoint offsetter2 = Geo.ScaleVectorToAbsoluteLength(midWall, inset.Min());
+                var smaller = adjusted.DeepCopy();
+                IntPoint offsetter2 = Geo.ScaleVectorToAbsoluteLength(midWall, inset.Min());
                 smaller.Translate(offsetter2);
                 // Lines shortened to zero length are skipped entirely.
-                if (copy_1.Length() > 0)
+                if (adjusted.Length() > 0)
                 {
                     if (furnitureLine.FurnitureType == FurnitureType.Kitchen)
                     {
@@ -699,7 +699,7 @@ namespace Dorvomex.DrawingPlan
             }
         }
 
-        private void DrawFurniureWithLinesDrawSquares(Room room, PFPolygon boundary, ClipperLib.IntPoint point, int[] inset, int i)
+        private void SetWallInset(Room room, PFPolygon boundary, IntPoint point, int[] inset, int i)
         {
             if (boundary.Touches(point))
             {
@@ -745,11 +745,11 @@ namespace Dorvomex.DrawingPlan
             // KitchenLines to be filled.
             if (i.FurnitureType == FurnitureType.KitchenFridge)
             {
-                PFLine refrLine = Geo.ClosestLine(furniture.BasePoint.ToIntPoint(), KitchenLines.Select(kitchenLine => kitchenLine.Item1).ToList());
-                var closestIndex = Geo.ClosestPointIndex(i.Point.ToIntPoint(), refrLine.Points.ToList());
-                ClipperLib.IntPoint fitionVector = Geo.ScaleVectorToAbsoluteLength(Geo.VectorTwoPoint(refrLine.Points[closestIndex],
-                    Common.Next(refrLine.Points, closestIndex)), FurnitureLibrary.GetFurnitureWidth(FurnitureType.KitchenFridge) / 2);
-                var inWall = Geo.TranslatePoint(refrLine.Points[closestIndex], fitionVector);
+                PFLine fridgeLine = Geo.ClosestLine(furniture.BasePoint.ToIntPoint(), KitchenLines.Select(kitchenLine => kitchenLine.Item1).ToList());
+                var closestIndex = Geo.ClosestPointIndex(i.Point.ToIntPoint(), fridgeLine.Points.ToList());
+                IntPoint halfWidthAlongLine = Geo.ScaleVectorToAbsoluteLength(Geo.VectorTwoPoint(fridgeLine.Points[closestIndex],
+                    Common.Next(fridgeLine.Points, closestIndex)), FurnitureLibrary.GetFurnitureWidth(FurnitureType.KitchenFridge) / 2);
+                var inWall = Geo.TranslatePoint(fridgeLine.Points[closestIndex], halfWidthAlongLine);
 
                 var vector = Geo.VectorTwoPoint(furniture.BasePoint.ToIntPoint(), inWall);
                 furniture.Translate(vector);
@@ -782,39 +782,39 @@ namespace Dorvomex.DrawingPlan
         /// down to 200. They are placed every 100 from 100 to length minus 100, so a 1000 rail gets
         /// 9 marks at 100, 200, up to 900.
         /// </summary>
-        private IEnumerable<PFLine> RandomJoinLine(PFLine cX)
+        private IEnumerable<PFLine> HangerMarks(PFLine rail)
         {
-            var cXCopy = cX.DeepCopy();
-            cXCopy.Rotate(1, Math.PI * 0.5d);
-            var tl0 = cXCopy.ToVector();
-            tl0.X = tl0.X / -2;
-            tl0.Y = tl0.Y / -2;
-            cXCopy.Translate(tl0);
-            var lineLength = (long)cX.Length();
-            cXCopy.Extend(-(lineLength / 2 - 200), -(lineLength / 2 - 200));
-            var pointViewParam = cX.ToVector();
+            var mark = rail.DeepCopy();
+            mark.Rotate(1, Math.PI * 0.5d);
+            var backHalf = mark.ToVector();
+            backHalf.X = backHalf.X / -2;
+            backHalf.Y = backHalf.Y / -2;
+            mark.Translate(backHalf);
+            var lineLength = (long)rail.Length();
+            mark.Extend(-(lineLength / 2 - 200), -(lineLength / 2 - 200));
+            var railDirection = rail.ToVector();
 
             var startingPoint = 100;
             double offsetY = startingPoint;
             var counter = 0;
             while (offsetY <= lineLength - startingPoint)
             {
-                var moveBy = Geo.ScaleVectorToAbsoluteLength(pointViewParam, offsetY);
-                var copyID = cXCopy.DeepCopy();
-                copyID.Translate(moveBy);
+                var moveBy = Geo.ScaleVectorToAbsoluteLength(railDirection, offsetY);
+                var placedMark = mark.DeepCopy();
+                placedMark.Translate(moveBy);
                 // Every fourth mark, starting with the second, is tilted by 6 degrees. Otherwise
                 // every seventh, starting with the second, tilts the other way. This gives an
                 // uneven hand-drawn look.
                 if (counter % 4 == 1)
                 {
-                    copyID.Rotate(copyID.Centroid(), Math.PI / 30);
+                    placedMark.Rotate(placedMark.Centroid(), Math.PI / 30);
                 }
                 else if (counter % 7 == 1)
                 {
-                    copyID.Rotate(copyID.Centroid(), -Math.PI / 30);
+                    placedMark.Rotate(placedMark.Centroid(), -Math.PI / 30);
 
                 }
-                yield return copyID;
+                yield return placedMark;
                 offsetY += 100;
                 counter++;
             }

@@ -37,7 +37,7 @@ namespace Dorvomex.DrawingPlan
         /// <summary>
         /// Moves the base point and every polyline by the same vector so they stay aligned.
         /// </summary>
-        public void Translate (ClipperLib.IntPoint vector) 
+        public void Translate (IntPoint vector) 
         {
             BasePoint.Translate(vector);
             foreach (var polyLine in Polylines)
@@ -48,7 +48,7 @@ namespace Dorvomex.DrawingPlan
         /// <summary>
         /// Rotation is summed, so two calls of 90 leave Rotation at 180 whatever it started at.
         /// </summary>
-        public void Rotate (ClipperLib.IntPoint anchor, double angle) 
+        public void Rotate (IntPoint anchor, double angle) 
         {
             foreach (var polyLine in Polylines)
             {
@@ -72,7 +72,7 @@ namespace Dorvomex.DrawingPlan
         /// <summary>
         /// Pushes the piece off any wall its base point touches, by half that wall's width.
         /// </summary>
-        internal void Generate_AdjustBasePoint(Room room, PFPolygon nearestAttached,double scaledOffsetAmt)
+        internal void Generate_AdjustBasePoint(Room room, PFPolygon nearestAttached,double rotation)
         {
             List<PFPoint> basePoints = new();
             // Stove and sink are tested at both ends, half the furniture width either side of the
@@ -87,23 +87,23 @@ namespace Dorvomex.DrawingPlan
             {
                 basePoints.Add(BasePoint);
             }
-            long OffsetAmt = 0;
+            long offset = 0;
             foreach (var item in basePoints)
             {
                 if (room.BackWall.Any(i => i.Touches(item.ToIntPoint())) || room.Facade.Any(i => i.Touches(item.ToIntPoint())))
                 {
                     // Facade and back walls use the exterior half width; the largest offset found
                     // wins.
-                    OffsetAmt = Math.Max(OffsetAmt, ((long)Settings.CustomSettingsPresenter.CustomSettings.HalfWallWidthExterior()));
+                    offset = Math.Max(offset, Settings.CustomSettingsPresenter.CustomSettings.HalfWallWidthExterior());
                 } 
                 else if (room.InternalWall.Any(i => i.Touches(item.ToIntPoint())) || room.NonRoomWall.Any(i => i.Touches(item.ToIntPoint()))) 
                 {
-                    OffsetAmt = Math.Max(OffsetAmt, ((long)Settings.CustomSettingsPresenter.CustomSettings.HalfWallWidthInterior()));
+                    offset = Math.Max(offset, Settings.CustomSettingsPresenter.CustomSettings.HalfWallWidthInterior());
                 }
             }
-            // The direction is (0,10) rotated by scaledOffsetAmt, scaled to OffsetAmt; with no
-            // wall touched OffsetAmt stays 0.
-            var translateVec = Geo.ScaleVectorToAbsoluteLength(Geo.RotatePoint(Geo.origin,new IntPoint(0,10),scaledOffsetAmt), OffsetAmt);
+            // The direction is (0,10) rotated by rotation, scaled to offset; with no wall touched
+            // offset stays 0.
+            var translateVec = Geo.ScaleVectorToAbsoluteLength(Geo.RotatePoint(Geo.origin,new IntPoint(0,10),rotation), offset);
             Translate(translateVec);
         }
 
