@@ -16,7 +16,7 @@ namespace Dorvomex
     public class ParseInput
     {
         private readonly List<PFPolyline> _internalWalls;
-        private readonly PFPolyline[] _virtualEntrances;
+        private readonly PFPolyline[] _facades;
         private readonly PFPolygon _boundary;
         private readonly IntPoint _entrance;
 
@@ -27,13 +27,13 @@ namespace Dorvomex
             // from this instance.
             this._boundary = boundary.DeepCopy();
             _internalWalls = internalWalls.Select(iw => iw.DeepCopy()).ToList();
-            _virtualEntrances = facades.Select(f => f.DeepCopy()).ToArray();
+            _facades = facades.Select(f => f.DeepCopy()).ToArray();
             this._entrance = entrance;
         }
 
-        public Dorvomex.Entities.Plan MakeUnfurnishedPlan(LibraryFloorplan libraryPlan)
+        public Plan MakeUnfurnishedPlan(LibraryFloorplan libraryPlan)
         {
-            Dorvomex.Entities.Plan plan = MakePlanGeometry(libraryPlan);
+            Plan plan = MakePlanGeometry(libraryPlan);
             // A room count that differs from the library plan means the parsed geometry does not
             // correspond to it. Such a plan is returned flagged and without room functions.
             if (plan.Rooms.Length != libraryPlan.Rooms.Length)
@@ -51,10 +51,10 @@ namespace Dorvomex
             return plan;
         }
 
-        public Dorvomex.Entities.Plan MakePlanFromLibraryPlan(LibraryFloorplan libraryPlan,
+        public Plan MakePlanFromLibraryPlan(LibraryFloorplan libraryPlan,
             bool alwaysAddLibraryFurnitureOption, bool computeAdditionalFurnitureOptions)
         {
-            Dorvomex.Entities.Plan plan = MakeUnfurnishedPlan(libraryPlan);
+            Plan plan = MakeUnfurnishedPlan(libraryPlan);
             // A flagged plan is returned as is, with no doors or furniture.
             if (!plan.Meta.ParsedInputToRoomsCorrectly)
                 return plan;
@@ -81,7 +81,7 @@ namespace Dorvomex
             return plan;
         }
 
-        private void AssignRoomFunctionsFromLibraryPlan(LibraryFloorplan libraryPlan, Dorvomex.Entities.Plan plan)
+        private void AssignRoomFunctionsFromLibraryPlan(LibraryFloorplan libraryPlan, Plan plan)
         {
             string[] roomFunctions = GetOrderedRoomFunctions(plan,
                 libraryPlan.Rooms.Select(r => r.RoomFunction).ToList(),
@@ -89,13 +89,13 @@ namespace Dorvomex
             plan.UpdateRoomFunctions(roomFunctions, libraryPlan.VirtualEntrances, true);
         }
 
-        private Dorvomex.Entities.Plan MakePlanGeometry(LibraryFloorplan libraryPlan)
+        private Plan MakePlanGeometry(LibraryFloorplan libraryPlan)
         {
             SemanticInput semanticInput = new SemanticInput(_boundary.DeepCopy(), _internalWalls);
 
             List<PFPolygon> groundTruthRooms = libraryPlan.Rooms.Select(r => r.Boundary).ToList();
-            Dorvomex.Entities.Plan plan = new Dorvomex.Entities.Plan(semanticInput.Boundary,
-                new FurniturePoint(_entrance.ToPFPoint(), FurnitureType.DoorEntrance, libraryPlan.Entrance.Mirrored, 0), _virtualEntrances,
+            Plan plan = new Plan(semanticInput.Boundary,
+                new FurniturePoint(_entrance.ToPFPoint(), FurnitureType.DoorEntrance, libraryPlan.Entrance.Mirrored, 0), _facades,
                 semanticInput.NonRoomWalls.ToList(), semanticInput.RoomWalls,
                 libraryPlan.VirtualEntrances.SelectMany(l => l.ExplodeToLines()).ToList(),
                 groundTruthRooms, true);
@@ -103,20 +103,20 @@ namespace Dorvomex
             return plan;
         }
 
-        public Dorvomex.Entities.Plan MakePlan(bool predictRooms, List<string> groundTruthRoomTypes,
+        public Plan MakePlan(bool predictRooms, List<string> groundTruthRoomTypes,
             List<PFPolygon> groundTruthBoundaryRooms, bool makeDrawing = true)
         {
-            Dorvomex.Entities.Plan plan = MakePlanGeometry(predictRooms, groundTruthRoomTypes, groundTruthBoundaryRooms);
+            Plan plan = MakePlanGeometry(predictRooms, groundTruthRoomTypes, groundTruthBoundaryRooms);
             CompletePlan(plan, makeDrawing);
             return plan;
         }
 
-        public Dorvomex.Entities.Plan MakePlanGeometry(bool predictRooms, List<string> groundTruthRoomTypes,
+        public Plan MakePlanGeometry(bool predictRooms, List<string> groundTruthRoomTypes,
             List<PFPolygon> groundTruthBoundaryRooms)
         {
             SemanticInput semanticInput = new SemanticInput(_boundary.DeepCopy(), _internalWalls);
-            Dorvomex.Entities.Plan plan = new Dorvomex.Entities.Plan(semanticInput.Boundary,
-                new FurniturePoint(_entrance.ToPFPoint(), FurnitureType.DoorEntrance, false, 0), _virtualEntrances,
+            Plan plan = new Plan(semanticInput.Boundary,
+                new FurniturePoint(_entrance.ToPFPoint(), FurnitureType.DoorEntrance, false, 0), _facades,
                 semanticInput.NonRoomWalls.ToList(), semanticInput.RoomWalls, new List<PFLine>(), semanticInput.Rooms,
                 false);
             // Geometry that did not clean up, or that yields no rooms, marks the plan as failed.
@@ -133,8 +133,8 @@ namespace Dorvomex
                 // The classifier needs the plan rasters, so they are built before classification.
                 PlanRaster raster = new PlanRaster();
                 raster.CreatePlanRasters(plan);
-                Furnishing.ClassificationRooms.RoomClassifier rClassifier = new(plan, raster);
-                sortedRoomTypes = rClassifier.Classify();
+                Furnishing.ClassificationRooms.RoomClassifier classifier = new(plan, raster);
+                sortedRoomTypes = classifier.Classify();
             }
             else
             {
@@ -153,7 +153,7 @@ namespace Dorvomex
             return plan;
         }
 
-        public static void CompletePlan(Dorvomex.Entities.Plan plan, bool makeDrawing = true)
+        public static void CompletePlan(Plan plan, bool makeDrawing = true)
         {
             // Failed plans are returned untouched. The completion flag makes door and furniture
             // placement run at most once per plan, while a drawing can still be requested again.
@@ -171,7 +171,7 @@ namespace Dorvomex
                 plan.MakeDrawing();
         }
 
-        private void FurnitureFromLibraryPlan(LibraryFloorplan libraryPlan, Dorvomex.Entities.Plan plan, bool alwaysAddLibraryFurnitureOption)
+        private void FurnitureFromLibraryPlan(LibraryFloorplan libraryPlan, Plan plan, bool alwaysAddLibraryFurnitureOption)
         {
             for (int i = 0; i < plan.Rooms.Length; i++)
             {
@@ -217,7 +217,7 @@ namespace Dorvomex
             return Math.Min(boundaryDistance, wallDistance) < 1e-05;
         }
 
-        public void DoorsFromLibraryPlan(LibraryFloorplan libraryPlan, Dorvomex.Entities.Plan plan)
+        public void DoorsFromLibraryPlan(LibraryFloorplan libraryPlan, Plan plan)
         {
             // The entrance room always gets the plan entrance, so the loop below skips it and
             // never gives it a library door.
@@ -291,7 +291,7 @@ namespace Dorvomex
             }
         }
 
-        private string[] GetOrderedRoomFunctions(Dorvomex.Entities.Plan plan,
+        private string[] GetOrderedRoomFunctions(Plan plan,
             IReadOnlyList<string> roomTypesUnsorted,
             IReadOnlyList<PFPolygon> correctRoomPlainGeometry)
         {

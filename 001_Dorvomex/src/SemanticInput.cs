@@ -86,7 +86,7 @@ namespace Dorvomex
 		/// Divide the walls into 2. Roomwalls enclose rooms. Non-roomwalls do not enclose rooms.
 		/// </summary>
 		/// <returns></returns>
-		public System.Tuple<IEnumerable<PFLine>, IEnumerable<PFLine>> DivideWalls()
+		public Tuple<IEnumerable<PFLine>, IEnumerable<PFLine>> DivideWalls()
 		{
 			//Creae all lines
 			List<PFLine> allLines = new List<PFLine>();
@@ -99,8 +99,8 @@ namespace Dorvomex
 			allLines.AddRange(boundaryLines);
 
 			//Clean up the lines
-			var geo = allLines.AxisAlignedLineUnion().ToList().SplitLinesWithEachOther().ToList().RemoveDuplicates();
-			var fracturedLines = geo.ToList();
+			var cleanedLines = allLines.AxisAlignedLineUnion().ToList().SplitLinesWithEachOther().ToList().RemoveDuplicates();
+			var fracturedLines = cleanedLines.ToList();
 
 			//Divide the walls
 			return fracturedLines.SplitByCellBounding();
@@ -109,7 +109,7 @@ namespace Dorvomex
 
 	public static class WallsToRooms
 	{
-		public static System.Tuple<bool, List<PFPolygon>> Compute(IEnumerable<PFLine> walls)
+		public static Tuple<bool, List<PFPolygon>> Compute(IEnumerable<PFLine> walls)
 		{
 
 			// Only room walls arrive here, so shapes come only from walls that enclose cells.
@@ -125,7 +125,7 @@ namespace Dorvomex
 			//Check if it was clean.
 			var wasClean = !rooms.ContainsDonuts();
 
-			return System.Tuple.Create(wasClean, rooms);
+			return Tuple.Create(wasClean, rooms);
 		}
 	}
 }
