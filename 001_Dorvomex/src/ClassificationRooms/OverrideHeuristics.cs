@@ -26,7 +26,7 @@ namespace Dorvomex.ClassificationRooms
                 return new string[] { "Bath", "Living" };
             }
 
-            CheckSingleAndFillWCs(plan, probabilitiesNeuralNetwork, ref roomFunctions);
+            EnsureBathOpensToPublicRoom(plan, probabilitiesNeuralNetwork, ref roomFunctions);
             while (roomFunctions.Count(i => i == "WC") > 1)
             {
                 SwitchRoomFunctionDueToLowProbabilitiesNN("WC", probabilitiesNeuralNetwork, roomFunctions);
@@ -37,8 +37,8 @@ namespace Dorvomex.ClassificationRooms
                 SwitchRoomFunctionDueToLowProbabilitiesNN("Living", probabilitiesNeuralNetwork, roomFunctions);
             }
 
-            CheckLivingRoom(plan, roomFunctions);
-            MakeAnyInternalCirculation(probabilitiesNeuralNetwork, roomFunctions);
+            CheckEntranceRoom(plan, roomFunctions);
+            EnsureAnyBath(probabilitiesNeuralNetwork, roomFunctions);
 
             // Keep no more bathrooms than bedrooms.
             while ((roomFunctions.Count(i => i == "Bath") > roomFunctions.Count(i => i == "Bed") &&
@@ -48,7 +48,7 @@ namespace Dorvomex.ClassificationRooms
                 SwitchRoomFunctionDueToLowProbabilitiesNN("Bath", probabilitiesNeuralNetwork, roomFunctions);
             }
 
-            CheckBedBedRooms(plan, probabilitiesNeuralNetwork, roomFunctions);
+            CheckBedroomConnections(plan, probabilitiesNeuralNetwork, roomFunctions);
 
             return roomFunctions;
         }
@@ -58,9 +58,9 @@ namespace Dorvomex.ClassificationRooms
         /// allowed for bedrooms. If none, either the bedroom falls to its next-best type or a
         /// neighbour moves to an allowed type, whichever has the higher probability.
         /// </summary>
-        static void CheckBedBedRooms(Plan plan, List<double[]> probabilitiesNeuralNetwork, string[] roomFunctions)
+        static void CheckBedroomConnections(Plan plan, List<double[]> probabilitiesNeuralNetwork, string[] roomFunctions)
         {
-            HashSet<string> allowedConnectionsBeneathB_Beds = Furnish.allowedDoorConnections["Bed"];
+            HashSet<string> allowedBedConnections = Furnish.allowedDoorConnections["Bed"];
             for (int i = 0; i < plan.Rooms.Length; i++)
             {
                 if (roomFunctions[i] == "Bed")
@@ -74,7 +74,7 @@ namespace Dorvomex.ClassificationRooms
                         if (plan.Rooms[i].Boundary.ConnectivityLength(plan.Rooms[j].Boundary) > 900)
                         {
                             connections.Add(j);
-                            if (allowedConnectionsBeneathB_Beds.Contains(roomFunctions[j]))
+                            if (allowedBedConnections.Contains(roomFunctions[j]))
                             {
                                 anyConnection = true;
                             }
@@ -101,20 +101,20 @@ namespace Dorvomex.ClassificationRooms
                         }
 
                         int indexOfHighestPredVal = 0;
-                        int indexOfBed = 0; // y
+                        int neighborIndex = 0;
                         double highestPredVal = 0;
 
                         foreach (int neighbor in connections)
                         {
                             for (int j = 0; j < probabilitiesNeuralNetwork[neighbor].Length; j++)
                             {
-                                if (allowedConnectionsBeneathB_Beds.Contains(RoomFunctions.Known[j]) &&
+                                if (allowedBedConnections.Contains(RoomFunctions.Known[j]) &&
                                     probabilitiesNeuralNetwork[neighbor][j] < probabilitiesNeuralNetwork[neighbor][RoomFunctions.KnownIndexes[roomFunctions[neighbor]]] &&
                                     probabilitiesNeuralNetwork[neighbor][j] > highestPredVal)
                                 {
                                     highestPredVal = probabilitiesNeuralNetwork[neighbor][j];
-                                    indexOfBed = neighbor; // y
-                                    indexOfHighestPredVal = j; // z
+                                    neighborIndex = neighbor;
+                                    indexOfHighestPredVal = j;
                                 }
                             }
                         }
@@ -127,7 +127,7 @@ namespace Dorvomex.ClassificationRooms
                         }
                         else
                         {
-                            roomFunctions[indexOfBed] = RoomFunctions.Known[indexOfHighestPredVal]; // transformed bed -> whatever is allowed
+                            roomFunctions[neighborIndex] = RoomFunctions.Known[indexOfHighestPredVal]; // transformed bed -> whatever is allowed
                         }
                     }
                 }
@@ -153,11 +153,11 @@ namespace Dorvomex.ClassificationRooms
         /// a public room; otherwise the non-bath room with the highest bath probability becomes a
         /// bath. The bath's link is tested against every room j, itself included.
         /// </summary>
-        private static void CheckSingleAndFillWCs(Plan plan, List<double[]> probabilitiesNeuralNetwork, ref string[] roomFunctions)
+        private static void EnsureBathOpensToPublicRoom(Plan plan, List<double[]> probabilitiesNeuralNetwork, ref string[] roomFunctions)
         {
             if(GetCounts("Bath", roomFunctions) < GetCounts("Bed", roomFunctions) && GetCounts("Bed",roomFunctions) >=2)
             {
-                bool bathBedAccess = false;
+                bool bathPublicAccess = false;
                 for (int i = 0; i < roomFunctions.Length; i++)
                 {
                     if (roomFunctions[i] == "Bath")
@@ -167,13 +167,13 @@ namespace Dorvomex.ClassificationRooms
                             if (Furnish.publicRoomFunctions.Contains(roomFunctions[j]) && plan.Rooms[i].Boundary.ConnectivityLength(plan.Rooms[j].Boundary) >= Furniture.doorWidths[FurnitureType.Door])
                             {
                                 // Is Bath connected to a public room?
-                                bathBedAccess = true;
+                                bathPublicAccess = true;
                             }
 
                         }
                     }
                 }
-                if (!bathBedAccess)
+                if (!bathPublicAccess)
                 {
                     // Select best bathroom from roomFunctions where not is bath in probabilities
                     double highestProbability = double.MinValue;
@@ -199,7 +199,7 @@ namespace Dorvomex.ClassificationRooms
         /// <summary>
         /// The entrance room must be public; any other type there becomes circulation.
         /// </summary>
-        static void CheckLivingRoom(Plan plan, string[] roomFunctions)
+        static void CheckEntranceRoom(Plan plan, string[] roomFunctions)
         {
             for (int i = 0; i < roomFunctions.Length; i++)
             {
@@ -213,7 +213,7 @@ namespace Dorvomex.ClassificationRooms
         /// <summary>
         /// Guarantees at least one bath. If every room is public, room 0 is turned into a bath.
         /// </summary>
-        static void MakeAnyInternalCirculation(List<double[]> probabilitiesNeuralNetwork, string[] roomFunctions)
+        static void EnsureAnyBath(List<double[]> probabilitiesNeuralNetwork, string[] roomFunctions)
         {
             if (GetCounts("Bath", roomFunctions) == 0)
             {
