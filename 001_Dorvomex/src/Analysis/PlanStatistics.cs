@@ -36,8 +36,8 @@ public class PlanStatistics
     /// </summary>
     private double DLPI(Plan plan)
     {
-        var interiorRooms = plan.Rooms.Where(i=>i.Facade.Any()).Sum(i=>i.Boundary.Area());
+        var facadeRoomArea = plan.Rooms.Where(i=>i.Facade.Any()).Sum(i=>i.Boundary.Area());
         var totalArea = plan.Boundary.Area();
-        return interiorRooms/totalArea;
+        return facadeRoomArea/totalArea;
     }
 }

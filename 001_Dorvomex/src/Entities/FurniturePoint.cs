@@ -97,8 +97,8 @@ public class FurniturePoint : FurnitureBase
     public override PFPoint CheckPoint()
     {
         // The check point lies 11 units from Point along the facing direction.
-        var vector = Geometry.Geo.ScaleVector(Geometry.Geo.RotationToVector(Rotation), 11);
-        return Geometry.Geo.TranslatePoint(Point.ToIntPoint(), vector).ToPFPoint();
+        var vector = Geo.ScaleVector(Geo.RotationToVector(Rotation), 11);
+        return Geo.TranslatePoint(Point.ToIntPoint(), vector).ToPFPoint();
     }
 
     public override void MirrorYZ()

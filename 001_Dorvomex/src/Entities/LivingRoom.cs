@@ -13,7 +13,7 @@ namespace Dorvomex.Entities
     /// </summary>
     public class LivingRoom : Room
     {
-        public LivingRoom(Room unknownRoom) : base(unknownRoom)
+        public LivingRoom(Room original) : base(original)
         {
             this.RoomFunction = "Living";
         }

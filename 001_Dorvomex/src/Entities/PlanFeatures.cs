@@ -72,10 +72,10 @@ public static class PlanFeatures
         };
         // Adds one feature per area bucket, giving numBuckets extra keys, each a room count
         // normalised between 0 and 7.
-        int[] amountOfRoomsEnumPerRoom = CalculateNumBucketedAreaRooms(plan);
-        for (int i = 0; i < amountOfRoomsEnumPerRoom.Length; i++)
+        int[] roomCountPerBucket = CalculateNumBucketedAreaRooms(plan);
+        for (int i = 0; i < roomCountPerBucket.Length; i++)
         {
-            featureDict.Add($"plan_amount_of_rooms_in_bucket_{i}", ((double)amountOfRoomsEnumPerRoom[i]).Normalize(0, 7));
+            featureDict.Add($"plan_amount_of_rooms_in_bucket_{i}", ((double)roomCountPerBucket[i]).Normalize(0, 7));
         }
 
         return featureDict;

@@ -98,14 +98,14 @@ namespace Dorvomex.Entities
         /// edits to one room's geometry show in the other. Furniture designer starts fresh, and
         /// door options are not carried over.
         /// </summary>
-        public Room(Room unknownRoom)
+        public Room(Room original)
         {
-            this.Boundary = unknownRoom.Boundary;
+            this.Boundary = original.Boundary;
 
-            this.Facade = unknownRoom.Facade;
-            this.BackWall = unknownRoom.BackWall;
-            this.InternalWall = unknownRoom.InternalWall;
-            this.NonRoomWall = unknownRoom.NonRoomWall;
+            this.Facade = original.Facade;
+            this.BackWall = original.BackWall;
+            this.InternalWall = original.InternalWall;
+            this.NonRoomWall = original.NonRoomWall;
 
             // Built after the wall lists are set, since the snapper is made from them.
             this.cornerSnapper = new CornerSnapper(Boundary, Facade, BackWall);
