@@ -192,24 +192,24 @@ namespace Dorvomex.DrawingPlan
 
             // The back wall gets squares at its segment ends, so corners meet without notches
             // after the union.
-            List<PFLine> backWallOffsets = Geo.PolylinesToLines(_plan.BackWall);
-            IEnumerable<PFPolygon> backWallSquares = CreateWallSquares(backWallOffsets, CustomSettingsPresenter.CustomSettings.HalfWallWidthExterior());
+            List<PFLine> backWallLines = Geo.PolylinesToLines(_plan.BackWall);
+            IEnumerable<PFPolygon> backWallSquares = CreateWallSquares(backWallLines, CustomSettingsPresenter.CustomSettings.HalfWallWidthExterior());
 
 
             List<PFLine> apartmentFacadeLines = _findApartmentFacade(_plan);
-            // After this call, the facade line holding the entrance is in backWallOffsets, so its
+            // After this call, the facade line holding the entrance is in backWallLines, so its
             // door gap is cut together with the back wall below. apartmentFacadeLines keeps only
             // the other facade lines.
-            _findEntranceWalls(ref apartmentFacadeLines, ref backWallOffsets);
+            _findEntranceWalls(ref apartmentFacadeLines, ref backWallLines);
             IEnumerable<PFPolygon> facadeSquares = CreateWallSquares(apartmentFacadeLines, CustomSettingsPresenter.CustomSettings.HalfWallWidthExterior());
 
             // Wall stubs next to windows, and whole short facade lines, are treated as solid
             // exterior wall.
-            backWallOffsets.AddRange(_findWallsBesideWindows(apartmentFacadeLines));
+            backWallLines.AddRange(_findWallsBesideWindows(apartmentFacadeLines));
 
             // KeepLongLines with 1 drops zero-length leftovers from the door cuts before
             // thickening.
-            IEnumerable<PFPolygon> exteriorWallsAbove = Geo.ThickenMultiPoints(Geo.KeepLongLines(_findDifferenceOfOuterWallsAndDoors(backWallOffsets, false), 1), CustomSettingsPresenter.CustomSettings.SelectedWallWidthExterior);
+            IEnumerable<PFPolygon> exteriorWallsAbove = Geo.ThickenMultiPoints(Geo.KeepLongLines(_findDifferenceOfOuterWallsAndDoors(backWallLines, false), 1), CustomSettingsPresenter.CustomSettings.SelectedWallWidthExterior);
 
             List<PFPolygon> allWalls = new List<PFPolygon>();
             allWalls.AddRange(interiorWalls);
@@ -469,9 +469,9 @@ namespace Dorvomex.DrawingPlan
             // example, 150 plus 600/2 gives 450 along the corner line.
             var translation = Geo.ScaleVectorToAbsoluteLength(inner, furnitureToWallSpacing + furnitureWidth / 2);
             var newPoint = Geo.TranslatePoint(wallPoint, translation);
-            var innerNeg = furnitureCorner.Line.ToVector();
+            var cornerDirection = furnitureCorner.Line.ToVector();
 
-            var angle = Geo.AngleBetweenPositive(Geo.unitY, innerNeg);
+            var angle = Geo.AngleBetweenPositive(Geo.unitY, cornerDirection);
             // The angle is measured from the Y axis to the corner line, then turned a quarter turn
             // and wrapped into range.
             angle = Geo.Rotate90Wrap(angle);

@@ -337,14 +337,14 @@ namespace Dorvomex.Entities
         /// <returns></returns>
         public PFPolygon GetBoundaryForDoorGuiding(int roomIndexToReplaceDoors, int indexConnectingRoom)
         {
-            Room roomMod = Rooms[roomIndexToReplaceDoors];
+            Room room = Rooms[roomIndexToReplaceDoors];
             // The main entrance room and rooms whose function faces doors inward guide their door
             // with their own boundary. All other rooms use the boundary of the room they connect
             // to.
             if (roomIndexToReplaceDoors == EntranceRoomIndex)
-                return roomMod.Boundary;
-            else if (CustomSettingsPresenter.CustomSettings.InwardFacingDoor(roomMod.RoomFunction))
-                return roomMod.Boundary;
+                return room.Boundary;
+            else if (CustomSettingsPresenter.CustomSettings.InwardFacingDoor(room.RoomFunction))
+                return room.Boundary;
             else return Rooms[indexConnectingRoom].Boundary;
         }
 
@@ -358,8 +358,8 @@ namespace Dorvomex.Entities
             {
                 // The functions array must have at least as many entries as Rooms, matched by
                 // index.
-                string f = functions[i];
-                if (f == "Living")
+                string function = functions[i];
+                if (function == "Living")
                 {
                     // The LivingRepresentation is built from this plan and index i while Rooms[i]
                     // still holds the previous room object. The new LivingRoom is stored only
@@ -376,7 +376,7 @@ namespace Dorvomex.Entities
                     // Non-living rooms are rebuilt as plain Room copies. This also turns a former
                     // LivingRoom back into a Room.
                     Rooms[i] = new Room(Rooms[i]);
-                    Rooms[i].RoomFunction = f;
+                    Rooms[i].RoomFunction = function;
 
                 }
 
