@@ -99,11 +99,10 @@ namespace Planning
             // Step 1: Get indexes of feasible floorplans in given input
             DefaultDictionary<ushort, HashSet<ushort>> plan_indexes = GetFeasibleIndexes();
             List<PlanCandidate> plan_instances = CreateCandidates(plan_indexes);
-            // Candidates are ranked by fit score, then only the best candidate per (rotation step,
-            // mirrored) key is kept. The key uses GetRotationStep, which later indexes
-            // library.Floorplans, so at most one candidate per floorplan and mirror state
-            // survives.
-            List<PlanCandidate> filteredPooled = OrderByFit(plan_instances).GroupBy(i => (i.GetRotationStep(), i.GetIsMirrored())).SelectMany(g => g.Take(1)).ToList();
+            // Candidates are ranked by fit score, then only the best candidate per (floorplan index,
+            // mirrored) key is kept. The floorplan index later indexes library.Floorplans, so at
+            // most one candidate per floorplan and mirror state survives.
+            List<PlanCandidate> filteredPooled = OrderByFit(plan_instances).GroupBy(i => (i.GetFloorplanIndex(), i.GetIsMirrored())).SelectMany(g => g.Take(1)).ToList();
 
             bool filterOnDimensions = CustomSettingsPresenter.CustomSettings.FilterOnDimensions();
             FitCandidates(filteredPooled, filterOnDimensions);
@@ -142,7 +141,7 @@ namespace Planning
         {
             foreach (PlanCandidate d in filteredPooled)
             {
-                LibraryFloorplan library_fp = library.Floorplans[d.GetRotationStep()].DeepCopy();
+                LibraryFloorplan library_fp = library.Floorplans[d.GetFloorplanIndex()].DeepCopy();
                 if (d.GetIsMirrored())
                 {
                     library_fp.MirrorYz();
@@ -151,10 +150,10 @@ namespace Planning
                 // The same steps are replayed on a fresh library copy in the same order as for the
                 // candidate geometry: mirror, rotate, snap corner, then scale. Changing the order
                 // would place the plan differently from where it was scored.
-                library_fp.Rotate(Geo.origin, d.GetAttemptNumber());
-                library_fp.Translate(Geo.VectorTwoPoint(library_fp.Boundary.MakeBoundingBox().Corners()[d.GetEntranceIndex()],
-                    Input.GetAlignedGeometry().GetBoundary().MakeBoundingBox().Corners()[d.GetEntranceIndex()]));
-                library_fp.Scale(library_fp.Boundary.MakeBoundingBox().Corners()[d.GetEntranceIndex()], d.GetScaleFactors(), 1);
+                library_fp.Rotate(Geo.origin, d.GetRotationStep());
+                library_fp.Translate(Geo.VectorTwoPoint(library_fp.Boundary.MakeBoundingBox().Corners()[d.GetCornerIndex()],
+                    Input.GetAlignedGeometry().GetBoundary().MakeBoundingBox().Corners()[d.GetCornerIndex()]));
+                library_fp.Scale(library_fp.Boundary.MakeBoundingBox().Corners()[d.GetCornerIndex()], d.GetScaleFactors(), 1);
                 d.SetFloorplan(library_fp);
             }
         }
@@ -170,11 +169,11 @@ namespace Planning
 
                 PFBoundingBox bb = new PFBoundingBox(current_Instance.sourceGeometry.GetPolygon());
                 List<IntPoint> corners = bb.Corners().ToList();
-                // The entrance point is appended after the four bounding box corners, so entrance
+                // The entrance point is appended after the four bounding box corners, so corner
                 // index 4 scales about the entrance. Indexes 0 to 3 scale about a corner.
                 corners.Add(current_Instance.sourceGeometry.GetPoint().ToIntPoint());
                 
-                IntPoint corner = corners[current_Instance.GetEntranceIndex()];
+                IntPoint corner = corners[current_Instance.GetCornerIndex()];
                 List<Tuple<double, double>> scales = GetScaleOptions(bb);
                 double max_val = 0.0;
 
@@ -183,7 +182,7 @@ namespace Planning
                     FloorplanGeometry translatedInput = current_Instance.sourceGeometry.Clone();
                     translatedInput.Scale2(corner, scale);
                     double curr_val = CombinedScore(translatedInput);
-                    bool areMinimalDimensionsCorrect = !filterOnDimensions || MeetsMinimalDimensions(current_Instance.GetRotationStep(), scale);
+                    bool areMinimalDimensionsCorrect = !filterOnDimensions || MeetsMinimalDimensions(current_Instance.GetFloorplanIndex(), scale);
 
                     // A scale is kept only if it strictly improves the score and, when dimension
                     // filtering is on, the scaled library plan still passes the room layout check.

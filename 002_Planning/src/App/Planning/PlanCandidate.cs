@@ -4,8 +4,8 @@ using Dorvomex.Library;
 namespace App.Planning;
 
 /// <summary>
-/// One placement attempt for a library plan: rotation step, entrance index, mirroring and attempt
-/// number, plus the geometry that results.
+/// One placement attempt for a library plan: floorplan index, corner index, mirroring and rotation
+/// step, plus the geometry that results.
 /// </summary>
 internal class PlanCandidate
 {
@@ -15,11 +15,11 @@ internal class PlanCandidate
 
     private LibraryFloorplan floorplan;
 
+    private int floorplanIndex;
+
+    private int cornerIndex;
+
     private int rotationStep;
-
-    private int entranceIndex;
-
-    private int attemptNumber;
 
     private bool isMirrored;
 
@@ -50,6 +50,26 @@ internal class PlanCandidate
         floorplan = value;
     }
 
+    internal int GetFloorplanIndex()
+    {
+        return floorplanIndex;
+    }
+
+    internal void SetFloorplanIndex(int value)
+    {
+        floorplanIndex = value;
+    }
+
+    internal int GetCornerIndex()
+    {
+        return cornerIndex;
+    }
+
+    internal void SetCornerIndex(int value)
+    {
+        cornerIndex = value;
+    }
+
     internal int GetRotationStep()
     {
         return rotationStep;
@@ -58,26 +78,6 @@ internal class PlanCandidate
     internal void SetRotationStep(int value)
     {
         rotationStep = value;
-    }
-
-    internal int GetEntranceIndex()
-    {
-        return entranceIndex;
-    }
-
-    internal void SetEntranceIndex(int value)
-    {
-        entranceIndex = value;
-    }
-
-    internal int GetAttemptNumber()
-    {
-        return attemptNumber;
-    }
-
-    internal void SetAttemptNumber(int value)
-    {
-        attemptNumber = value;
     }
 
     internal bool GetIsMirrored()
@@ -110,16 +110,16 @@ internal class PlanCandidate
         isCompact = value;
     }
 
-    internal PlanCandidate(FloorplanGeometry geometry, int rotationStep, int entranceIndex, bool isMirrored, int attemptNumber)
+    internal PlanCandidate(FloorplanGeometry geometry, int floorplanIndex, int cornerIndex, bool isMirrored, int rotationStep)
     {
         // Geometry, floorplan, scale factors and compactness are not set here and stay null or
         // false until their setters run.
-        SetRotationStep(rotationStep);
+        SetFloorplanIndex(floorplanIndex);
         // The source geometry is kept as given, not copied, so changing it in place also changes
         // the caller's object.
         sourceGeometry = geometry;
-        SetEntranceIndex(entranceIndex);
+        SetCornerIndex(cornerIndex);
         SetIsMirrored(isMirrored);
-        SetAttemptNumber(attemptNumber);
+        SetRotationStep(rotationStep);
     }
 }
