@@ -49,8 +49,7 @@ namespace Planning
 
         public Result Compute()
         {
-            Result output = ComputePlans();
-            return output;
+            return ComputePlans();
         }
 
         internal Tuple<Result, List<LibraryFloorplan>, double> ComputeWithRotation(double minimalAreaIntersectionPct)
@@ -90,13 +89,12 @@ namespace Planning
             }
             
             List<PlanCandidate> plan_instances = FindCandidates();
-            Result result = new Result(CreatePlans(plan_instances).ToList(), "Successful");
-            return result;
+            return new Result(CreatePlans(plan_instances).ToList(), "Successful");
         }
 
         private List<PlanCandidate> FindCandidates()
         {
-            // Step 1: Get indexes of feasible floorplans in given input
+            // Get indexes of feasible floorplans in given input
             DefaultDictionary<ushort, HashSet<ushort>> plan_indexes = GetFeasibleIndexes();
             List<PlanCandidate> plan_instances = CreateCandidates(plan_indexes);
             // Candidates are ranked by fit score, then only the best candidate per (floorplan index,
@@ -114,15 +112,15 @@ namespace Planning
             return possiblePlans.OrderByDescending(CandidateRankScore).ToList();}   
         #region Create acceptable plans
 
-        private IEnumerable<Plan> CreatePlans(IEnumerable<PlanCandidate> indexes, double minimalAreaIntersectionPct = 0.0)
+        private IEnumerable<Plan> CreatePlans(IEnumerable<PlanCandidate> candidates, double minimalAreaIntersectionPct = 0.0)
         {
-            foreach (PlanCandidate d in indexes)
+            foreach (PlanCandidate candidate in candidates)
             {
-                Plan plan = ToPlan(d.GetFloorplan());
+                Plan plan = ToPlan(candidate.GetFloorplan());
                 if (!plan.Meta.ParsedInputToRoomsCorrectly)
                     continue;
 
-                plan.Meta.FitScore = CombinedScore(d.GetGeometry());
+                plan.Meta.FitScore = CombinedScore(candidate.GetGeometry());
                 // The negated >= also rejects a NaN score.
                 if (!(plan.Meta.FitScore >= minimalAreaIntersectionPct))
                     continue;
@@ -133,16 +131,15 @@ namespace Planning
 
         internal static Plan ToPlan(LibraryFloorplan fp)
         {
-            Plan plan = new ParseInput(fp.Boundary, fp.InternalWalls.ToList(), fp.Facades, fp.Entrance.Point.ToIntPoint()).MakePlanFromLibraryPlan(fp, false, false);
-            return plan;
+            return new ParseInput(fp.Boundary, fp.InternalWalls.ToList(), fp.Facades, fp.Entrance.Point.ToIntPoint()).MakePlanFromLibraryPlan(fp, false, false);
         }
 
         private void PlaceFloorplans(IEnumerable<PlanCandidate> filteredPooled)
         {
-            foreach (PlanCandidate d in filteredPooled)
+            foreach (PlanCandidate candidate in filteredPooled)
             {
-                LibraryFloorplan library_fp = library.Floorplans[d.GetFloorplanIndex()].DeepCopy();
-                if (d.GetIsMirrored())
+                LibraryFloorplan library_fp = library.Floorplans[candidate.GetFloorplanIndex()].DeepCopy();
+                if (candidate.GetIsMirrored())
                 {
                     library_fp.MirrorYz();
                 }
@@ -150,22 +147,22 @@ namespace Planning
                 // The same steps are replayed on a fresh library copy in the same order as for the
                 // candidate geometry: mirror, rotate, snap corner, then scale. Changing the order
                 // would place the plan differently from where it was scored.
-                library_fp.Rotate(Geo.origin, d.GetRotationStep());
-                library_fp.Translate(Geo.VectorTwoPoint(library_fp.Boundary.MakeBoundingBox().Corners()[d.GetCornerIndex()],
-                    Input.GetAlignedGeometry().GetBoundary().MakeBoundingBox().Corners()[d.GetCornerIndex()]));
-                library_fp.Scale(library_fp.Boundary.MakeBoundingBox().Corners()[d.GetCornerIndex()], d.GetScaleFactors(), 1);
-                d.SetFloorplan(library_fp);
+                library_fp.Rotate(Geo.origin, candidate.GetRotationStep());
+                library_fp.Translate(Geo.VectorTwoPoint(library_fp.Boundary.MakeBoundingBox().Corners()[candidate.GetCornerIndex()],
+                    Input.GetAlignedGeometry().GetBoundary().MakeBoundingBox().Corners()[candidate.GetCornerIndex()]));
+                library_fp.Scale(library_fp.Boundary.MakeBoundingBox().Corners()[candidate.GetCornerIndex()], candidate.GetScaleFactors(), 1);
+                candidate.SetFloorplan(library_fp);
             }
         }
 
-        private void FitCandidates(IList<PlanCandidate> list, bool filterOnDimensions)
+        private void FitCandidates(IList<PlanCandidate> candidates, bool filterOnDimensions)
         {
             // Fitting stops after AmountPlansFit list entries or AmountPlansFit successes,
             // whichever comes first. With the current bound both limits count up together, so the
             // list index limit is the one that ends the loop.
-            for (int i = 0, successfulPlans = 0; i < CustomSettingsPresenter.CustomSettings.AmountPlansFit && i < list.Count && successfulPlans < CustomSettingsPresenter.CustomSettings.AmountPlansFit; i++)
+            for (int i = 0, successfulPlans = 0; i < CustomSettingsPresenter.CustomSettings.AmountPlansFit && i < candidates.Count && successfulPlans < CustomSettingsPresenter.CustomSettings.AmountPlansFit; i++)
             {
-                PlanCandidate current_Instance = list[i];
+                PlanCandidate current_Instance = candidates[i];
 
                 PFBoundingBox bb = new PFBoundingBox(current_Instance.sourceGeometry.GetPolygon());
                 List<IntPoint> corners = bb.Corners().ToList();
@@ -179,9 +176,9 @@ namespace Planning
 
                 foreach (Tuple<double, double> scale in scales)
                 {
-                    FloorplanGeometry translatedInput = current_Instance.sourceGeometry.Clone();
-                    translatedInput.Scale2(corner, scale);
-                    double curr_val = CombinedScore(translatedInput);
+                    FloorplanGeometry scaledGeometry = current_Instance.sourceGeometry.Clone();
+                    scaledGeometry.Scale2(corner, scale);
+                    double curr_val = CombinedScore(scaledGeometry);
                     bool areMinimalDimensionsCorrect = !filterOnDimensions || MeetsMinimalDimensions(current_Instance.GetFloorplanIndex(), scale);
 
                     // A scale is kept only if it strictly improves the score and, when dimension
@@ -193,7 +190,7 @@ namespace Planning
                     
                     max_val = curr_val;
                     current_Instance.SetScaleFactors(scale);
-                    current_Instance.SetGeometry(translatedInput);
+                    current_Instance.SetGeometry(scaledGeometry);
                     current_Instance.SetIsCompact(true);
                 }
 
@@ -204,9 +201,9 @@ namespace Planning
             }
         }
 
-        private bool MeetsMinimalDimensions(int index, Tuple<double, double> scale)
+        private bool MeetsMinimalDimensions(int floorplanIndex, Tuple<double, double> scale)
         {
-            LibraryFloorplan fp = library.Floorplans[index].DeepCopy();
+            LibraryFloorplan fp = library.Floorplans[floorplanIndex].DeepCopy();
             fp.Scale(Geo.origin, scale, 1);
             RoomLayoutChecker checker = new RoomLayoutChecker(fp);
 
@@ -215,11 +212,11 @@ namespace Planning
 
         private List<Tuple<double, double>> GetScaleOptions(PFBoundingBox bb)
         {
-            Tuple<double, double> minMax = ScaleLimits(bb);
+            Tuple<double, double> limits = ScaleLimits(bb);
             return new List<Tuple<double, double>>()
             {
-                Tuple.Create(1.0, 1.0), Tuple.Create(minMax.Item1, minMax.Item2), Tuple.Create(1.0, minMax.Item2),
-                Tuple.Create(minMax.Item1, 1.0),
+                Tuple.Create(1.0, 1.0), Tuple.Create(limits.Item1, limits.Item2), Tuple.Create(1.0, limits.Item2),
+                Tuple.Create(limits.Item1, 1.0),
             };
         }
 
@@ -233,16 +230,16 @@ namespace Planning
         {
             bool hasFacades = Input.GetAlignedGeometry().GetFacades().Any();
 
-            List<PlanCandidate> assignments = new List<PlanCandidate>();
+            List<PlanCandidate> candidates = new List<PlanCandidate>();
             foreach (ushort planIndex in indexes.Keys)
             {
-                foreach (ushort data in indexes[planIndex])
+                foreach (ushort code in indexes[planIndex])
                 {
                     // Each feasible code packs orientation and mirroring: code / 2 is the rotation
                     // count passed to Rotate2, and code % 2 is 1 when the plan is mirrored.
                     // Example: code 5 gives orientation 2, mirrored.
-                    int facadeOrientation = data / 2;
-                    int index = (data % 2);
+                    int facadeOrientation = code / 2;
+                    int mirror = code % 2;
 
                     for (int i = 0; i < Input.GetLayout().GetOutline().Count; i++)
                     {
@@ -254,17 +251,17 @@ namespace Planning
                             currInput = new FloorplanGeometry(library.Floorplans[planIndex].Boundary,
                             library.Floorplans[planIndex].Entrance.Point);
 
-                        if (index == 1)
+                        if (mirror == 1)
                             currInput.MirrorYz();
 
                         currInput.Rotate2(Geo.origin, facadeOrientation);
                         currInput.Translate2(Geo.VectorTwoPoint(currInput.GetPolygon().MakeBoundingBox().Corners()[i], Input.GetAlignedGeometry().GetBoundary().MakeBoundingBox().Corners()[i]));
-                        assignments.Add(new PlanCandidate(currInput, planIndex, i, index == 1, facadeOrientation));
+                        candidates.Add(new PlanCandidate(currInput, planIndex, i, mirror == 1, facadeOrientation));
                     }
                 }
             }
 
-            return assignments;
+            return candidates;
         }
 
 
@@ -280,7 +277,7 @@ namespace Planning
                               CustomSettingsPresenter.CustomSettings.SelectedCountryUK ||
                               CustomSettingsPresenter.CustomSettings.SelectedCountryOther;
 
-            HashSet<ushort> defaultRotations = new HashSet<ushort>() {0, 1, 2, 3, 4, 5, 6, 7};
+            HashSet<ushort> allOrientationCodes = new HashSet<ushort>() {0, 1, 2, 3, 4, 5, 6, 7};
             for (int i = 0; i < library.Floorplans.Length; i++)
             {
                 if (!library.Floorplans[i].Meta.External)
@@ -325,7 +322,7 @@ namespace Planning
                 // the private library filter is on, these are returned unchanged. Otherwise the
                 // indexed filters below add the plans they pass, with the codes they allow, through
                 // SafeAdd; a private plan keeps all eight.
-                indexes.Add((ushort)i, defaultRotations);
+                indexes.Add((ushort)i, allOrientationCodes);
             }
 
             if (CustomSettingsPresenter.CustomSettings.FilterOnPrivateLibrary)
@@ -334,7 +331,7 @@ namespace Planning
             }
             HashSet<ushort> validRange = new HashSet<ushort>();
 
-            Utils.Domain areaDomain = Input.Filter.SpatialFilter.AreaDomain;
+            Domain areaDomain = Input.Filter.SpatialFilter.AreaDomain;
             // Areas are bucketed in the indexer in steps of 1000000, so both ends of the area
             // domain are snapped to that grid. Every bucket in between, inclusive, is looked up.
             long lowerRange = areaDomain.Va.NearestValue(1000000);
@@ -342,11 +339,11 @@ namespace Planning
             for (long i = lowerRange; i <= upperRange; i += 1000000)
             {
                 // The bucket key is a uint. A negative or very large long would wrap when cast.
-                uint unsigned = (uint) i;
-                if (!library.Indexer.Areas.ContainsKey(unsigned))
+                uint bucketKey = (uint) i;
+                if (!library.Indexer.Areas.ContainsKey(bucketKey))
                     continue;
 
-                validRange.UnionWith(library.Indexer.Areas[unsigned]);
+                validRange.UnionWith(library.Indexer.Areas[bucketKey]);
             }
 
             if (useBeds)
@@ -408,14 +405,14 @@ namespace Planning
             HashSet<ushort> validDimYRange = GetDimensionMatches(Input.Filter.SpatialFilter.YSizeDomain, Input.Filter.SpatialFilter.XSizeDomain);
 
             Dictionary<ushort, bool[]> valid = new Dictionary<ushort, bool[]>();
-            foreach(ushort range in validRange)
+            foreach(ushort planIndex in validRange)
             {
-                valid.Add(range, new bool[2]);
-                if (validDimXRange.Contains(range))
-                    valid[range][0] = true;
+                valid.Add(planIndex, new bool[2]);
+                if (validDimXRange.Contains(planIndex))
+                    valid[planIndex][0] = true;
 
-                if (validDimYRange.Contains(range))
-                    valid[range][1] = true;
+                if (validDimYRange.Contains(planIndex))
+                    valid[planIndex][1] = true;
             }
 
             if (Input.GetAlignedGeometry().GetFacades().Any())
@@ -433,7 +430,7 @@ namespace Planning
                 {
                     // Facade index entries pack the plan index and an 8-way pattern as plan * 8 +
                     // pattern. Example: 43 gives plan 5, pattern 3.
-                    ushort index = (ushort)(valOri / 8);
+                    ushort planIndex = (ushort)(valOri / 8);
                     ushort patternIndex = (ushort)(valOri % 8);
                     // The side bit ((pattern / 2) % 2) selects which dimension check applies: 0
                     // uses the X-by-Y match and 1 uses the swapped Y-by-X match. This is
@@ -441,29 +438,29 @@ namespace Planning
                     // no facades.
                     int side = (patternIndex / 2) % 2;
 
-                    if (valid.ContainsKey(index))
+                    if (valid.ContainsKey(planIndex))
                     {
-                        if (valid[index][side])
+                        if (valid[planIndex][side])
                         {
-                            indexes[index].SafeAdd(patternIndex);
+                            indexes[planIndex].SafeAdd(patternIndex);
                         }
                     }
                 }
             }
             else
             {
-                HashSet<ushort> positiveFacadeWarning = new HashSet<ushort>() { 0, 1, 4, 5 };
-                HashSet<ushort> negativeFacadeWarning = new HashSet<ushort>() { 2, 3, 6, 7 };
+                HashSet<ushort> sameAxisCodes = new HashSet<ushort>() { 0, 1, 4, 5 };
+                HashSet<ushort> swappedAxisCodes = new HashSet<ushort>() { 2, 3, 6, 7 };
                 foreach (ushort i in valid.Keys)
                 {
                     if (valid[i][0])
                     {
-                        indexes[i].SafeAdd(positiveFacadeWarning);
+                        indexes[i].SafeAdd(sameAxisCodes);
                     }
 
                     if (valid[i][1])
                     {
-                        indexes[i].SafeAdd(negativeFacadeWarning);
+                        indexes[i].SafeAdd(swappedAxisCodes);
                     }
                 }
             }
@@ -471,19 +468,19 @@ namespace Planning
             return indexes;
         }
 
-        private HashSet<ushort> GetNeighbourPatterns(ushort warningCode)
+        private HashSet<ushort> GetNeighbourPatterns(ushort pattern)
         {
-            HashSet<ushort> rotations = new HashSet<ushort>
+            HashSet<ushort> patterns = new HashSet<ushort>
             {
-                warningCode,
+                pattern,
             };
 
             // The pattern is read as a ring of facade flags. A pattern with all flags the same has
             // no neighbours.
-            bool[] facades = warningCode.ToBoolArray();
+            bool[] facades = pattern.ToBoolArray();
             if (facades.AllSame())
             {
-                return rotations;
+                return patterns;
             }
 
             for (int i = 0; i < facades.Length; i++)
@@ -499,24 +496,24 @@ namespace Planning
                 {
                     bool[] copy = facades.DeepCopyArray();
                     copy[i] = !copy[i];
-                    rotations.Add(copy.ToUShort());
+                    patterns.Add(copy.ToUShort());
                 }
             }
 
-            return rotations;
+            return patterns;
         }
 
-        private HashSet<ushort> GetDimensionMatches(Utils.Domain vertical, Utils.Domain horizontal)
+        private HashSet<ushort> GetDimensionMatches(Domain xDomain, Domain yDomain)
         {
-            HashSet<ushort> intersectHorizontalRange = GetIndexesInDomain(vertical, true);
-            HashSet<ushort> intersectVerticalRange = GetIndexesInDomain(horizontal, false);
+            HashSet<ushort> matches = GetIndexesInDomain(xDomain, true);
+            HashSet<ushort> yMatches = GetIndexesInDomain(yDomain, false);
 
-            intersectHorizontalRange.IntersectWith(intersectVerticalRange);
+            matches.IntersectWith(yMatches);
 
-            return intersectHorizontalRange;
+            return matches;
         }
 
-        private HashSet<ushort> GetIndexesInDomain(Utils.Domain domain, bool vert)
+        private HashSet<ushort> GetIndexesInDomain(Domain domain, bool useXDims)
         {
             HashSet<ushort> usableIndexes = new HashSet<ushort>();
 
@@ -526,20 +523,20 @@ namespace Planning
             long upperRange = domain.Vb.NearestValue(1000);
             for (long i = lowerRange; i <= upperRange; i += 1000)
             {
-                uint unsigned = (uint)i;
-                if (vert)
+                uint bucketKey = (uint)i;
+                if (useXDims)
                 {
-                    if (!library.Indexer.XDims.ContainsKey(unsigned))
+                    if (!library.Indexer.XDims.ContainsKey(bucketKey))
                         continue;
 
-                    usableIndexes.UnionWith(library.Indexer.XDims[unsigned]);
+                    usableIndexes.UnionWith(library.Indexer.XDims[bucketKey]);
                 }
                 else
                 {
-                    if (!library.Indexer.YDims.ContainsKey(unsigned))
+                    if (!library.Indexer.YDims.ContainsKey(bucketKey))
                         continue;
 
-                    usableIndexes.UnionWith(library.Indexer.YDims[unsigned]);
+                    usableIndexes.UnionWith(library.Indexer.YDims[bucketKey]);
                 }
             }
 
@@ -553,8 +550,8 @@ namespace Planning
             // The scale is the ratio of the layout extent to the plan's bounding box extent.
             // Example: layout 12000 wide and plan 10000 wide give 1.2 before capping. A zero-width
             // box would divide by zero.
-            double maxX = CapScale((double) Input.GetLayout().GetBoundingBox().DiffX() / (double) bb.DiffX());
-            double maxY = CapScale((double) Input.GetLayout().GetBoundingBox().DiffY() / (double) bb.DiffY());
+            double maxX = CapScale((double) Input.GetLayout().GetBoundingBox().DiffX() / bb.DiffX());
+            double maxY = CapScale((double) Input.GetLayout().GetBoundingBox().DiffY() / bb.DiffY());
 
             return Tuple.Create(maxX, maxY);
         }
@@ -568,11 +565,11 @@ namespace Planning
         private double AreaScore(FloorplanGeometry input)
         {
             double area = Geo.JI(Input.GetAlignedGeometry().GetBoundary(), input.GetPolygon());
-            double min = EntranceDistance(input);
+            double entranceDistance = EntranceDistance(input);
 
             // The exponent 1.7 penalises a distant entrance more than linearly. Example: a
             // distance score of 3 costs 0.05 * 3^1.7, about 0.32, against the intersection value.
-            double score = area - 0.05 * Math.Pow(min, 1.7);
+            double score = area - 0.05 * Math.Pow(entranceDistance, 1.7);
             return score;
         }
 
@@ -590,26 +587,26 @@ namespace Planning
 
         private double TieBreakScore(FloorplanGeometry input)
         {
-            double val = CombinedScore(input);
+            double score = CombinedScore(input);
             // The tiny weights on X and Y only break ties between equal combined scores and should
             // not change any other ordering. X is weighted ten times Y, so X decides the tie
             // first.
-            double length = input.GetPoint().X * 1e-19 + input.GetPoint().Y * 1e-20;
-            return val + length;
+            double tieBreak = input.GetPoint().X * 1e-19 + input.GetPoint().Y * 1e-20;
+            return score + tieBreak;
         }
 
         private double CombinedScore(FloorplanGeometry input)
         {
-            double max = AreaScore(input);
+            double areaScore = AreaScore(input);
             if (!Input.GetAlignedGeometry().GetFacades().Any())
-                return max;
+                return areaScore;
 
             FacadeOrientation target = new FacadeOrientation(input.GetPolygon(), input.GetPolylines());
-            double facadeAreaIntersection = FacadeScore(target);
+            double facadeScore = FacadeScore(target);
             
             // With facades present, the fit is the plain mean of the area score and the facade
             // score. Without facades, only the area score counts.
-            return (max + facadeAreaIntersection) / 2;
+            return (areaScore + facadeScore) / 2;
         }
 
         private double FacadeScore(FacadeOrientation target)
@@ -627,20 +624,20 @@ namespace Planning
             return average;
         }
 
-        private double FacadeSideScore(FacadeOrientation target, int c)
+        private double FacadeSideScore(FacadeOrientation target, int side)
         {
             // Even sides are measured against the X extent and odd sides against the Y extent.
-            long longestSide = c % 2 == 0
+            long axisLength = side % 2 == 0
                 ? Input.GetLayout().GetBoundingBox().DiffX()
                 : Input.GetLayout().GetBoundingBox().DiffY();
 
-            IEnumerable<Utils.Domain> facadeOpenIntersection =
-                MultiDomain.IntersectDomains(Input.GetLayout().GetOrientation().OpenDomains[c], target.OpenDomains[c]);
-            IEnumerable<Utils.Domain> facadeCloseIntersection =
-                MultiDomain.IntersectDomains(Input.GetLayout().GetOrientation().ClosedDomains[c], target.ClosedDomains[c]);
+            IEnumerable<Domain> facadeOpenIntersection =
+                MultiDomain.IntersectDomains(Input.GetLayout().GetOrientation().OpenDomains[side], target.OpenDomains[side]);
+            IEnumerable<Domain> facadeCloseIntersection =
+                MultiDomain.IntersectDomains(Input.GetLayout().GetOrientation().ClosedDomains[side], target.ClosedDomains[side]);
 
             double totalIntersect = (double)(facadeOpenIntersection.Sum(p => p.Range()) +
-                                     facadeCloseIntersection.Sum(p => p.Range())) / longestSide;
+                                     facadeCloseIntersection.Sum(p => p.Range())) / axisLength;
 
             return totalIntersect;
         }
