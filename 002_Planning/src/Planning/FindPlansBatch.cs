@@ -75,15 +75,15 @@ namespace Planning
                 var result = results[i];
                 // Edges refer to positions in dag.Nodes, which differ from input indexes once an
                 // entry has been skipped.
-                var ia = dag.Nodes.FindIndex(x => x.Item2 == idx);
-                var edges = dag.GetOutgoingEdges(ia);
+                var leaderNode = dag.Nodes.FindIndex(x => x.Item2 == idx);
+                var edges = dag.GetOutgoingEdges(leaderNode);
                 foreach (var edge in edges)
                 {
-                    var ip = dag.Nodes[edge.To];
+                    var member = dag.Nodes[edge.To];
                     // Each outgoing edge carries the transform from the leader to one member,
                     // applied to the leader's library plans.
-                    var plan = this.RescaleAndRotate(result, edge.Data);
-                    newResults[ip.Item2] = plan;
+                    var memberResult = this.RescaleAndRotate(result, edge.Data);
+                    newResults[member.Item2] = memberResult;
                 }
 
                 i++;
@@ -97,7 +97,7 @@ namespace Planning
             Tuple<Result, List<LibraryFloorplan>, double>[] results;
             // Leaders are searched in parallel only when all inputs share Item3 and Item4;
             // otherwise they run one after another.
-            if (this.IsPrivateLibrary(this.inputs))
+            if (this.HaveSameBedsAndBaths(this.inputs))
             {
                 results = initialIndexes.AsParallel().Select(this.ComputeFirstUnclusteredInput).ToArray();
             }
@@ -109,7 +109,7 @@ namespace Planning
             return results;
         }
 
-        private bool IsPrivateLibrary(List<Tuple<Tuple<InputGeometry, Tuple<bool, string>>, InputGeometryFloat, int, int, Country, double, string>> inputs)
+        private bool HaveSameBedsAndBaths(List<Tuple<Tuple<InputGeometry, Tuple<bool, string>>, InputGeometryFloat, int, int, Country, double, string>> inputs)
         {
             if (inputs.Where(x => x != null).Select(x => x.Item3).AllSame() && inputs.Where(x => x != null).Select(x => x.Item4).AllSame())
             {
@@ -144,26 +144,24 @@ namespace Planning
             return new Result(rescaledPlans, "Successful");
         }
 
-        private Tuple<Result, List<LibraryFloorplan>, double> ComputeFirstUnclusteredInput(Tuple<Tuple<InputGeometry, Tuple<bool, string>>, InputGeometryFloat, int, int, Country, double, string> inputs)
+        private Tuple<Result, List<LibraryFloorplan>, double> ComputeFirstUnclusteredInput(Tuple<Tuple<InputGeometry, Tuple<bool, string>>, InputGeometryFloat, int, int, Country, double, string> input)
         {
             // Shared static settings are reset and set on every call, including from parallel
             // workers.
             CustomSettingsPresenter.CustomSettings.ResetFitFilters();
             CustomSettingsPresenter.CustomSettings.FilterOnPrivateLibrary = this.filterOnInHouse;
 
-            var f = new PlanFilter(inputs.Item3, inputs.Item4, inputs.Item5, this.downScaling, this.upScaling, this.amountPlans);
-            var findPlans = new FindPlans(inputs.Item1.Item1.GetBoundary(), inputs.Item1.Item1.GetEntrancePoints(), inputs.Item1.Item1.GetEntranceLines(), inputs.Item1.Item1.GetFacades().Select(x => new PFPolyline(x.Points)), this.library, f, inputs.Item2.Boundary);
-            // Item6 of the input tuple is the rotation handed to the plan search.
-            var r = findPlans.ComputeWithRotation(inputs.Item6);
-            return r;
+            var filter = new PlanFilter(input.Item3, input.Item4, input.Item5, this.downScaling, this.upScaling, this.amountPlans);
+            var findPlans = new FindPlans(input.Item1.Item1.GetBoundary(), input.Item1.Item1.GetEntrancePoints(), input.Item1.Item1.GetEntranceLines(), input.Item1.Item1.GetFacades().Select(x => new PFPolyline(x.Points)), this.library, filter, input.Item2.Boundary);
+            // Item6 of the input tuple is the minimal fit score a plan must reach to be kept.
+            return findPlans.ComputeWithRotation(input.Item6);
         }
 
         private DAG<Tuple<InputGeometryFloat, int, int, int>, EnrichedEdge<TransformFloat>> ClusterInput()
         {
             // Null entries and those whose flag Item1.Item1.Item2.Item1 is false are excluded from
             // clustering; each kept entry carries its original list index.
-            var d = ClusterInputs.Run(this.inputs.Select((x, i) => Tuple.Create(x, i)).Where(y => y.Item1 != null && y.Item1.Item1.Item2.Item1).Select(z => Tuple.Create(z.Item1.Item2, z.Item2, z.Item1.Item3, z.Item1.Item4)).ToList());
-            return d;
+            return ClusterInputs.Run(this.inputs.Select((x, i) => Tuple.Create(x, i)).Where(y => y.Item1 != null && y.Item1.Item1.Item2.Item1).Select(z => Tuple.Create(z.Item1.Item2, z.Item2, z.Item1.Item3, z.Item1.Item4)).ToList());
         }
 
         private Tuple<Result, List<LibraryFloorplan>, double> ComputeFirstUnclusteredInput(int i)

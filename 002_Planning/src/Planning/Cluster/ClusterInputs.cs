@@ -18,19 +18,19 @@ public static class ClusterInputs
     /// Builds a graph that links inputs with matching signatures, with each edge carrying the
     /// transform from the first input to the second.
     /// </summary>
-    public static DAG<Tuple<InputGeometryFloat,int, int, int >, EnrichedEdge<Geometry.Float.TransformFloat>> Run(List<Tuple<InputGeometryFloat,int, int, int>> inputs )
+    public static DAG<Tuple<InputGeometryFloat,int, int, int >, EnrichedEdge<TransformFloat>> Run(List<Tuple<InputGeometryFloat,int, int, int>> inputs )
     {
-        List<EnrichedEdge<Geometry.Float.TransformFloat>> edges = new ();
+        List<EnrichedEdge<TransformFloat>> edges = new ();
         for (int clusterAIndex = 0; clusterAIndex < inputs.Count; clusterAIndex++)
         {
             // Skips any input already at the end of an edge, so an input joins at most one earlier
             // cluster head. This is evaluated again for every input.
-            var a = edges.SelectMany( e => e.NodeIndices() );
-            List<EnrichedEdge<Geometry.Float.TransformFloat>> templateEdges = CreateEdgesForInput(clusterAIndex, inputs, a );
+            var linkedIndexes = edges.SelectMany( e => e.NodeIndices() );
+            List<EnrichedEdge<TransformFloat>> templateEdges = CreateEdgesForInput(clusterAIndex, inputs, linkedIndexes );
             edges.AddRange(templateEdges);
         }
 
-        return new DAG<Tuple<InputGeometryFloat,int, int, int >, EnrichedEdge<Geometry.Float.TransformFloat>>( inputs, edges );
+        return new DAG<Tuple<InputGeometryFloat,int, int, int >, EnrichedEdge<TransformFloat>>( inputs, edges );
     }
 
     private static List<EnrichedEdge<TransformFloat>> CreateEdgesForInput( int clusterAIndex, List<Tuple<InputGeometryFloat,int, int, int >> inputs, IEnumerable<int> skipIndexes )
@@ -57,8 +57,8 @@ public static class ClusterInputs
         double[]? aAttributeCircle = GetCircularAttributesConcentric( geometryA );
         double[]? bAttributeCircle = GetCircularAttributesConcentric( geometryB );
         (bool ignore, int matchIndex, bool reflected) = Similarity.CircularReflectedMatchIndex( aAttributeCircle, bAttributeCircle, Common.EqualDoubles, Tolerance );
-        List<LabeledPoint> sortedA = (GetSortedPointList(geometryA)).ToList();
-        List<LabeledPoint> sortedB = (GetSortedPointList(geometryB)).ToList();
+        List<LabeledPoint> sortedA = GetSortedPointList(geometryA).ToList();
+        List<LabeledPoint> sortedB = GetSortedPointList(geometryB).ToList();
         // Direction from A's first sorted point to its second, compared against the matching edge
         // in B to get the angle.
         var u = sortedA[1].Point - sortedA[0].Point;
@@ -111,14 +111,14 @@ public static class ClusterInputs
         Point2D boundaryCentroid = geometry.Boundary.Centroid();
         var sorted = GetSortedPointList(geometry);
         double[]? distanceSequenceConcentric = sorted.Select( p => p.Point.Distance( boundaryCentroid ) ).ToArray();
-        double[]? angleSequenceConcentric = sorted.Select( p => p.ToBinaryValue() ).ToArray();
+        double[]? kindSequenceConcentric = sorted.Select( p => p.ToBinaryValue() ).ToArray();
         double[] resultArray = new double[distanceSequenceConcentric.Length];
         
         for ( int i = 0; i < resultArray.Length; i++ )
         {
            // Encodes each point as its distance plus 100000 times its kind code, e.g. a facade
            // corner at 12.5 gives 500012.5. This works while distances stay under 100000.
-           resultArray[i] = distanceSequenceConcentric[i] + 100000 * angleSequenceConcentric[i];
+           resultArray[i] = distanceSequenceConcentric[i] + 100000 * kindSequenceConcentric[i];
         }
         return resultArray;
     }
@@ -144,7 +144,7 @@ public static class ClusterInputs
         return allPoints;
     }
 
-    private static void AddPointsIfNotAlreadyInList(IEnumerable<Point2D> givenPoints, List<LabeledPoint> allPoints, VertexKind flags )
+    private static void AddPointsIfNotAlreadyInList(IEnumerable<Point2D> givenPoints, List<LabeledPoint> allPoints, VertexKind kind )
     {
         List<LabeledPoint> newPoints = new List<LabeledPoint>();
         foreach (var p in givenPoints)
@@ -156,13 +156,13 @@ public static class ClusterInputs
                 {
                     // A point that is already listed, or given earlier in this call, gets the
                     // extra kind flag instead of a duplicate entry.
-                    a.OneHot[(int)flags] = 1;
+                    a.OneHot[(int)kind] = 1;
                     requiresAdd = false;
                     break;
                 }
             }
 
-            if (requiresAdd) newPoints.Add(new LabeledPoint(p, Common.OneHot((int)flags, 3)));
+            if (requiresAdd) newPoints.Add(new LabeledPoint(p, Common.OneHot((int)kind, 3)));
         }
         allPoints.AddRange(newPoints);
     }
