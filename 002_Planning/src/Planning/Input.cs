@@ -57,7 +57,7 @@ namespace Planning
             this.alignedGeometry.RotateAll(Geo.origin, this.Rotation);
             // Lazily evaluated: the lines are copied and shortened when the sequence is
             // enumerated, and again on each enumeration.
-            this.extendedLines = this.ProcessedInput();
+            this.extendedLines = this.ShortenedEntranceLines();
             this.layout = new FacadePlan(this.alignedGeometry.GetBoundary(), this.alignedGeometry.GetFacades());
             this.Filter = filter;
             // The spatial filter is replaced here and bound to the aligned boundary, so it matches
@@ -96,7 +96,7 @@ namespace Planning
             this.extendedLines = value;
         }
 
-        private IEnumerable<PFLine> ProcessedInput()
+        private IEnumerable<PFLine> ShortenedEntranceLines()
         {
             var lines = this.alignedGeometry.GetEntranceLines().Select(x => x.DeepCopy()).ToList();
 

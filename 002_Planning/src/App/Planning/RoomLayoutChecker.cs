@@ -26,8 +26,8 @@ internal class RoomLayoutChecker
 
     public RoomLayoutChecker(Dorvomex.Library.LibraryFloorplan plan)
     {
-        var list = plan.AllRooms();
-        Initialize(plan.Boundary, plan.InternalWalls, list);
+        var rooms = plan.AllRooms();
+        Initialize(plan.Boundary, plan.InternalWalls, rooms);
     }
 
     public RoomLayoutChecker(Plan plan)
@@ -55,26 +55,26 @@ internal class RoomLayoutChecker
 
     public bool CheckRoomArea(string roomType, double requiredArea)
     {
-        var enumerable = GetRooms().Where(room => room.RoomFunction == roomType);
+        var matchingRooms = GetRooms().Where(room => room.RoomFunction == roomType);
         // A room type that is absent from the plan counts as passing.
-        if (enumerable.None())
+        if (matchingRooms.None())
         {
             return true;
         }
 
         // requiredArea is in m² and room areas are in mm²; 8 m² must reach 8,000,000.
-        return enumerable.All(room => room.Boundary.Area() >= requiredArea * 1000000);
+        return matchingRooms.All(room => room.Boundary.Area() >= requiredArea * 1000000);
     }
 
     private bool CheckRoomDimension(string roomType, double dimension)
     {
-        var enumerable = GetRooms().Where(room => room.RoomFunction == roomType);
-        if (enumerable.None())
+        var matchingRooms = GetRooms().Where(room => room.RoomFunction == roomType);
+        if (matchingRooms.None())
         {
             return true;
         }
 
-        foreach (var item in enumerable)
+        foreach (var item in matchingRooms)
         {
             // dimension is in metres and sizes are in mm; the shorter side of the largest empty
             // rectangle must reach, for example, 2.4 m = 2400 mm.
@@ -97,21 +97,21 @@ internal class RoomLayoutChecker
     {
         // Room types match by exact, case-sensitive name, so a room named differently is never
         // checked.
-        var value = CheckRoomDimension("Living", Dorvomex.Settings.CustomSettingsPresenter.CustomSettings.MinimalDimensionLivingRoom);
-        var value2 = CheckRoomDimension("Bed", Dorvomex.Settings.CustomSettingsPresenter.CustomSettings.MinimalDimensionBedroom);
-        var value3 = CheckRoomDimension("Bath", Dorvomex.Settings.CustomSettingsPresenter.CustomSettings.MinimalDimensionBathroom);
-        var value4 = CheckRoomDimension("WC", Dorvomex.Settings.CustomSettingsPresenter.CustomSettings.MinimalDimensionWC);
-        var value5 = CheckRoomDimension("Storage", Dorvomex.Settings.CustomSettingsPresenter.CustomSettings.MinimalDimensionStorage);
-        return value && value2 && value3 && value4 && value5;
+        var livingPasses = CheckRoomDimension("Living", Dorvomex.Settings.CustomSettingsPresenter.CustomSettings.MinimalDimensionLivingRoom);
+        var bedPasses = CheckRoomDimension("Bed", Dorvomex.Settings.CustomSettingsPresenter.CustomSettings.MinimalDimensionBedroom);
+        var bathPasses = CheckRoomDimension("Bath", Dorvomex.Settings.CustomSettingsPresenter.CustomSettings.MinimalDimensionBathroom);
+        var wcPasses = CheckRoomDimension("WC", Dorvomex.Settings.CustomSettingsPresenter.CustomSettings.MinimalDimensionWC);
+        var storagePasses = CheckRoomDimension("Storage", Dorvomex.Settings.CustomSettingsPresenter.CustomSettings.MinimalDimensionStorage);
+        return livingPasses && bedPasses && bathPasses && wcPasses && storagePasses;
     }
 
     private bool CheckAreas()
     {
-        var value = CheckRoomArea("Living", Dorvomex.Settings.CustomSettingsPresenter.CustomSettings.MinimalAreaLivingRoom);
-        var value2 = CheckRoomArea("Bed", Dorvomex.Settings.CustomSettingsPresenter.CustomSettings.MinimalAreaBedroom);
-        var value3 = CheckRoomArea("Bath", Dorvomex.Settings.CustomSettingsPresenter.CustomSettings.MinimalAreaBathroom);
-        var value4 = CheckRoomArea("WC", Dorvomex.Settings.CustomSettingsPresenter.CustomSettings.MinimalAreaWC);
-        var value5 = CheckRoomArea("Storage", Dorvomex.Settings.CustomSettingsPresenter.CustomSettings.MinimalAreaStorage);
-        return value && value2 && value3 && value4 && value5;
+        var livingPasses = CheckRoomArea("Living", Dorvomex.Settings.CustomSettingsPresenter.CustomSettings.MinimalAreaLivingRoom);
+        var bedPasses = CheckRoomArea("Bed", Dorvomex.Settings.CustomSettingsPresenter.CustomSettings.MinimalAreaBedroom);
+        var bathPasses = CheckRoomArea("Bath", Dorvomex.Settings.CustomSettingsPresenter.CustomSettings.MinimalAreaBathroom);
+        var wcPasses = CheckRoomArea("WC", Dorvomex.Settings.CustomSettingsPresenter.CustomSettings.MinimalAreaWC);
+        var storagePasses = CheckRoomArea("Storage", Dorvomex.Settings.CustomSettingsPresenter.CustomSettings.MinimalAreaStorage);
+        return livingPasses && bedPasses && bathPasses && wcPasses && storagePasses;
     }
 }

@@ -74,13 +74,13 @@ namespace Planning.Generate
             }
         }
 
-        private async Task GeneratePlans(Input.Input input, Input.Input input2)
+        private async Task GeneratePlans(Input.Input input, Input.Input request)
         {
             Action action;
             try
             {
                 // Serializing JSON Document and URI for HTTPClient
-                var payload = IO.Serialize(new Total(input2), true);
+                var payload = IO.Serialize(new Total(request), true);
                 using (var jsonContent = new StringContent(payload, System.Text.Encoding.UTF8, "application/json"))
                 // Response from HTTPClient from API Gateway
                 using (var response = await httpClient.PostAsync(Settings.GeneratorAddress, jsonContent).ConfigureAwait(false))
@@ -257,8 +257,8 @@ namespace Planning.Generate
             }
 
             // NOTE: check if user already input this one
-            var ifAvailable = await CheckIfPlanOfEqualityExists(orgPlan, createNew: false).ConfigureAwait(false);
-            if (ifAvailable.Item1)
+            var duplicate = await CheckIfPlanOfEqualityExists(orgPlan, createNew: false).ConfigureAwait(false);
+            if (duplicate.Item1)
             {
                 return CreateFailureAction();
             }
@@ -276,8 +276,8 @@ namespace Planning.Generate
 
             // This second check registers the plan. The plan stays registered until it is
             // completed here or removed by ProcessingCompleted.
-            var ifAvailableNew = await CheckIfPlanOfEqualityExists(orgPlan, createNew: true).ConfigureAwait(false);
-            if (ifAvailableNew.Item1)
+            var registration = await CheckIfPlanOfEqualityExists(orgPlan, createNew: true).ConfigureAwait(false);
+            if (registration.Item1)
             {
                 return CreateFailureAction();
             }
@@ -287,13 +287,13 @@ namespace Planning.Generate
                 ParseInput.CompletePlan(orgPlan, false);
 
                 // Marks the plan as kept, so any similar plans waiting on it become duplicates.
-                ifAvailableNew.Item2!.SetResult(true);
+                registration.Item2!.SetResult(true);
             }
             catch
             {
                 // Releases the registration so that waiters search again before the exception
                 // propagates.
-                ProcessingCompleted(orgPlan, ifAvailableNew.Item2!);
+                ProcessingCompleted(orgPlan, registration.Item2!);
                 throw;
             }
 

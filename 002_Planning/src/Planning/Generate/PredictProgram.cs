@@ -37,12 +37,12 @@ namespace Planning.Generate
             Matrix featureMatrix = new(new[] { Settings.dim, Settings.dim, 4 });
 
             // Get the translation of the boundary
-            const int b = 10000;
+            const int gridCenter = 10000;
             var bBox = boundary.MakeBoundingBox();
             var boundaryCentroid = bBox.Centroid();
             // Shifts the bounding-box centre to (10000, 10000), so with 40 cells of 500 units the
             // centre lands mid-grid and a footprint up to 20000 units wide fits.
-            var translate = new ClipperLib.IntPoint(b - boundaryCentroid.X, b - boundaryCentroid.Y);
+            var translate = new ClipperLib.IntPoint(gridCenter - boundaryCentroid.X, gridCenter - boundaryCentroid.Y);
 
             // Translate the boundary
             var sBoundary = boundary.DeepCopy();
@@ -107,14 +107,14 @@ namespace Planning.Generate
             });
             
             // Predict the outcome given the features and meta data.
-            var output = new Dictionary<string, Matrix>
+            var inputs = new Dictionary<string, Matrix>
             {
                 {"image", featureMatrix},
                 {"meta", metaMatrix}
             };
             // Feature and meta matrices are passed under the keys "image" and "meta"; these names
             // and the one-hot order above must match the trained network's inputs.
-            var prediction = nn.PassForward(output);
+            var prediction = nn.PassForward(inputs);
             // Only the first output of the network is read.
             var predDataMatrix = prediction.First().Value;
             var doubles = predDataMatrix.Values;

@@ -38,9 +38,9 @@ namespace Planning.Generate.Input
         private List<Override> CopyOverrides()
         {
             List<Override> copied = new();
-            foreach (var or in RequiredRooms)
+            foreach (var requiredRoom in RequiredRooms)
             {
-                copied.Add(or.DeepCopy());
+                copied.Add(requiredRoom.DeepCopy());
             }
             return copied;
         }
