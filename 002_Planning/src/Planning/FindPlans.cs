@@ -177,7 +177,7 @@ namespace Planning
                 foreach (Tuple<double, double> scale in scales)
                 {
                     FloorplanGeometry scaledGeometry = current_Instance.sourceGeometry.Clone();
-                    scaledGeometry.Scale2(corner, scale);
+                    scaledGeometry.Scale(corner, scale);
                     double curr_val = CombinedScore(scaledGeometry);
                     bool areMinimalDimensionsCorrect = !filterOnDimensions || MeetsMinimalDimensions(current_Instance.GetFloorplanIndex(), scale);
 
@@ -236,7 +236,7 @@ namespace Planning
                 foreach (ushort code in indexes[planIndex])
                 {
                     // Each feasible code packs orientation and mirroring: code / 2 is the rotation
-                    // count passed to Rotate2, and code % 2 is 1 when the plan is mirrored.
+                    // count passed to Rotate, and code % 2 is 1 when the plan is mirrored.
                     // Example: code 5 gives orientation 2, mirrored.
                     int facadeOrientation = code / 2;
                     int mirror = code % 2;
@@ -254,8 +254,8 @@ namespace Planning
                         if (mirror == 1)
                             currInput.MirrorYz();
 
-                        currInput.Rotate2(Geo.origin, facadeOrientation);
-                        currInput.Translate2(Geo.VectorTwoPoint(currInput.GetPolygon().MakeBoundingBox().Corners()[i], Input.GetAlignedGeometry().GetBoundary().MakeBoundingBox().Corners()[i]));
+                        currInput.Rotate(Geo.origin, facadeOrientation);
+                        currInput.Translate(Geo.VectorTwoPoint(currInput.GetPolygon().MakeBoundingBox().Corners()[i], Input.GetAlignedGeometry().GetBoundary().MakeBoundingBox().Corners()[i]));
                         candidates.Add(new PlanCandidate(currInput, planIndex, i, mirror == 1, facadeOrientation));
                     }
                 }

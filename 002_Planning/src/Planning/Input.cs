@@ -53,7 +53,7 @@ namespace Planning
             this.sourceGeometry = new InputGeometry(boundary, entrancePoints, entranceLines, facades);
             this.ComputeCandidateRotation(polygon);
             // The aligned copy is rotated; the source geometry keeps its original coordinates.
-            this.alignedGeometry = this.sourceGeometry.DeepCopy2();
+            this.alignedGeometry = this.sourceGeometry.DeepCopy();
             this.alignedGeometry.RotateAll(Geo.origin, this.Rotation);
             // Lazily evaluated: the lines are copied and shortened when the sequence is
             // enumerated, and again on each enumeration.

@@ -83,7 +83,7 @@ namespace Planning
         /// Copies each part before rebuilding, so the new instance's projection and later rotation
         /// leave this instance's objects unchanged.
         /// </summary>
-        internal InputGeometry DeepCopy2()
+        internal InputGeometry DeepCopy()
         {
             var boundary = this.boundary.DeepCopy();
             var entrancePoints = this.entrancePoints.Select(x => x.DeepCopy());

@@ -86,7 +86,7 @@ internal class FloorplanGeometry
     /// rotationStep is turned into an orthogonal rotation, so each part turns by the same
     /// right-angle multiple about the same origin.
     /// </summary>
-    internal void Rotate2(ClipperLib.IntPoint origin, int rotationStep)
+    internal void Rotate(ClipperLib.IntPoint origin, int rotationStep)
     {
         var rotation = Geo.OrthogonalIntRotationToRotation(rotationStep);
         GetPolygon().Rotate(origin, rotation);
@@ -102,7 +102,7 @@ internal class FloorplanGeometry
         }
     }
 
-    internal void Translate2(ClipperLib.IntPoint offset)
+    internal void Translate(ClipperLib.IntPoint offset)
     {
         GetPolygon().Translate(offset);
         GetPoint().Translate(offset);
@@ -137,7 +137,7 @@ internal class FloorplanGeometry
     /// Scales x by Item1 and y by Item2 about origin, with z fixed at 1; for example factors (1.2,
     /// 0.8) stretch x by 20% and shrink y by 20%.
     /// </summary>
-    internal void Scale2(ClipperLib.IntPoint origin, Tuple<double, double> factors)
+    internal void Scale(ClipperLib.IntPoint origin, Tuple<double, double> factors)
     {
         GetPolygon().Scale(origin, factors.Item1, factors.Item2, 1);
         GetPoint().Scale(origin, factors, 1);

@@ -24,7 +24,7 @@ internal class PlanCandidate
     private bool isMirrored;
 
     /// <summary>
-    /// Item1 scales x and Item2 scales y, matching FloorplanGeometry.Scale2.
+    /// Item1 scales x and Item2 scales y, matching FloorplanGeometry.Scale.
     /// </summary>
     private Tuple<double, double> scaleFactors;
 
