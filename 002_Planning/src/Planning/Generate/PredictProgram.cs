@@ -128,7 +128,7 @@ namespace Planning.Generate
         /// </summary>
         private static Dictionary<string, int> TransformPredictionToProgram(double[] doubles)
         {
-            Dictionary<string, int> dict = new Dictionary<string, int>
+            Dictionary<string, int> program = new Dictionary<string, int>
             {
                 // Ply 0 is the circulation
                 { "Circulation", doubles[CIRCULATION_INDEX].ToRoundedInt() },
@@ -140,31 +140,31 @@ namespace Planning.Generate
             // Four bed slots are rounded one by one and then summed, so four slots of 0.4 give 0
             // rather than 2.
             for (int i = BED_INDEX; i < BED_INDEX + 4; ++i)
-                dict["Bed"] += doubles[i].ToRoundedInt();
+                program["Bed"] += doubles[i].ToRoundedInt();
 
             // Ply [6..10) are the baths
-            dict.Add("Bath", 0);
+            program.Add("Bath", 0);
             // Same four-slot sum for baths, at indices 6 to 9.
             for (int i = 6; i < 10; ++i)
-                dict["Bath"] += doubles[i].ToRoundedInt();
+                program["Bath"] += doubles[i].ToRoundedInt();
 
             // Ply 10 is the toilet
-            dict["WC"] = doubles[10].ToRoundedInt();
+            program["WC"] = doubles[10].ToRoundedInt();
 
             // Ply 11 is the storage
-            dict["Storage"] = doubles[11].ToRoundedInt();
+            program["Storage"] = doubles[11].ToRoundedInt();
             
             // Ply 12 is the kitchen
-            dict["Kitchen"] = doubles[12].ToRoundedInt();
+            program["Kitchen"] = doubles[12].ToRoundedInt();
             
             // Ply 13 is the walk-in closet
-            dict["WalkInCloset"] = doubles[13].ToRoundedInt();
+            program["WalkInCloset"] = doubles[13].ToRoundedInt();
 
             // Ply 14 is the fusebox
-            dict["FuseBox"] = doubles[14].ToRoundedInt();
+            program["FuseBox"] = doubles[14].ToRoundedInt();
             
             // Shaft is never set here, so callers get no shaft count from the prediction.
-            return dict;
+            return program;
         }
     }
 }
