@@ -37,12 +37,12 @@ namespace Planning.Generate
             Matrix featureMatrix = new(new[] { Settings.dim, Settings.dim, 4 });
 
             // Get the translation of the boundary
-            const int b = 10000;
+            const int gridCenter = 10000;
             var bBox = boundary.MakeBoundingBox();
             var boundaryCentroid = bBox.Centroid();
             // Shifts the bounding-box centre to (10000, 10000), so with 40 cells of 500 units the
             // centre lands mid-grid and a footprint up to 20000 units wide fits.
-            var translate = new ClipperLib.IntPoint(b - boundaryCentroid.X, b - boundaryCentroid.Y);
+            var translate = new ClipperLib.IntPoint(gridCenter - boundaryCentroid.X, gridCenter - boundaryCentroid.Y);
 
             // Translate the boundary
             var sBoundary = boundary.DeepCopy();
@@ -107,14 +107,14 @@ namespace Planning.Generate
             });
             
             // Predict the outcome given the features and meta data.
-            var output = new Dictionary<string, Matrix>
+            var inputs = new Dictionary<string, Matrix>
             {
                 {"image", featureMatrix},
                 {"meta", metaMatrix}
             };
             // Feature and meta matrices are passed under the keys "image" and "meta"; these names
             // and the one-hot order above must match the trained network's inputs.
-            var prediction = nn.PassForward(output);
+            var prediction = nn.PassForward(inputs);
             // Only the first output of the network is read.
             var predDataMatrix = prediction.First().Value;
             var doubles = predDataMatrix.Values;
@@ -128,7 +128,7 @@ namespace Planning.Generate
         /// </summary>
         private static Dictionary<string, int> TransformPredictionToProgram(double[] doubles)
         {
-            Dictionary<string, int> dict = new Dictionary<string, int>
+            Dictionary<string, int> program = new Dictionary<string, int>
             {
                 // Ply 0 is the circulation
                 { "Circulation", doubles[CIRCULATION_INDEX].ToRoundedInt() },
@@ -140,31 +140,31 @@ namespace Planning.Generate
             // Four bed slots are rounded one by one and then summed, so four slots of 0.4 give 0
             // rather than 2.
             for (int i = BED_INDEX; i < BED_INDEX + 4; ++i)
-                dict["Bed"] += doubles[i].ToRoundedInt();
+                program["Bed"] += doubles[i].ToRoundedInt();
 
             // Ply [6..10) are the baths
-            dict.Add("Bath", 0);
+            program.Add("Bath", 0);
             // Same four-slot sum for baths, at indices 6 to 9.
             for (int i = 6; i < 10; ++i)
-                dict["Bath"] += doubles[i].ToRoundedInt();
+                program["Bath"] += doubles[i].ToRoundedInt();
 
             // Ply 10 is the toilet
-            dict["WC"] = doubles[10].ToRoundedInt();
+            program["WC"] = doubles[10].ToRoundedInt();
 
             // Ply 11 is the storage
-            dict["Storage"] = doubles[11].ToRoundedInt();
+            program["Storage"] = doubles[11].ToRoundedInt();
             
             // Ply 12 is the kitchen
-            dict["Kitchen"] = doubles[12].ToRoundedInt();
+            program["Kitchen"] = doubles[12].ToRoundedInt();
             
             // Ply 13 is the walk-in closet
-            dict["WalkInCloset"] = doubles[13].ToRoundedInt();
+            program["WalkInCloset"] = doubles[13].ToRoundedInt();
 
             // Ply 14 is the fusebox
-            dict["FuseBox"] = doubles[14].ToRoundedInt();
+            program["FuseBox"] = doubles[14].ToRoundedInt();
             
             // Shaft is never set here, so callers get no shaft count from the prediction.
-            return dict;
+            return program;
         }
     }
 }
