@@ -575,8 +575,8 @@ namespace Dorvomex.DrawingPlan
                     var indexOfClosestBoundaryPoint = Geo.ClosestPointIndex(i.Points[j], boundary.Points.ToList());
                     bool convexCornerBound = i.Points[j].ToPFPoint().Same(boundary.Points[indexOfClosestBoundaryPoint].ToPFPoint());
 
-                    int indexOfClosestBoundaryWithNonPalnWallPoint = Geo.ClosestPointIndex(i.Points[j], roomBoundaryWithNonRoomWalls.Points.ToList());
-                    bool convexCornerNonPlanWall = i.Points[j].ToPFPoint().Same(roomBoundaryWithNonRoomWalls.Points[indexOfClosestBoundaryWithNonPalnWallPoint].ToPFPoint());
+                    int indexOfClosestBoundaryWithNonPlanWallPoint = Geo.ClosestPointIndex(i.Points[j], roomBoundaryWithNonRoomWalls.Points.ToList());
+                    bool convexCornerNonPlanWall = i.Points[j].ToPFPoint().Same(roomBoundaryWithNonRoomWalls.Points[indexOfClosestBoundaryWithNonPlanWallPoint].ToPFPoint());
 
                     var equalIndexesBetween = Geo.MatchingPointIndexes(i.Points[j], roomBoundaryWithNonRoomWalls.Points).ToList();
                     // A point can appear twice in the boundary with non-room walls. The copy
@@ -593,10 +593,10 @@ namespace Dorvomex.DrawingPlan
                             if (angle < bestFit)
                             {
                                 bestFit = angle;
-                                indexOfClosestBoundaryWithNonPalnWallPoint = index;
+                                indexOfClosestBoundaryWithNonPlanWallPoint = index;
                             }
                         }
-                        convexCornerNonPlanWall = i.Points[j].ToPFPoint().Same(roomBoundaryWithNonRoomWalls.Points[indexOfClosestBoundaryWithNonPalnWallPoint].ToPFPoint());
+                        convexCornerNonPlanWall = i.Points[j].ToPFPoint().Same(roomBoundaryWithNonRoomWalls.Points[indexOfClosestBoundaryWithNonPlanWallPoint].ToPFPoint());
                     }
 
 
@@ -612,7 +612,7 @@ namespace Dorvomex.DrawingPlan
                     if (convexCornerBound & convexCornerNonPlanWall)
                     {
                         bool planCornerConvex = boundary.ConvexCorner(indexOfClosestBoundaryPoint);
-                        bool roomCornerConvex = roomBoundaryWithNonRoomWalls.ConvexCorner(indexOfClosestBoundaryWithNonPalnWallPoint);
+                        bool roomCornerConvex = roomBoundaryWithNonRoomWalls.ConvexCorner(indexOfClosestBoundaryWithNonPlanWallPoint);
 
                         if (planCornerConvex)
                         {
@@ -638,7 +638,7 @@ namespace Dorvomex.DrawingPlan
                     }
                     else if (convexCornerNonPlanWall)
                     {
-                        if (roomBoundaryWithNonRoomWalls.ConvexCorner(indexOfClosestBoundaryWithNonPalnWallPoint))
+                        if (roomBoundaryWithNonRoomWalls.ConvexCorner(indexOfClosestBoundaryWithNonPlanWallPoint))
                         {
                             if (boundary.Touches(i.Points[j]) && !boundary.Touches(movedI))
                             {

@@ -24,26 +24,26 @@ namespace Dorvomex.FurniturePlacing.FurnitureLivingPlacing {
             var largestEmpty = boundaryWithoutHallwayWithNWSubtractedExclusions
                               .FindLargestEmpty(plan.Rooms[livingIndex].NonRoomWall);
 
-            (bool, FurniturePoint) castPlacing = ReadyDiningPoint(plan.Rooms[livingIndex], 
+            (bool, FurniturePoint) diningPlacing = ReadyDiningPoint(plan.Rooms[livingIndex], 
                                                          largestEmpty);
-            return castPlacing.Item1 ? new List<FurniturePoint>(){castPlacing.Item2} : new List<FurniturePoint>();
+            return diningPlacing.Item1 ? new List<FurniturePoint>(){diningPlacing.Item2} : new List<FurniturePoint>();
         }
 
 
         private static (bool, FurniturePoint) ReadyDiningPoint(Room room, PFBoundingBox largestEmpty) {
-            (bool, FurnitureType) castedFurniture = CastFormatFurniture(largestEmpty, room.FurnitureDesigner.Estimator.DiningType);
-            if (castedFurniture.Item1) {
-                var diningRoom = new PFBoundingBox(FurnitureLibrary.GetFurniture(castedFurniture.Item2).Polylines);
+            (bool, FurnitureType) fittingDining = FitDiningType(largestEmpty, room.FurnitureDesigner.Estimator.DiningType);
+            if (fittingDining.Item1) {
+                var diningRoom = new PFBoundingBox(FurnitureLibrary.GetFurniture(fittingDining.Item2).Polylines);
                 bool longerThanWidth = largestEmpty.DiffX() > largestEmpty.DiffY();
-                if (castedFurniture.Item2 == FurnitureType.DiningSix ||
-                    castedFurniture.Item2 == FurnitureType.DiningFour ||
-                    castedFurniture.Item2 == FurnitureType.DiningRound) {
+                if (fittingDining.Item2 == FurnitureType.DiningSix ||
+                    fittingDining.Item2 == FurnitureType.DiningFour ||
+                    fittingDining.Item2 == FurnitureType.DiningRound) {
                     // A round table is always centred; four- and six-seat tables are centred only
                     // when the free box is over 2000 in both directions.
-                    if (largestEmpty.MinSize() > 2000 || castedFurniture.Item2 == FurnitureType.DiningRound) {
+                    if (largestEmpty.MinSize() > 2000 || fittingDining.Item2 == FurnitureType.DiningRound) {
                         var point = ShiftedCenter(largestEmpty, diningRoom);
                         return (true,
-                            new FurniturePoint(new PFPoint(point), castedFurniture.Item2, false,
+                            new FurniturePoint(new PFPoint(point), fittingDining.Item2, false,
                                                longerThanWidth ? Math.PI / 2 : 0));
                     }
                 }
@@ -70,7 +70,7 @@ namespace Dorvomex.FurniturePlacing.FurnitureLivingPlacing {
                 // free-standing one.
                 if (!touch) {
                     var point = ShiftedCenter(largestEmpty, diningRoom);
-                    return (true, new FurniturePoint(new PFPoint(point), castedFurniture.Item2, false,
+                    return (true, new FurniturePoint(new PFPoint(point), fittingDining.Item2, false,
                         longerThanWidth ? Math.PI / 2 : 0));
                     
                 }
@@ -79,15 +79,15 @@ namespace Dorvomex.FurniturePlacing.FurnitureLivingPlacing {
                 double length = split[(bestEdge + 1) % 4].Length();
 
                 // Under 2000 of depth a six-seat table is downgraded to four seats.
-                if (castedFurniture.Item2 == FurnitureType.DiningSix && length < 2000) {
-                    castedFurniture = (true, FurnitureType.DiningFour);
+                if (fittingDining.Item2 == FurnitureType.DiningSix && length < 2000) {
+                    fittingDining = (true, FurnitureType.DiningFour);
                 }
 
-                return (true, new FurniturePoint(new PFPoint(split[bestEdge].Centroid()), castedFurniture.Item2, false, 0
+                return (true, new FurniturePoint(new PFPoint(split[bestEdge].Centroid()), fittingDining.Item2, false, 0
                     ));
             }
             // The point is null when nothing fits; callers must check Item1 first.
-            return (false, new FurniturePoint(null, castedFurniture.Item2, false, 0));
+            return (false, new FurniturePoint(null, fittingDining.Item2, false, 0));
         }
 
         /// <summary>
@@ -111,7 +111,7 @@ namespace Dorvomex.FurniturePlacing.FurnitureLivingPlacing {
         /// fits strictly inside the box on both its short and long sides. An unknown type starts at
         /// index 0.
         /// </summary>
-        private static (bool, FurnitureType) CastFormatFurniture(PFBoundingBox largest, FurnitureType current) {
+        private static (bool, FurnitureType) FitDiningType(PFBoundingBox largest, FurnitureType current) {
             long minEmpty = largest.MinSize();
             long maxEmpty = largest.MaxSize();
             int index = 0;

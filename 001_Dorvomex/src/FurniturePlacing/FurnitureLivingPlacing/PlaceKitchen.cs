@@ -33,7 +33,7 @@ namespace Dorvomex.FurniturePlacing.FurnitureLivingPlacing
             var virtualEntrances = KitchenPolylines(living.LivingRepresentation.BoundaryWithoutHallwayWithNonRoomWalls, doors.ToList(), allVirtualEntrances);
             // Order matters: the seating exclusion is cut from the walls first, so lines shorter
             // than 1400 after cutting are dropped before the depth and distance checks.
-            var candidates = FilterVirtualEntrance(FilterLines(Geo.KeepLongLines(
+            var candidates = SortByFacadeAndSeatingDistance(FilterLines(Geo.KeepLongLines(
                 DearbornPreference(plan, livingIndex, virtualEntrances, seatingPoint), 1400), living), living, seatingPoint.Point.ToIntPoint());
             var kitchenCandidates = FilterCandidates(candidates, plan.Rooms[livingIndex],
                 living.FurnitureDesigner.Estimator);
@@ -335,7 +335,7 @@ namespace Dorvomex.FurniturePlacing.FurnitureLivingPlacing
             return line;
         }
 
-        private static List<PFLine> FilterVirtualEntrance(IEnumerable<PFLine> candidates, Room living, IntPoint seatingPoint)
+        private static List<PFLine> SortByFacadeAndSeatingDistance(IEnumerable<PFLine> candidates, Room living, IntPoint seatingPoint)
         {
             PFLine[] lines = candidates.ToArray();
             double[] weights = new double[lines.Length];
