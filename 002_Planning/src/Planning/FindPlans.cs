@@ -54,10 +54,10 @@ namespace Planning
 
         internal Tuple<Result, List<LibraryFloorplan>, double> ComputeWithRotation(double minimalAreaIntersectionPct)
         {
-            Tuple<bool, string> inputFullfilled = BoundaryValidator.ValidateBoundary(Input.GetAlignedGeometry().GetBoundary());
-            if (!inputFullfilled.Item1)
+            Tuple<bool, string> inputFulfilled = BoundaryValidator.ValidateBoundary(Input.GetAlignedGeometry().GetBoundary());
+            if (!inputFulfilled.Item1)
             {
-                Result output = new Result(new List<Plan>(0), inputFullfilled.Item2);
+                Result output = new Result(new List<Plan>(0), inputFulfilled.Item2);
                 return Tuple.Create(output, new List<LibraryFloorplan>(0), 0.0);
             }
 
@@ -82,10 +82,10 @@ namespace Planning
         }
         private Result ComputePlans()
         {
-            Tuple<bool, string> inputFullfilled = BoundaryValidator.ValidateBoundary(Input.GetAlignedGeometry().GetBoundary());
-            if (!inputFullfilled.Item1)
+            Tuple<bool, string> inputFulfilled = BoundaryValidator.ValidateBoundary(Input.GetAlignedGeometry().GetBoundary());
+            if (!inputFulfilled.Item1)
             {
-                return new Result(new List<Plan>(0), inputFullfilled.Item2);
+                return new Result(new List<Plan>(0), inputFulfilled.Item2);
             }
             
             List<PlanCandidate> plan_instances = FindCandidates();
