@@ -115,10 +115,10 @@ namespace Dorvomex.FurniturePlacing.FurnitureLivingPlacing {
             long minEmpty = largest.MinSize();
             long maxEmpty = largest.MaxSize();
             int index = 0;
-            for (int index1 = 0; index1 < FurnitureLibrary.diningSizesSorted.Length; index1++) {
-                var type = FurnitureLibrary.diningSizesSorted[index1];
+            for (int sizeIndex = 0; sizeIndex < FurnitureLibrary.diningSizesSorted.Length; sizeIndex++) {
+                var type = FurnitureLibrary.diningSizesSorted[sizeIndex];
                 if (current == type) {
-                    index = index1;
+                    index = sizeIndex;
                 }
             }
 
@@ -185,17 +185,17 @@ namespace Dorvomex.FurniturePlacing.FurnitureLivingPlacing {
             var toExclude = new List<PFPolygon>();
 
             foreach (FurnitureLine furnitureLine in kitchen.Polys) {
-                var temp = furnitureLine.Polyline.DeepCopy();
-                temp.Extend(500, 500);
-                foreach (PFLine ln in temp.ExplodeToLines()) {
+                var extendedLine = furnitureLine.Polyline.DeepCopy();
+                extendedLine.Extend(500, 500);
+                foreach (PFLine ln in extendedLine.ExplodeToLines()) {
                     // Each kitchen run, extended 500 at both ends, blocks a strip from 100 behind
                     // it to 1300 in front as working space.
                     PFLine lineIn = ln.Offset(1300);
                     PFLine lineOut = ln.Offset(-100);
 
-                    var okToAdd1 = new PFPolygon(new List<IntPoint>() { lineOut.Start(), lineOut.End(), lineIn.End(), lineIn.Start() });
+                    var workingSpace = new PFPolygon(new List<IntPoint>() { lineOut.Start(), lineOut.End(), lineIn.End(), lineIn.Start() });
 
-                    toExclude.Add(okToAdd1);
+                    toExclude.Add(workingSpace);
                 }
             }
 

@@ -431,7 +431,7 @@ namespace Dorvomex.FurniturePlacing.FurnitureLivingPlacing
             {
                 normalKitchen.AddRange(line.AxisAlignedDifference(virtualEntrances));
             }
-            List<PFLine> virtualEntrances1 = new List<PFLine>();
+            List<PFLine> linesBetweenDoors = new List<PFLine>();
             // Clearance kept free on each side of a door: half a standard door width plus 300.
             long space = Furniture.doorWidths[FurnitureType.Door] / 2 + 300;
             for (int i = 0; i < normalKitchen.Count; i++)
@@ -456,7 +456,7 @@ namespace Dorvomex.FurniturePlacing.FurnitureLivingPlacing
                     if (first.Length() > space)
                     {
                         first.Extend(0, -space);
-                        virtualEntrances1.Add(first);
+                        linesBetweenDoors.Add(first);
                     }
 
                     for (int j = 0; j < doorLine.Count - 1; j++)
@@ -468,7 +468,7 @@ namespace Dorvomex.FurniturePlacing.FurnitureLivingPlacing
                         if (intermediate.Length() > space * 2)
                         {
                             intermediate.Extend(-space, -space);
-                            virtualEntrances1.Add(intermediate);
+                            linesBetweenDoors.Add(intermediate);
                         }
                     }
 
@@ -477,12 +477,12 @@ namespace Dorvomex.FurniturePlacing.FurnitureLivingPlacing
                     if (last.Length() > space)
                     {
                         last.Extend(-space, 0);
-                        virtualEntrances1.Add(last);
+                        linesBetweenDoors.Add(last);
                     }
                 }
                 else
                 {
-                    virtualEntrances1.Add(normalKitchen[i]);
+                    linesBetweenDoors.Add(normalKitchen[i]);
                 }
             }
 
@@ -523,7 +523,7 @@ namespace Dorvomex.FurniturePlacing.FurnitureLivingPlacing
             }
 
             List<PFLine> finalKitchen = new List<PFLine>();
-            foreach (PFLine finalCandidate in virtualEntrances1)
+            foreach (PFLine finalCandidate in linesBetweenDoors)
             {
                 List<PFPolygon> exclusionsInLine = new List<PFPolygon>();
                 IntPoint direction = finalCandidate.ToVector();

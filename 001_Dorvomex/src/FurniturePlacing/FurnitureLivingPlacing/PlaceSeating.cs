@@ -29,13 +29,13 @@ public static class PlaceSeating
         var firstFurnitureType = FurnitureType.SeatingS;
         var firstFurniture = true;
 
-        foreach (var pl in potentials)
+        foreach (var potential in potentials)
         {
             // Each wall point gets up to four tries, and i is passed as indexLength to pick a size
             // tier. The first candidate that fits wins, and the loop breaks.
             for (var i = 0; i < 4; i++)
             {
-                var furniturePoint = GetSeatingFurniturePoint(pl, plan, livingRoomIndex, i);
+                var furniturePoint = GetSeatingFurniturePoint(potential, plan, livingRoomIndex, i);
                 if (furniturePoint == null)
                 {
                     continue;
@@ -49,8 +49,8 @@ public static class PlaceSeating
                     firstFurniture = false;
                 }
 
-                var phl = pl.Item2;
-                if (FurnitureFitsAtPoint(plan, livingRoomIndex, conflictingPoints, furniturePoint, phl))
+                var placingLine = potential.Item2;
+                if (FurnitureFitsAtPoint(plan, livingRoomIndex, conflictingPoints, furniturePoint, placingLine))
                 {
                     placedSeating.Add(furniturePoint);
                     break;
@@ -156,11 +156,11 @@ public static class PlaceSeating
     {
         var box = GetSeatingFurnitureBoundingBoxAtPlacingPoint(p, plan, room);
 
-        foreach (var b in room.NonRoomWall)
+        foreach (var wall in room.NonRoomWall)
         {
-            var wn = new PFLine(b.Start(), b.End());
+            var wallLine = new PFLine(wall.Start(), wall.End());
             // The box is rejected if any non-room wall crosses it or has an end inside it.
-            if (box.IntersectsLine(wn).Any() || box.Contains(b.Points.First()) || box.Contains(b.Points.Last()))
+            if (box.IntersectsLine(wallLine).Any() || box.Contains(wall.Points.First()) || box.Contains(wall.Points.Last()))
             {
                 return false;
             }
@@ -170,11 +170,11 @@ public static class PlaceSeating
         var insidePieces = room.GetInternalSpacePolygon(plan.Boundary).ClipIntersection(box);
         if (insidePieces.Any())
         {
-            var area1 = insidePieces.First().Area();
-            var area2 = box.Area();
+            var insideArea = insidePieces.First().Area();
+            var boxArea = box.Area();
             // The box counts as in the room only when the first clipped piece has the same area as
             // the whole box, so partial overlaps fail.
-            isInRoom = area1.EqualDoubles(area2);
+            isInRoom = insideArea.EqualDoubles(boxArea);
         }
 
         return isInRoom;
@@ -328,13 +328,13 @@ public static class PlaceSeating
         return null;
     }
 
-    private static FurniturePoint GetSeatingFurniturePoint(Tuple<IntPoint, PFLine, int> pl,
+    private static FurniturePoint GetSeatingFurniturePoint(Tuple<IntPoint, PFLine, int> potential,
         FurnitureType furnitureType, int distance)
     {
         // distance is measured from the same end the placing point was made from. Seats measured from the
         // start end are mirrored.
-        var placingPoint = pl.Item2.PointOnAbsoluteLength(distance, pl.Item3);
-        var mirrored = pl.Item3 == 0;
+        var placingPoint = potential.Item2.PointOnAbsoluteLength(distance, potential.Item3);
+        var mirrored = potential.Item3 == 0;
         return new FurniturePoint(placingPoint.ToPFPoint(), furnitureType, mirrored);
     }
     
